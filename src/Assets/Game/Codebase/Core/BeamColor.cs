@@ -1,0 +1,6 @@
+public enum BeamColor
+{
+	NORMAL,
+	COLOR1,
+	COLOR2
+}

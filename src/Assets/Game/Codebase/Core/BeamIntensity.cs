@@ -1,0 +1,5 @@
+public enum BeamIntensity
+{
+	NORMAL,
+	FAT
+}

@@ -1,0 +1,6 @@
+public enum BeamType
+{
+	NORMAL,
+	ICE,
+	DARK
+}

@@ -1,0 +1,7 @@
+public enum ControlType
+{
+	ROTATION,
+	MOVING,
+	TELEPORTATION,
+	STATIC
+}

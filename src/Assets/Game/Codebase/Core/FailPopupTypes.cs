@@ -1,0 +1,9 @@
+public enum FailPopupTypes
+{
+	SERV,
+	FB,
+	TWITTER,
+	INET,
+	G_P,
+	UNKNOWN
+}

@@ -1,0 +1,6 @@
+public interface IControlable
+{
+	ControlProxy controlProxy { get; }
+	
+	LevelObjectTypes objectType { get; }
+}

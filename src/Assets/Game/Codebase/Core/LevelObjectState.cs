@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum LevelObjectState
+{
+	DEFAULT,
+	DISCOVERED,
+	ACTIVATED
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum OpenWorld
+{
+	NONE,
+	JUST_MOVE,
+	MOVE_N_OPEN
+}

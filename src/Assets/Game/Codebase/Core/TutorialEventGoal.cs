@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public enum TutorialEventGoal
+{
+	COMPLETE = 0,
+	REACTIVATE
+}

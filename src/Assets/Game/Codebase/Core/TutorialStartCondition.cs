@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public enum TutorialStartCondition
+{
+	INSTANTLY = 0,
+	AFTER_PLAYER,
+	AFTER_ACTIVATION,
+	MANUAL
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum UVMoveDirection
+{
+	RIGHT = 0,
+	LEFT,
+	DOWN,
+	UP
+}

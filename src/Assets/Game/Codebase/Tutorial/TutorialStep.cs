@@ -1,0 +1,200 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+public class TutorialStep : MonoBehaviour
+{
+	public string stepName = "Step";
+	public TutorialEvent[] events;
+	public TutorialResources resources;
+	public TutorialStep nextStep;
+	public TutorialStep remindStep;
+	public bool instTransition;
+	
+	[HideInInspector] public bool isRemind;
+	
+	private bool _isActive;
+	private Dictionary<string, Action> _levelObjectRecievers = new Dictionary<string, Action>();
+	private Dictionary<string, Action<ControlType>> _controlProxyRecievers = new Dictionary<string, Action<ControlType>>();
+	private Dictionary<string, Action<iPhoneTouch>> _inputListenerReciever = new Dictionary<string, Action<iPhoneTouch>>();
+
+	
+	public bool isActive { get { return _isActive; } }
+
+	private void Awake ()
+	{
+		for (int i = 0; i < events.Length; i++)
+		{
+			events[i].Init();
+		}
+	}
+
+	// Turn on
+	public void Show()
+	{
+		if (isActive) return;
+
+		if (resources.showDelay == 0)
+		{
+			_showResources();
+		}
+		else
+		{
+			Invoke("_showResources", resources.showDelay);
+		}
+		
+		_isActive = true;
+	}
+	
+	// Turn off
+	public void Hide()
+	{
+		if (_isActive == false) return;
+		
+		CancelInvoke("_showResources");
+		if (resources.hideDelay == 0)
+		{
+			_hideResources();
+		}
+		else
+		{
+			Invoke("_hideResources", resources.hideDelay);
+		}
+		
+		_isActive = false;
+	}
+	
+	public void HideInstantly()
+	{
+		_hideResources();
+	}
+
+	public void SetCustomTarget(GameObject target)
+	{
+		for (int i = 0; i < events.Length; i++)
+		{
+			events[i].eventTarget = target;
+			events[i].Init();
+		}
+	}
+	
+	public void LinkEvents(Action<TutorialStep, TutorialEvent> reciever)
+	{
+		for (int i = 0; i < events.Length; i++)
+		{
+			_linkEvent(events[i], reciever);
+		}
+	}
+	
+	public void UnlinkEvents()
+	{
+		for (int i = 0; i < events.Length; i++)
+		{
+			_unlinkEvent(events[i]);
+		}
+	}
+	
+	private void _showResources()
+	{
+		resources.SetVisible(true);
+	}
+	
+	private void _hideResources()
+	{
+		resources.SetVisible(false);
+	}
+	
+	private void _linkEvent(TutorialEvent e, Action<TutorialStep, TutorialEvent> reciever)
+	{
+		switch (e.eventType)
+		{
+			case TutorialEventType.ACTIVATION_COMPLETE:
+				Action a1 = () => reciever(this, e);
+				(e.component as LevelObject).ActivationCompleteEvent += a1;
+				_levelObjectRecievers.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a1);
+				break;
+			case TutorialEventType.ACTIVATION_START:
+				Action a2 = () => reciever(this, e);
+				(e.component as LevelObject).ActivationStartEvent += a2;
+				_levelObjectRecievers.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a2);
+				break;
+			case TutorialEventType.DEACTIVATION_START:
+				Action a4 = () => reciever(this, e);
+				(e.component as LevelObject).DeactivationStartEvent += a4;
+				_levelObjectRecievers.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a4);
+				break;
+			case TutorialEventType.ACTIVATE_CONTROLS:
+				Action<ControlType> a5 = (t) => reciever(this, e);
+				(e.component as ControlProxy).ActivateControl_Event += a5;
+				_controlProxyRecievers.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a5);
+				break;
+			case TutorialEventType.DEACTIVATE_CONTROLS:
+				Action<ControlType> a6 = (t) => reciever(this, e);
+				(e.component as ControlProxy).DeactivateControl_Event += a6;
+				_controlProxyRecievers.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a6);
+				break;
+			case TutorialEventType.TOUCH_BEGAN:
+				Action<iPhoneTouch> a7 = (t) => reciever(this, e);
+				(e.component as InputListener).TouchBeganThis_Event += a7;
+				_inputListenerReciever.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a7);
+				break;
+			case TutorialEventType.TOUCH_MOVED:
+				Action<iPhoneTouch> a8 = (t) => reciever(this, e);
+				(e.component as InputListener).TouchMoved_Event += a8;
+				_inputListenerReciever.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a8);
+				break;
+			case TutorialEventType.TOUCH_ENDED:
+				Action<iPhoneTouch> a9 = (t) => reciever(this, e);
+				(e.component as InputListener).TouchEnded_Event += a9;
+				_inputListenerReciever.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a9);
+				break;
+			default:
+				Debug.LogError("Unknown TutorialEventType - " + e.eventType);
+				break;
+		}
+	}
+	
+	private void _unlinkEvent(TutorialEvent e)
+	{
+		string key = e.eventTarget.name + TutorialSetBase.instance[e.eventType];
+		
+		switch (e.eventType)
+		{
+			case TutorialEventType.ACTIVATION_COMPLETE:
+				(e.component as LevelObject).ActivationCompleteEvent -= _levelObjectRecievers[key];
+				_levelObjectRecievers.Remove(key);
+				break;
+			case TutorialEventType.ACTIVATION_START:
+				(e.component as LevelObject).ActivationStartEvent -= _levelObjectRecievers[key];
+				_levelObjectRecievers.Remove(key);
+				break;
+			case TutorialEventType.DEACTIVATION_START:
+				(e.component as LevelObject).DeactivationStartEvent -= _levelObjectRecievers[key];
+				_levelObjectRecievers.Remove(key);
+				break;
+			case TutorialEventType.ACTIVATE_CONTROLS:
+				(e.component as ControlProxy).ActivateControl_Event -= _controlProxyRecievers[key];
+				_controlProxyRecievers.Remove(key);
+				break;
+			case TutorialEventType.DEACTIVATE_CONTROLS:
+				(e.component as ControlProxy).DeactivateControl_Event -= _controlProxyRecievers[key];
+				_controlProxyRecievers.Remove(key);
+				break;
+			case TutorialEventType.TOUCH_BEGAN:
+				(e.component as InputListener).TouchBeganThis_Event -= _inputListenerReciever[key];
+				_inputListenerReciever.Remove(key);
+				break;
+			case TutorialEventType.TOUCH_MOVED:
+				(e.component as InputListener).TouchMoved_Event -= _inputListenerReciever[key];
+				_inputListenerReciever.Remove(key);
+				break;
+			case TutorialEventType.TOUCH_ENDED:
+				(e.component as InputListener).TouchEnded_Event -= _inputListenerReciever[key];
+				_inputListenerReciever.Remove(key);
+				break;
+			default:
+				Debug.LogError("Unknown TutorialEventType - " + e.eventType);
+				break;
+		}
+	}
+}

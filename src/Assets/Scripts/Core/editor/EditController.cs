@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class EditController : MonoBehaviour {
+    //--------------------
+    #region Editor functions
+    //--------------------
+    #endregion
+    //--------------------
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class BubbleHelper : MonoBehaviour
+{
+    public enum BubbleType
+    {
+        LeftTop,
+        LeftBottom,
+        RightTop,
+        RightBottom
+    }
+
+    public const float TEXT_OFFSET_X = 20f;
+    public const float TEXT_OFFSET_Y = 10f;
+    public const float CORNER_SIZE_X = 5f;
+    public const float CORNER_SIZE_Y = 10f;
+
+    public TextMesh textMesh;
+    public Transform bubble;
+    public BubbleType bubbleType;
+
+    private bool _isSet;
+
+    public void SetupBubble(string text)
+    {
+        if (_isSet)
+            return;
+
+        textMesh.text = text;
+
+        Bounds textBounds = textMesh.renderer.bounds;
+        Bounds bubbleBounds = bubble.renderer.bounds;
+
+        float scaleX = (textBounds.size.x + TEXT_OFFSET_X) / (bubbleBounds.size.x - CORNER_SIZE_X);
+        float scaleY = (textBounds.size.z + TEXT_OFFSET_Y) / (bubbleBounds.size.z - CORNER_SIZE_Y);
+        bubble.localScale = new Vector3(scaleX, scaleY, bubble.localScale.z);
+
+        _isSet = true;
+    }
+}

@@ -1,0 +1,100 @@
+using UnityEngine;
+
+public class TutorDirectionHelper : CustomBehaviour
+{
+    public Transform target;
+    public Transform handHelper;
+    public Transform handTarget;
+    public Transform prismRotationTarget;
+    public Animation rayAnimation;
+    public TutorialStep tutorStep;
+    public bool isMirror;
+    public bool isDoubleMirror;
+    public bool isPrism;
+
+    void OnEnable()
+    {
+        if (SingleScript<Player>.instance.initialBeam)
+            Direct();
+        else
+            StartCoroutine(DirectRoutine());
+    }
+
+    System.Collections.IEnumerator DirectRoutine()
+    {
+        while (!SingleScript<Player>.instance.initialBeam)
+            yield return null;
+
+        yield return null;
+
+        Direct();
+    }
+
+    void Update()
+    {
+        handHelper.LookAt(handTarget.position);
+    }
+
+    private void Direct()
+    {
+        Vector3 targetDirection;
+        Vector3 beamDirection;
+
+        if (!isMirror && !isPrism)
+        {
+            transform.position = new Vector3(SingleScript<Player>.instance.transform.position.x, transform.position.y, SingleScript<Player>.instance.transform.position.z);
+
+            if (SingleScript<Player>.instance.initialBeam.direction == Vector3.zero)
+                beamDirection = SingleScript<LevelDummyHolder>.instance.InitialPlayerDirection.position - transform.position;
+            else
+                beamDirection = SingleScript<Player>.instance.initialBeam.direction;
+
+            beamDirection.y = 0f;
+            Quaternion rotation = transform.rotation;
+            rotation.SetLookRotation(beamDirection);
+            transform.rotation = rotation;
+
+            targetDirection = target.position - SingleScript<Player>.instance.transform.position;
+        }
+        else if (!isPrism)
+        {
+            BeamObject player = isDoubleMirror ? SingleScript<Player>.instance.initialBeam.reflection : SingleScript<Player>.instance.initialBeam;
+
+            BeamObject hole = player.reflection;
+            if (hole == null)
+            {
+                tutorStep.Hide();
+                return;
+            }
+
+            transform.position = new Vector3(player.currentHitInfo.point.x, transform.position.y, player.currentHitInfo.point.z);
+            beamDirection = hole.direction;
+            beamDirection.y = 0f;
+            Quaternion rotation = transform.rotation;
+            rotation.SetLookRotation(beamDirection);
+            transform.rotation = rotation;
+
+            targetDirection = target.position - hole.origin;
+        }
+        else
+        {
+            beamDirection = prismRotationTarget.right;
+            beamDirection.y = 0f;
+            Quaternion rotation = transform.rotation;
+            rotation.SetLookRotation(beamDirection);
+            transform.rotation = rotation;
+
+            targetDirection = target.position - prismRotationTarget.position;
+        }
+
+        targetDirection.y = 0f;
+        Vector3 cross = Vector3.Cross(beamDirection, targetDirection);
+
+        if (cross.y < 0f)
+            rayAnimation.Play("Left");
+        else
+            rayAnimation.Play("Right");
+
+        handHelper.LookAt(handTarget.position);
+    }
+}

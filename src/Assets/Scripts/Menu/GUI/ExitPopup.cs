@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class ExitPopup : PopupBase
+{
+	public TextMesh text;
+
+	public override void BuildGUI()
+	{
+		text.text = LocaleManager.GetText("exit.text");
+	}
+
+	private void OnOK()
+	{
+		NonScriptableSingleton<PopupManager>.instance.HideCurrentPopup(true);
+		Application.Quit();
+	}
+
+	private void OnCancel()
+	{
+		NonScriptableSingleton<PopupManager>.instance.HideCurrentPopup(true);
+	}
+}

@@ -1,0 +1,64 @@
+using UnityEngine;
+
+
+public class FailPopup : PopupBase
+{
+    public TextMesh titleText;
+	
+	public override void BuildGUI()
+	{
+		if (NonScriptableSingleton<PopupManager>.instance.isPopup == false)
+		{
+			if(!SingleScript<MenuGUI>.isNull) 
+			{
+				SingleScript<MenuGUI>.instance.Hide();
+			}
+			else if(!SingleScript<GameGUI>.isNull)
+			{
+				SingleScript<GameGUI>.instance.gameObject.SetActive(false);
+			}
+		}
+	}
+
+	protected override void CloseGUI()
+	{
+		if (NonScriptableSingleton<PopupManager>.instance.isPopup == false)
+		{
+			if(!SingleScript<MenuGUI>.isNull) 
+			{
+				SingleScript<MenuGUI>.instance.Show();
+			}
+			else if(!SingleScript<GameGUI>.isNull)
+			{
+				SingleScript<GameGUI>.instance.gameObject.SetActive(true);
+			}
+		}
+	}
+
+    public void SetUp(FailPopupTypes type)
+    {
+        switch (type)
+        {
+            case FailPopupTypes.SERV:
+                titleText.text = LocaleManager.GetText("GooglePlayFail");
+                break;
+            case FailPopupTypes.FB:
+                titleText.text = LocaleManager.GetText("FacebookFail");
+                break;
+            case FailPopupTypes.TWITTER:
+                titleText.text = LocaleManager.GetText("TwitterFail");
+                break;
+            case FailPopupTypes.INET:
+                titleText.text = LocaleManager.GetText("InternetFail");
+                break;
+            case FailPopupTypes.G_P:
+                titleText.text = LocaleManager.GetText("GooglePlusFail");
+                break;
+        }
+    }
+
+	private void OnOK()
+	{
+		NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+	}
+}

@@ -1,0 +1,124 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class MainMenuPopup : PopupBase
+{
+	public GameObject fireflyButton;
+    public GameObject facebookButton;
+    public GameObject twitterButton;
+    public GameObject gameCenterButton;
+    public GameObject elnodorButton;
+	public TextMesh counterFF;
+	public GameObject amazonDestroy;
+	
+	public GameObject[] amazonMove;
+	
+	public override void BuildGUI()
+	{
+		counterFF.text = NonScriptableSingleton<FireflyManager>.instance.energy.ToString();
+		PurchaseProcessor.UpdateEnergy_Event += OnUpdateEnergy;
+	
+		NonScriptableSingleton<PlayhavenWrapper>.instance.OpenPlacement("main_menu");
+
+        CheckBtn();
+		AnalyticsManager.LogEventSimple("Go to main menu");
+	}
+
+    public override void RefreshGUI()
+    {
+        CheckBtn();
+    }
+
+    protected override void CloseGUI()
+    {
+        PurchaseProcessor.UpdateEnergy_Event -= OnUpdateEnergy;
+    }
+
+    public void OnPlay()
+    {
+        if (Application.loadedLevelName != "CSOpening")
+        {
+            SingleScript<CameraController>.instance.ZoomToCurrent();
+
+            AnalyticsManager.LogEventWithArgs("Go to level select menu", new Dictionary<string, string>() { { "TREE_NAME: ", (SingleScript<MainMenuManager>.instance.currentWorldNum + 1).ToString() } });
+        }
+        else
+        {
+            if (!SingleScript<CSOpenCutscene>.instance.isFinished)
+            {
+              SingleScript<CSOpenCutscene>.instance.StartCS();
+            }
+        }
+
+        NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+    }
+
+    public void OnSettings() { NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.SETTINGS); }
+
+	private void OnFirefly() { NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.FIREFLY); }
+    
+	private void OnUpdateEnergy() { counterFF.text = NonScriptableSingleton<FireflyManager>.instance.energy.ToString(); }
+
+    private void OnGameCenter()
+    {
+        AnalyticsManager.LogEventSimple("GameCenter visit"); 
+		NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.ACHIEVMENTS);
+    }
+
+    private void OnElnodor()
+    {
+        AnalyticsManager.LogEventSimple("Go to Moregames");
+
+        if (Application.internetReachability == NetworkReachability.NotReachable)
+            NonScriptableSingleton<PopupManager>.instance.ShowFailPopup(FailPopupTypes.INET);
+        else NonScriptableSingleton<PlayhavenWrapper>.instance.OpenPlacement("mg_widget");
+    }
+
+    private void OnFacebook()
+    {
+        AnalyticsManager.LogFacebook("Open page");
+
+        if (Application.internetReachability == NetworkReachability.NotReachable)
+            NonScriptableSingleton<PopupManager>.instance.ShowFailPopup(FailPopupTypes.FB);
+        else OpenFacebook();
+    }
+
+    private void OnTwitter()
+    {
+        AnalyticsManager.LogTwitter("Open page");
+
+        if (Application.internetReachability == NetworkReachability.NotReachable)
+            NonScriptableSingleton<PopupManager>.instance.ShowFailPopup(FailPopupTypes.TWITTER);
+        else OpenTwitter();
+    }
+
+	void OnApplicationPause (bool pause)
+	{
+	}
+
+    void OpenFacebook()
+    {
+        if (SysCommon.IsPackageAppPresent("com.facebook.katana"))
+            Application.OpenURL("fb://page/000000000000000"); 
+        else Application.OpenURL("https://www.facebook.com/examplegamepage");       
+    }
+    
+    void OpenTwitter()
+    {
+        if (SysCommon.IsPackageAppPresent("com.twitter.android"))
+            Application.OpenURL("twitter://user?screen_name=ExampleGameAccount");
+        else Application.OpenURL("https://mobile.twitter.com/ExampleGameAccount");
+    }
+
+    void CheckBtn()
+    {
+        if (NonScriptableSingleton<PlayerProfile>.instance[0][6].levelState == LevelState.COMPLETED || FireflyManager.isFireflyAvailable)
+        {
+            fireflyButton.SetActive(true);
+        }
+        else
+        {
+            fireflyButton.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BeamRecieverHolder : MonoBehaviour 
+{
+    public BeamReciever reciever;
+}
