@@ -116,7 +116,7 @@ public class BeamObject : CustomBehaviour
 
 	void Start()
 	{
-		bool canPlay = sourceObject.objectType == LevelObjectTypes.UCONTROLED ||
+		bool canPlay = sourceObject.objectType == LevelObjectTypes.PLAYER ||
 							sourceObject.objectType == LevelObjectTypes.COLLECTOR ||
 							sourceObject.objectType == LevelObjectTypes.PRISM ||
 							sourceObject.objectType == LevelObjectTypes.HOARDER; 

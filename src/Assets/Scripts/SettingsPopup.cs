@@ -90,7 +90,7 @@ public class SettingsPopup : PopupBase {
         AnalyticsManager.LogEventSimple("Switch music state - "+(_musicEnable ? "on":"off"));
         SoundManager.SwitchMusic (_musicEnable);
         if(_musicEnable) {
-            SoundManager.PlayMusic("Epic");
+            SoundManager.PlayMusic("Epic", false);
         }
     }
 

@@ -144,7 +144,7 @@ public class ControlProxy : InputListener
 		_touchCollider = transform.Find("TouchCollider").gameObject;
 		_touchCollider.SetActive(false);
 
-		if(controlCaps == ControlType.STATIC)
+		if(controlCaps == ControlType.ROTATION)
 		{
 			_initialRot = rotateTarget.localRotation.eulerAngles;
 			_currentRot = _initialRot.y;
@@ -280,7 +280,7 @@ public class ControlProxy : InputListener
 		{
 			MoveObject(tyc.position, tyc.prevPosition);
 		}
-		else if(controlCaps == ControlType.STATIC)
+		else if(controlCaps == ControlType.ROTATION)
 		{
 			RotateObject(tyc.position, tyc.prevPosition, isSameTouchAsSelection);
 		}
@@ -538,7 +538,7 @@ public class ControlProxy : InputListener
 
 		if (controlCaps == ControlType.MOVING) {
 			MoveObject(fakeTouch, fakePrevious);
-		} else if (controlCaps == ControlType.STATIC) {
+		} else if (controlCaps == ControlType.ROTATION) {
 			RotateObject(fakeTouch, fakePrevious, true);
 		} 
 			Debug.Log("GamepadToTouchControl");

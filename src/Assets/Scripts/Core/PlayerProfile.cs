@@ -204,7 +204,7 @@ public class PlayerProfile : NonScriptableSingleton<PlayerProfile> {
             SaveManager.SaveTimeForLevel(world, levelNum, time);
         }
 
-        if (levelNum < LEVEL_PER_WORLD_AMOUNT - 1 && _levelProgress[world][levelNum + 1].levelState == LevelState.LOCKED) {
+        if (levelNum < LEVEL_PER_WORLD_AMOUNT - 1 && _levelProgress[world][levelNum + 1].levelState == LevelState.CLOSED) {
             _levelProgress[world][levelNum + 1].levelState = LevelState.OPENED;
             SaveManager.SaveLevelCompleteness(world, levelNum + 1, LevelState.OPENED);
         }

@@ -74,7 +74,7 @@ public abstract class LevelObject: CustomBehaviour, IControlable
             if (_controlProxy.controlCaps == ControlType.MOVING)
                 _controlProxy.TouchMoved_Event += CommonMovedHandler;
 
-            if (_controlProxy.controlCaps == ControlType.MOVING || _controlProxy.controlCaps == ControlType.DRAGON)
+            if (_controlProxy.controlCaps == ControlType.MOVING || _controlProxy.controlCaps == ControlType.ROTATION)
             {
                 _controlProxy.ActivateControl_Event += ActivateControlHandler;
                 _controlProxy.DeactivateControl_Event += DeactivateControlHandler;

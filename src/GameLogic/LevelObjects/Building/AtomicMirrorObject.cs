@@ -156,7 +156,7 @@ public class MirrorObject : BeamReciever
         if (_objectState == LevelObjectState.DEFAULT)        
         {
             SoundManager.PlaySound(this, "ObjLightUp");
-            if (controlProxy.controlCaps == ControlType.DRAGON || controlProxy.controlCaps == ControlType.STATIC)
+            if (controlProxy.controlCaps == ControlType.ROTATION || controlProxy.controlCaps == ControlType.STATIC)
                 SoundManager.PlaySound(this, "RMirrOpen");
             else if (controlProxy.controlCaps == ControlType.MOVING || controlProxy.controlCaps == ControlType.TELEPORTATION)
                 SoundManager.PlaySound(this, "MMirrOpen");
@@ -168,7 +168,7 @@ public class MirrorObject : BeamReciever
         if (_objectState == LevelObjectState.DEFAULT)        
         {
             SoundManager.StopSound(this, "ObjLightUp");
-            if (controlProxy.controlCaps == ControlType.DRAGON || controlProxy.controlCaps == ControlType.STATIC)
+            if (controlProxy.controlCaps == ControlType.ROTATION || controlProxy.controlCaps == ControlType.STATIC)
                 SoundManager.StopSound(this, "RMirrOpen");
             else if (controlProxy.controlCaps == ControlType.MOVING || controlProxy.controlCaps == ControlType.TELEPORTATION)
                 SoundManager.StopSound(this, "MMirrOpen");

@@ -275,7 +275,7 @@ public class HoarderObject : BeamReciever
     //
     void AddReflection()
     {
-        if (_lastRecievedType == BeamType.LIGHT)
+        if (_lastRecievedType == BeamType.NORMAL)
             _outputBeam = BeamObject.CreateBeam(_lastRecievedFatness, _lastRecievedColour, this);
         else 
             _outputBeam = BeamObject.CreateBeam(_lastRecievedType, this);

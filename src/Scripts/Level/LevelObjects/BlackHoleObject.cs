@@ -58,7 +58,7 @@ public class BlackHoleObject : BeamReciever {
 
         _dictBeamInfos.Add(beam, info);
         
-        if(objectState != LevelObjectState.INACTIVE) {
+        if(objectState != LevelObjectState.DEFAULT) {
             ProcessBeam(beam);
             beam.renderNode.SwitchGags(false);
         }
@@ -266,7 +266,7 @@ public class BlackHoleObject : BeamReciever {
     }
 
     private void Play() {
-        if(_objectState == LevelObjectState.INACTIVE) {
+        if(_objectState == LevelObjectState.DEFAULT) {
             animModel.playClip("activation");
             animSpiralModel.playClip("activation");
             animSpiralModel2.playClip("activation");
@@ -274,7 +274,7 @@ public class BlackHoleObject : BeamReciever {
     }
 
     private void ReversePlay() {
-        if(_objectState == LevelObjectState.INACTIVE) {
+        if(_objectState == LevelObjectState.DEFAULT) {
             animModel.playClip("activation", AnimPlayMode.REVERSE);
             animSpiralModel.playClip("activation", AnimPlayMode.REVERSE);
             animSpiralModel2.playClip("activation", AnimPlayMode.REVERSE);
@@ -289,14 +289,14 @@ public class BlackHoleObject : BeamReciever {
     }
 
     private void PlaySound() {
-        if(_objectState == LevelObjectState.INACTIVE) {
+        if(_objectState == LevelObjectState.DEFAULT) {
             SoundManager.PlaySound(this, "ObjLightUp", false);
             SoundManager.PlaySound(this, "HoleOpen", false);
         }
     }
 
     private void StopSound() {
-        if(_objectState == LevelObjectState.INACTIVE) {
+        if(_objectState == LevelObjectState.DEFAULT) {
             SoundManager.StopSound(this, "ObjLightUp", true);
             SoundManager.StopSound(this, "HoleOpen", true);
         }

@@ -83,7 +83,7 @@ public class BudObject : BeamReciever {
     }
 
     private void Play() {
-        if(_objectState == LevelObjectState.INACTIVE) {
+        if(_objectState == LevelObjectState.DEFAULT) {
             animModel.playClip("activate");
             animModelGlow.playClip("born");
         } else {
@@ -92,7 +92,7 @@ public class BudObject : BeamReciever {
     }
 
     private void ReversePlay() {
-        if(_objectState == LevelObjectState.INACTIVE) {
+        if(_objectState == LevelObjectState.DEFAULT) {
             animModel.playClip("activate", AnimPlayMode.REVERSE);
             animModelGlow.playClip("born", AnimPlayMode.REVERSE);
         } else {
@@ -101,17 +101,17 @@ public class BudObject : BeamReciever {
     }
 
     private void PlaySound() {
-        if(objectState == LevelObjectState.INACTIVE) {
+        if(objectState == LevelObjectState.DEFAULT) {
             SoundManager.PlaySound(this, "BudOpen", false);
-        } else if(objectState > LevelObjectState.INACTIVE) {
+        } else if(objectState > LevelObjectState.DEFAULT) {
             SoundManager.PlaySound(this, "BudBzz", true);
         }
     }
     
     private void StopSound() {
-        if(objectState == LevelObjectState.INACTIVE) {
+        if(objectState == LevelObjectState.DEFAULT) {
             SoundManager.StopSound(this, "BudOpen", true);
-        } else if(objectState > LevelObjectState.INACTIVE) {
+        } else if(objectState > LevelObjectState.DEFAULT) {
             SoundManager.StopSound(this, "BudBzz", true);
         }
     }
@@ -167,7 +167,7 @@ public class BudObject : BeamReciever {
     }
 
     private void StarCountChangedHandler(int curCount) {
-        if(objectState != LevelObjectState.INACTIVE) {
+        if(objectState != LevelObjectState.DEFAULT) {
             for(int i = 0; i < 3; i++) {
                 budStars[i].SetActive(i < curCount);
             }

@@ -43,7 +43,7 @@ public class ButtonObject : BeamReciever {
 		}
 		for(int i = 0; i < _lines.Length; i++) {
 			_targets[i].SetType(actionType);
-            if(actionType == ActionType.USUAL) {
+            if(actionType == ActionType.FIXABLE) {
                 Vector3 rayDistance = _targets[i].transform.position - transform.position;
                 _lines[i] = Instantiate(line, transform.position, Quaternion.LookRotation(rayDistance)) as GameObject;
                 _lines[i].transform.localScale = new Vector3(UnityEngine.Random.Range(0, 2) == 0 ? -1.0f : 1.0f, 1.0f, (rayDistance).magnitude / PLASHKA_LENGTH);
@@ -58,28 +58,28 @@ public class ButtonObject : BeamReciever {
 	}
 
     protected override void OnStartActivation() {
-        if(_objectState == LevelObjectState.INACTIVE || actionType == ActionType.UNFIXABLE) {
+        if(_objectState == LevelObjectState.DEFAULT || actionType == ActionType.UNFIXABLE) {
             animModel.playClip("activation", animModel.animation["activation"].length / ACTIVATION_TIME, AnimPlayMode.FORWARD);
             SoundManager.PlaySound(this, "ObjLightUp", false);
         }
     }
 
 	protected override void OnBreakActivation() {
-        if(actionType == ActionType.UNFIXABLE && _recievedBeams.Count == 0 && _objectState > LevelObjectState.INACTIVE) {
+        if(actionType == ActionType.UNFIXABLE && _recievedBeams.Count == 0 && _objectState > LevelObjectState.DEFAULT) {
 			SoundManager.StopSound(this, isDark ? "DarkButtonRay" : "ButtonRay", true);
 			for(int i = 0; i < targets.Length; i++) {
 				_lines[i].SetActive(false);
                 _targets[i].Activate(false);
 			}
 		}
-        if(_objectState == LevelObjectState.INACTIVE || actionType == ActionType.UNFIXABLE) {
+        if(_objectState == LevelObjectState.DEFAULT || actionType == ActionType.UNFIXABLE) {
             animModel.playClip("activation", animModel.animation["activation"].length / ACTIVATION_TIME, AnimPlayMode.REVERSE);
 			SoundManager.StopSound(this, "ObjLightUp", true);
 		}
 	}
 
 	public override void OnActivateFirst() {
-        if(actionType == ActionType.USUAL) {
+        if(actionType == ActionType.FIXABLE) {
             SingleScript<AchManager>.instance.UpdateAchievement("Ach" + objectType);
             for(int i = 0; i < targets.Length; i++) {
                 StartCoroutine(Act(i));

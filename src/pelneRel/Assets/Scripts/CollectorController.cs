@@ -162,10 +162,10 @@ public class CollectorController: BeamReciever
         }
         else
         {
-            bintesnitivity = BeamIntensity.THIN;
+            bintesnitivity = BeamIntensity.NORMAL;
         }
 
-        if (beamType == BeamType.COLORED)
+        if (beamType == BeamType.NORMAL)
         {
             _finalBeam = BeamObject.CreateBeam(bintesnitivity, beamColor, this); //creating reflection
         }

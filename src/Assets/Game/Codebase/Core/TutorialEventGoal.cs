@@ -4,5 +4,6 @@ using System;
 public enum TutorialEventGoal
 {
 	COMPLETE = 0,
-	REACTIVATE
+	REACTIVATE,
+	DEACTIVATE
 }

@@ -206,7 +206,7 @@ public class SpotlightObject : BeamReciever
 	//anim
 	private void AnimPlay()
 	{
-		if (_objectState == ObjectStates.OFF)
+		if (_objectState == LevelObjectState.DEFAULT)
 		{
 			if (useBatching)
 			{
@@ -219,7 +219,7 @@ public class SpotlightObject : BeamReciever
 
 	private void AnimReversePlay()
 	{
-		if (_objectState == ObjectStates.OFF)
+		if (_objectState == LevelObjectState.DEFAULT)
 		{
 			if (useBatching)
 			{
@@ -234,7 +234,7 @@ public class SpotlightObject : BeamReciever
 	//sound
 	private void PlaySound()
 	{
-		if (_objectState == ObjectStates.OFF)
+		if (_objectState == LevelObjectState.DEFAULT)
 		{
 			SoundManager.PlaySound(this, "ObjLightUp");
 			SoundManager.PlaySound(this, _soundName);
@@ -243,7 +243,7 @@ public class SpotlightObject : BeamReciever
 
 	private void StopSound()
 	{
-		if (_objectState == ObjectStates.OFF)
+		if (_objectState == LevelObjectState.DEFAULT)
 		{
 			SoundManager.StopSound(this, "ObjLightUp", true);
 			SoundManager.StopSound(this, _soundName, true);

@@ -135,7 +135,7 @@ public class MainMenuLevelItem : InputListener
 	{
 		if (PlayerProfile.IsWorldAvailable(_worldId))
 		{
-			if (_levelState != LevelState.LOCKED)
+			if (_levelState != LevelState.CLOSED)
 			{
 				NonScriptableSingleton<PlayerProfile>.instance.SetCurrentLevel(_worldId, _levelId);
 				ShooseLevelstuff();

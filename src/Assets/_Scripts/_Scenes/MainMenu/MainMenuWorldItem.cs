@@ -103,7 +103,7 @@ public class MainMenuWorldItem : CustomBehaviour
 			_levelItems[i] = levelItem.GetComponent<MainMenuLevelItem>();
 			_levelItems[i].name = gaggy;
 			_levelItems[i].transform.parent = _levelItemsRoots[i];
-			if (NonScriptableSingleton<PlayerProfile>.instance[number][i].levelState != LevelState.LOCKED &&
+			if (NonScriptableSingleton<PlayerProfile>.instance[number][i].levelState != LevelState.CLOSED &&
 			    !NonScriptableSingleton<PlayerProfile>.instance[number][i].flyHarvested)
 			{
 				var t = (Instantiate(Resources.Load("Prefabs/Fly"), pos, Quaternion.identity) as GameObject).transform;
@@ -137,7 +137,7 @@ public class MainMenuWorldItem : CustomBehaviour
 			_levelItems[levelNum].SetLevelState(state, number, levelNum);
 			_levelItems[levelNum].SetStarsCount(starsCount);
 
-			if (state != LevelState.LOCKED)
+			if (state != LevelState.CLOSED)
 			{
 				if (state == LevelState.OPENED)
 				{
@@ -157,7 +157,7 @@ public class MainMenuWorldItem : CustomBehaviour
 	{
 		for (int i = 0; i < MAX_LEVEL_COUNT; i++)
 		{
-			if (NonScriptableSingleton<PlayerProfile>.instance[number][i].levelState != LevelState.LOCKED)
+			if (NonScriptableSingleton<PlayerProfile>.instance[number][i].levelState != LevelState.CLOSED)
 			{
 				_levelItems[i].collider.enabled = true;
 				_levelItems[i].levelInfo.SetActive(true);

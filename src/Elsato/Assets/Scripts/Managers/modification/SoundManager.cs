@@ -93,9 +93,9 @@ public class SoundManager : NonScriptableSingleton<SoundManager>
         instance._PlaySound(new object(), soundName, loopPlay);
     }
 
-    public static void PlaySound(object sender, string soundName, bool loopPlay = false)
+    public static void PlaySound(object sender, string soundName, bool setLooped = false)
     {
-        instance._PlaySound(sender, soundName, loopPlay);
+        instance._PlaySound(sender, soundName, setLooped);
     }
 
     private void _PlaySound(object sender, string soundName, bool loopPlay)

@@ -1,0 +1,6 @@
+public enum RenderType
+{
+	BEAM,
+	HALO,
+	OTHER
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class CombinerPoolProxy : CustomBehaviour, IPoolable
+{
+	public MeshFilter Filter { get; private set; }
+
+	public void Init(MeshRenderer meshRenderer, MeshFilter filter)
+	{
+		Filter = filter;
+	}
+
+	public void ResetForPool()
+	{
+		Filter.sharedMesh = null;
+	}
+}

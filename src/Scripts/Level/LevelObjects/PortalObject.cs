@@ -1,0 +1,7 @@
+public class PortalObject : BeamReciever {
+    public override LevelObjectTypes objectType {
+        get {
+            return LevelObjectTypes.PORTAL;
+        }
+    }
+}

@@ -1,0 +1,532 @@
+// Stand-in for the Unity player itself (UnityEngine): the host side that runs frames, scenes, resources, input and the lifecycle.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public static class Host
+	{
+		public static readonly List<string> Errors = new List<string>();
+		public static readonly List<string> OpenedUrls = new List<string>();
+		public static bool QuitRequested;
+		public static NetworkReachability Reachability;
+		public static string ResourcesFolder;
+		public static string PersistentDataPath = Path.Combine(Path.GetTempPath(), "unity-standin-data");
+
+		internal static event Action OnReset;
+		internal static bool BuildingAssets;
+
+		static readonly List<GameObject> _objects = new List<GameObject>();
+		static readonly List<Component> _pendingAwake = new List<Component>();
+		static readonly List<KeyValuePair<Object, float>> _destroyQueue = new List<KeyValuePair<Object, float>>();
+		static readonly Dictionary<string, Action> _scenes = new Dictionary<string, Action>();
+		static readonly List<string> _sceneOrder = new List<string>();
+		internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
+		static readonly List<KeyValuePair<string, AsyncOperation>> _additiveLoads = new List<KeyValuePair<string, AsyncOperation>>();
+		static readonly Dictionary<(Type, string), MethodInfo[]> _methods = new Dictionary<(Type, string), MethodInfo[]>();
+		static Touch[] _nextTouches = new Touch[0];
+		static readonly List<KeyCode> _nextKeys = new List<KeyCode>();
+		static string _pendingLevel;
+		static int _suspend;
+		static bool _inFrame;
+		static bool _loading;
+		static float _fixedTime;
+
+		static Host() { Defaults(); }
+
+		static void Defaults()
+		{
+			Reachability = NetworkReachability.NotReachable;
+			ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
+			Screen.width = 1280;
+			Screen.height = 720;
+		}
+
+		public static void RegisterScene(string name, Action build)
+		{
+			if (!_scenes.ContainsKey(name)) _sceneOrder.Add(name);
+			_scenes[name] = build;
+		}
+
+		public static void RegisterResource(string path, Object asset)
+		{
+			if (asset is GameObject go) MarkAsset(go.transform);
+			resources[path] = asset;
+		}
+
+		public static T Asset<T>(Func<T> build)
+		{
+			bool was = BuildingAssets;
+			BuildingAssets = true;
+			try { return build(); }
+			finally { BuildingAssets = was; }
+		}
+
+		static void MarkAsset(Transform t)
+		{
+			t.gameObject.isAsset = true;
+			foreach (Transform c in t.children) MarkAsset(c);
+		}
+
+		public static void SetTouches(params Touch[] touches) { _nextTouches = touches ?? new Touch[0]; }
+		public static void PressKey(KeyCode key) { _nextKeys.Add(key); }
+		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
+		public static void LoadScene(string name) { Application.LoadLevel(name); }
+
+		public static void Reset(bool clearSaves = false)
+		{
+			foreach (GameObject go in _objects)
+			{
+				go.destroyed = true;
+				foreach (Component c in go.components)
+				{
+					c.destroyed = true;
+					if (c is MonoBehaviour m) { m.coroutines.Clear(); m.invokes.Clear(); }
+				}
+			}
+			_objects.Clear();
+			_pendingAwake.Clear();
+			_destroyQueue.Clear();
+			_scenes.Clear();
+			_sceneOrder.Clear();
+			resources.Clear();
+			_additiveLoads.Clear();
+			_nextTouches = new Touch[0];
+			_nextKeys.Clear();
+			_pendingLevel = null;
+			_suspend = 0;
+			_inFrame = false;
+			_loading = false;
+			_fixedTime = 0f;
+			BuildingAssets = false;
+			Errors.Clear();
+			OpenedUrls.Clear();
+			QuitRequested = false;
+			Defaults();
+			Time.Reset();
+			Input.Set(new Touch[0], new List<KeyCode>());
+			Application.loadedLevelName = "";
+			Application.loadedLevel = 0;
+			PlayerPrefs.Reset(clearSaves);
+			OnReset?.Invoke();
+		}
+
+		public static void Step(float deltaTime)
+		{
+			_inFrame = true;
+			Time.Advance(deltaTime);
+			Input.Set(_nextTouches, _nextKeys);
+			_nextTouches = new Touch[0];
+			_nextKeys.Clear();
+
+			foreach (KeyValuePair<string, AsyncOperation> load in _additiveLoads.ToArray())
+			{
+				_additiveLoads.Remove(load);
+				Load(load.Key, true);
+				load.Value.Finish();
+			}
+
+			StartPass();
+			_fixedTime = Math.Min(_fixedTime + Time.deltaTime, 1f / 3f);
+			float dt = Time.deltaTime;
+			while (_fixedTime >= Time.fixedDeltaTime)
+			{
+				_fixedTime -= Time.fixedDeltaTime;
+				Time.deltaTime = Time.fixedDeltaTime;
+				Broadcast("FixedUpdate");
+				Physics.Simulate();
+			}
+			Time.deltaTime = dt;
+			Broadcast("Update");
+			RunInvokes();
+			RunCoroutines(false);
+			foreach (Component c in Live())
+				if (Runs(c))
+				{
+					try { c.EngineTick(); }
+					catch (Exception e) { Report(e); }
+				}
+			Broadcast("LateUpdate");
+			RunCoroutines(true);
+			RunDestroyQueue();
+			PlayerPrefs.Save();
+			_inFrame = false;
+			RunPendingLoad();
+		}
+
+		public static void SendToAll(string message, object value = null)
+		{
+			foreach (Component c in Live())
+				if (c is MonoBehaviour && c.gameObject.activeInHierarchy) Message(c, message, value);
+		}
+
+		// ---- scenes
+
+		internal static void RequestLoad(string name)
+		{
+			_pendingLevel = name;
+			if (!_inFrame && !_loading) RunPendingLoad();
+		}
+
+		static void RunPendingLoad()
+		{
+			while (_pendingLevel != null)
+			{
+				string level = _pendingLevel;
+				_pendingLevel = null;
+				_loading = true;
+				try { Load(level, false); }
+				finally { _loading = false; }
+			}
+		}
+
+		internal static AsyncOperation RequestLoadAdditive(string name)
+		{
+			AsyncOperation op = new AsyncOperation();
+			_additiveLoads.Add(new KeyValuePair<string, AsyncOperation>(name, op));
+			return op;
+		}
+
+		static void Load(string name, bool additive)
+		{
+			Action build;
+			if (!_scenes.TryGetValue(name, out build))
+			{
+				Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+				return;
+			}
+			if (!additive)
+			{
+				foreach (GameObject go in SceneObjects())
+					if (ReferenceEquals(go.transform.parentInternal, null) && !go.keepOnLoad) DestroyNow(go);
+				Application.loadedLevelName = name;
+				Application.loadedLevel = _sceneOrder.IndexOf(name);
+			}
+			Suspend();
+			try { build(); }
+			catch (Exception e) { Report(e); }
+			finally { Resume(); }
+			if (!additive) SendToAll("OnLevelWasLoaded", Application.loadedLevel);
+		}
+
+		// ---- registry and lifecycle
+
+		internal static void Register(GameObject go) { _objects.Add(go); }
+
+		internal static List<GameObject> SceneObjects()
+		{
+			List<GameObject> list = new List<GameObject>(_objects.Count);
+			_objects.RemoveAll(go => go.destroyed);
+			foreach (GameObject go in _objects)
+				if (!go.isAsset) list.Add(go);
+			return list;
+		}
+
+		static List<Component> Live()
+		{
+			List<Component> list = new List<Component>();
+			foreach (GameObject go in SceneObjects())
+				foreach (Component c in go.components)
+					if (!c.destroyed) list.Add(c);
+			return list;
+		}
+
+		internal static void Suspend() { _suspend++; }
+		internal static void Resume()
+		{
+			if (--_suspend > 0) return;
+			Component[] pending = _pendingAwake.ToArray();
+			_pendingAwake.Clear();
+			foreach (Component c in pending) Wake(c);
+		}
+
+		internal static void ComponentAdded(Component c)
+		{
+			if (c.gameObject.isAsset) return;
+			if (_suspend > 0) _pendingAwake.Add(c);
+			else Wake(c);
+		}
+
+		static void Wake(Component c)
+		{
+			GameObject go = c.gameObject;
+			if (c.destroyed || go.isAsset || !go.activeInHierarchy) return;
+			if (!c.awoken)
+			{
+				c.awoken = true;
+				Message(c, "Awake", null);
+			}
+			if (c is Behaviour b && b.enabledField && !c.enabledCalled && !c.destroyed && go.activeInHierarchy)
+			{
+				c.enabledCalled = true;
+				Message(c, "OnEnable", null);
+			}
+		}
+
+		static void Sleep(Component c, bool stopCoroutines)
+		{
+			if (c.enabledCalled)
+			{
+				c.enabledCalled = false;
+				Message(c, "OnDisable", null);
+			}
+			if (stopCoroutines && c is MonoBehaviour m) m.StopAllCoroutines();
+		}
+
+		internal static void EnabledChanged(Behaviour b)
+		{
+			if (b.destroyed || b.gameObject.isAsset || !b.awoken || !b.gameObject.activeInHierarchy) return;
+			if (b.enabledField) Wake(b);
+			else Sleep(b, false);
+		}
+
+		internal static void ActiveChanged(GameObject go, bool wasActive)
+		{
+			if (go.isAsset || go.activeInHierarchy == wasActive) return;
+			if (_suspend > 0 && !wasActive) { Walk(go.transform, _pendingAwake.Add); return; }
+			Walk(go.transform, wasActive ? (Action<Component>)(c => Sleep(c, true)) : Wake);
+		}
+
+		static void Walk(Transform t, Action<Component> action)
+		{
+			foreach (Component c in t.gameObject.components.ToArray()) action(c);
+			foreach (Transform child in t.children.ToArray())
+				if (child.gameObject.activeSelf) Walk(child, action);
+		}
+
+		internal static void ParentChanged(Transform t, bool wasActive)
+		{
+			Transform p = t.parentInternal;
+			if (!ReferenceEquals(p, null) && p.gameObject.isAsset && !t.gameObject.isAsset) MarkAsset(t);
+			ActiveChanged(t.gameObject, wasActive);
+		}
+
+		static bool Runs(Component c)
+		{
+			return !c.destroyed && c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabledField);
+		}
+
+		static void StartPass()
+		{
+			foreach (Component c in Live())
+			{
+				if (c.started || !c.awoken || !Runs(c)) continue;
+				c.started = true;
+				object r;
+				Message(c, "Start", null, out r);
+				if (r is IEnumerator e && c is MonoBehaviour m) StartCoroutine(m, e, null);
+			}
+		}
+
+		static void Broadcast(string message)
+		{
+			foreach (Component c in Live())
+				if (c.started && Runs(c)) Message(c, message, null);
+		}
+
+		// ---- messages
+
+		internal static bool Message(Component c, string name, object arg)
+		{
+			object result;
+			return Message(c, name, arg, out result);
+		}
+
+		internal static bool Message(Component c, string name, object arg, out object result)
+		{
+			result = null;
+			MethodInfo m = FindMethod(c.GetType(), name, arg != null);
+			if (m == null) return false;
+			ParameterInfo[] ps = m.GetParameters();
+			object[] args = ps.Length == 0 ? null : new object[] { arg ?? (ps[0].HasDefaultValue ? ps[0].DefaultValue
+				: ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
+			try { result = m.Invoke(c, args); }
+			catch (TargetInvocationException e) { Report(e.InnerException); }
+			catch (ArgumentException e) { Report(e); }
+			return true;
+		}
+
+		internal static object CallForResult(Component c, string name, object arg)
+		{
+			object result;
+			Message(c, name, arg, out result);
+			return result;
+		}
+
+		static MethodInfo FindMethod(Type type, string name, bool preferArg)
+		{
+			var key = (type, name);
+			MethodInfo[] found;
+			if (!_methods.TryGetValue(key, out found))
+			{
+				List<MethodInfo> list = new List<MethodInfo>();
+				for (Type t = type; t != null && t != typeof(Component); t = t.BaseType)
+					foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition
+							&& !list.Exists(o => o.GetBaseDefinition() == m.GetBaseDefinition()))
+							list.Add(m);
+				found = list.ToArray();
+				_methods[key] = found;
+			}
+			if (found.Length == 0) return null;
+			foreach (MethodInfo m in found)
+				if ((m.GetParameters().Length == 1) == preferArg) return m;
+			return found[0];
+		}
+
+		internal static void Report(Exception e)
+		{
+			string text = e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace;
+			Errors.Add(text);
+			Console.Error.WriteLine(text);
+		}
+
+		// ---- Invoke
+
+		internal sealed class Invocation
+		{
+			internal readonly string method;
+			internal readonly float time;
+			internal Invocation(string method, float time) { this.method = method; this.time = time; }
+		}
+
+		static void RunInvokes()
+		{
+			foreach (Component c in Live())
+			{
+				if (!(c is MonoBehaviour m) || m.invokes.Count == 0) continue;
+				foreach (Invocation i in m.invokes.ToArray())
+				{
+					if (i.time > Time.time || m.destroyed || !m.invokes.Remove(i)) continue;
+					if (!Message(m, i.method, null))
+						Debug.LogError("Trying to Invoke method: " + m.GetType().Name + "." + i.method + " couldn't be called.");
+				}
+			}
+		}
+
+		// ---- coroutines
+
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		{
+			if (!owner.gameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+				return null;
+			}
+			Coroutine co = new Coroutine(owner, routine, methodName);
+			owner.coroutines.Add(co);
+			Advance(co);
+			return co;
+		}
+
+		static void Advance(Coroutine co)
+		{
+			while (!co.done)
+			{
+				IEnumerator top = co.stack.Peek();
+				bool moved;
+				try { moved = top.MoveNext(); }
+				catch (Exception e) { Report(e); co.Stop(); return; }
+				if (co.done) return;
+				if (!moved)
+				{
+					co.stack.Pop();
+					if (co.stack.Count > 0) continue;
+					co.Stop();
+					if (co.waiter != null && !co.waiter.done) Advance(co.waiter);
+					return;
+				}
+				object y = top.Current;
+				if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
+				if (y is Coroutine child && !child.done) child.waiter = co;
+				co.waitFor = y;
+				co.yieldFrame = Time.frameCount;
+				if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
+				return;
+			}
+		}
+
+		static void RunCoroutines(bool endOfFrame)
+		{
+			foreach (Component c in Live())
+			{
+				if (!(c is MonoBehaviour m) || m.coroutines.Count == 0 || !m.gameObject.activeInHierarchy) continue;
+				foreach (Coroutine co in m.coroutines.ToArray())
+					if (!co.done && Ready(co, endOfFrame)) Advance(co);
+			}
+		}
+
+		static bool Ready(Coroutine co, bool endOfFrame)
+		{
+			object w = co.waitFor;
+			if (w is WaitForEndOfFrame) return endOfFrame;
+			if (endOfFrame) return false;
+			if (w is Coroutine other) return other.done;
+			if (w is AsyncOperation op) return op.isDone;
+			if (co.yieldFrame == Time.frameCount) return false;
+			if (w is WaitForSeconds) return Time.time >= co.resumeAt;
+			return true;
+		}
+
+		// ---- destruction
+
+		internal static void QueueDestroy(Object obj, float t)
+		{
+			if (t <= 0f) obj.destroyQueued = true;
+			_destroyQueue.Add(new KeyValuePair<Object, float>(obj, t <= 0f ? float.MinValue : Time.time + t));
+		}
+
+		static void RunDestroyQueue()
+		{
+			foreach (KeyValuePair<Object, float> d in _destroyQueue.ToArray())
+			{
+				if (d.Value > Time.time) continue;
+				_destroyQueue.Remove(d);
+				if (d.Key) DestroyNow(d.Key);
+			}
+		}
+
+		internal static void DestroyNow(Object obj)
+		{
+			if (obj.destroyed) return;
+			if (obj is GameObject go)
+			{
+				List<GameObject> all = new List<GameObject>();
+				Collect(go.transform, all);
+				foreach (GameObject g in all)
+					foreach (Component c in g.components.ToArray()) Sleep(c, true);
+				foreach (GameObject g in all)
+					foreach (Component c in g.components.ToArray()) Finish(c);
+				Transform p = go.transform.parentInternal;
+				if (!ReferenceEquals(p, null)) p.children.Remove(go.transform);
+				foreach (GameObject g in all) g.destroyed = true;
+			}
+			else if (obj is Transform)
+				Debug.LogError("Destroying the transform component is not allowed.");
+			else if (obj is Component comp)
+			{
+				Sleep(comp, true);
+				Finish(comp);
+				comp.gameObject.components.Remove(comp);
+			}
+			else obj.destroyed = true;
+		}
+
+		static void Collect(Transform t, List<GameObject> all)
+		{
+			all.Add(t.gameObject);
+			foreach (Transform c in t.children) Collect(c, all);
+		}
+
+		static void Finish(Component c)
+		{
+			if (c.destroyed) return;
+			if (c.awoken) Message(c, "OnDestroy", null);
+			c.destroyed = true;
+			if (c is MonoBehaviour m) m.invokes.Clear();
+		}
+	}
+}

@@ -1,0 +1,92 @@
+// Saved progress, level completion and score: the rules J1, J3 and J7 rest on.
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class ProgressTests : GameTest
+{
+	[Fact]
+	public void ProgressSurvivesRestartThroughPlayerProfile()
+	{
+		PlayerProfile.CompleteLevel(0, 2, 2, 40f);
+		PlayerProfile.HarvestFly(1, 3);
+		PlayerProfile.instance.SetCurrentLevel(0, 2);
+		Restart();
+
+		LevelStates[] world0 = PlayerProfile.instance[0];
+		Assert.Equal(LevelState.COMPLETED, world0[2].levelState);
+		Assert.Equal(2, world0[2].gotStars);
+		Assert.Equal(40f, world0[2].time);
+		Assert.Equal(LevelState.OPENED, world0[3].levelState);
+		Assert.Equal(LevelState.CLOSED, world0[4].levelState);
+		Assert.Equal(LevelState.OPENED, world0[0].levelState);
+		Assert.True(PlayerProfile.instance[1][3].flyHarvested);
+		Assert.False(PlayerProfile.instance[1][2].flyHarvested);
+		Assert.True(world0[6].flyHarvested && !world0[7].flyHarvested);
+		Assert.Equal(float.MaxValue, world0[3].time);
+		Assert.True(PlayerProfile.isFirstLaunch);
+		Assert.Equal(new KeyValuePair<int, int>(0, 0), PlayerProfile.currentLevel);
+	}
+
+	[Fact]
+	public void CompletingAgainRecordsOnlyWhatIsBetter()
+	{
+		PlayerProfile.CompleteLevel(0, 0, 2, 30f);
+		PlayerProfile.CompleteLevel(0, 0, 1, 50f);
+		Assert.Equal(2, PlayerProfile.instance[0][0].gotStars);
+		Assert.Equal(30f, PlayerProfile.instance[0][0].time);
+		PlayerProfile.CompleteLevel(0, 0, 3, 20f);
+		Restart();
+		Assert.Equal(3, SaveManager.GetStarsForLevel(0, 0));
+		Assert.Equal(20f, SaveManager.GetTimeForLevel(0, 0));
+		Assert.False(PlayerProfile.isFirstLaunch);
+	}
+
+	[Fact]
+	public void LastLevelOfAWorldOpensNothingAndCompletesTheWorld()
+	{
+		PlayerProfile.CompleteLevel(1, 24, 1, 10f);
+		Assert.True(PlayerProfile.IsWorldComplited(1));
+		Assert.Equal(LevelState.CLOSED, PlayerProfile.instance[2][1].levelState);
+		Assert.Equal(0, PlayerProfile.CompletedWorlds);
+		PlayerProfile.CompleteLevel(0, 24, 3, 10f);
+		Assert.Equal(2, PlayerProfile.CompletedWorlds);
+		Assert.Equal(4, PlayerProfile.starsAmount);
+	}
+
+	[Fact]
+	public void ScoreComesFromStarsAndReferenceTime()
+	{
+		ScoreManager.instance.Load();
+		// 1-1's reference time is 15 s: finishing in it gives 200, in four times it 100; each star 100
+		Assert.Equal(400, ScoreManager.GetScoreForLevel(2, 15f, new KeyValuePair<int, int>(0, 0)));
+		Assert.Equal(100, ScoreManager.GetScoreForLevel(0, 60f, new KeyValuePair<int, int>(0, 0)));
+
+		PlayerProfile.CompleteLevel(0, 0, 2, 15f);
+		ScoreManager.instance.UpdateScore(0);
+		Assert.Equal(400, ScoreManager.instance[0].curScore);
+		Assert.True(ScoreManager.instance.ScoreHasChanged(0));
+		PlayerProfile.CompleteLevel(0, 0, 1, 60f);
+		ScoreManager.instance.UpdateScore(0);
+		Assert.False(ScoreManager.instance.ScoreHasChanged(0));
+		Assert.Equal(400, PlayerProfile.GetScoreForLevel(0, 0));
+	}
+
+	[Fact]
+	public void ResetProgressKeepsPurchasesAndSettings()
+	{
+		PlayerProfile.CompleteLevel(0, 0, 3, 12f);
+		SaveManager.SaveAchProgress(5, "AchMIRROR");
+		SaveManager.SaveHarvestedEnergy(4);
+		SaveManager.SaveBoughtFlies("FFEnergyPack2", 1);
+		SaveManager.SaveSoundSettings(false, SoundType.MUSIC);
+		SaveManager.ClearProgress();
+		Restart();
+		Assert.True(PlayerProfile.isFirstLaunch);
+		Assert.Equal(0, SaveManager.GetStarsForLevel(0, 0));
+		Assert.Equal(0, SaveManager.GetAchProgress("AchMIRROR"));
+		Assert.Equal(0, SaveManager.GetHarvestedEnergy());
+		Assert.Equal(1, SaveManager.GetBoughtFlies("FFEnergyPack2"));
+		Assert.False(SaveManager.GetSoundSettings(SoundType.MUSIC));
+	}
+}
