@@ -72,7 +72,6 @@ public static class Build
 		var anim = go.AddComponent<Animation>();
 		foreach (string name in ClipNames)
 			anim.AddClip(Clip(name, name == "final" ? 1.5f : 0.6f, Array.IndexOf(evented, name) >= 0 ? endEvent : null), name);
-		anim.clip = null;
 		return anim;
 	}
 

@@ -15,12 +15,12 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		Host.ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
+		Host.PersistentDataPath = Path.Combine(AppContext.BaseDirectory, "SaveData");
 		if (Array.IndexOf(args, "--reset") >= 0)
 		{
 			PlayerPrefs.DeleteAll();
 			PlayerPrefs.Save();
 		}
-		if (Environment.GetEnvironmentVariable("G_DEV") != null) SaveManager.SaveLevelCompleteness(0, 0, LevelState.COMPLETED);
 		Scenes.RegisterAll();
 		Play.OnFrame = Watch;
 		Application.LoadLevel(Scenes.First);

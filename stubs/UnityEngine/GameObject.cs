@@ -60,6 +60,7 @@ namespace UnityEngine
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.gameObjectInternal = this;
 			components.Add(c);
+			Host.Changed();
 			return c;
 		}
 

@@ -17,9 +17,9 @@ namespace UnityEngine
 
 		public static int NameToLayer(string layerName)
 		{
+			if (string.IsNullOrEmpty(layerName)) return -1;
 			int i = System.Array.IndexOf(_builtIn, layerName);
 			if (i >= 0) return i;
-			if (string.IsNullOrEmpty(layerName)) return -1;
 			i = _user.IndexOf(layerName);
 			if (i < 0)
 			{

@@ -1,18 +1,7 @@
-// Stand-in for Unity's Texture and Texture2D (UnityEngine): image assets with a size; no pixels.
+// Stand-in for Unity's Texture (UnityEngine): an image asset known by name; no pixels.
 namespace UnityEngine
 {
 	public class Texture : Object
 	{
-		public int width { get; protected set; }
-		public int height { get; protected set; }
-	}
-
-	public class Texture2D : Texture
-	{
-		public Texture2D(int width, int height)
-		{
-			this.width = width;
-			this.height = height;
-		}
 	}
 }

@@ -1,5 +1,7 @@
 // Base of the tests: a fresh stand-in engine and fresh game statics for every test; a restart keeps only the saved prefs.
 using System;
+using System.Collections;
+using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -26,8 +28,11 @@ public abstract class GameTest
 		ResetGameStatics();
 	}
 
-	// the static state of the game's own classes (singletons, caches, static events) as at process start
-	static void ResetGameStatics()
+	// the static state of the game's own classes (singletons, caches, static events) as at process start:
+	// taken once after their static initialisers ran; a collection that started empty starts empty again
+	static readonly List<KeyValuePair<FieldInfo, object>> _initialStatics = InitialStatics();
+
+	static List<KeyValuePair<FieldInfo, object>> InitialStatics()
 	{
 		Assembly game = typeof(SceneLoader).Assembly;
 		var types = new HashSet<Type>();
@@ -35,16 +40,21 @@ public abstract class GameTest
 			for (Type b = t; b != null && b.Assembly == game; b = b.BaseType)
 				if (!b.ContainsGenericParameters)
 					types.Add(b);
+		var list = new List<KeyValuePair<FieldInfo, object>>();
 		foreach (Type t in types)
 		{
-			FieldInfo[] fields = t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (!fields.Any(f => !f.IsLiteral && !f.IsInitOnly))
-				continue;
-			foreach (FieldInfo f in fields)
+			RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if (!f.IsLiteral && !f.IsInitOnly)
-					f.SetValue(null, null);
-			t.TypeInitializer?.Invoke(null, null);
+					list.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
 		}
+		return list;
+	}
+
+	static void ResetGameStatics()
+	{
+		foreach (KeyValuePair<FieldInfo, object> s in _initialStatics)
+			s.Key.SetValue(null, s.Value is ICollection c && c.Count == 0 ? Activator.CreateInstance(c.GetType()) : s.Value);
 	}
 
 	// the game as its user starts it: the host's scenes and prefabs, then SceneLoader
@@ -55,10 +65,12 @@ public abstract class GameTest
 	}
 
 	// a player who has finished 1-1 before: the game starts at the menu
-	protected static void BootToMenu()
+	protected static void BootToMenu(bool online = false)
 	{
 		PlayerProfile.CompleteLevel(0, 0, 1, 20f);
 		Restart();
+		if (online)
+			Host.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		Boot();
 		Until(() => Application.loadedLevelName == "MenuScene" && Popup<MainMenuPopup>() != null, "menu with its popup");
 	}

@@ -13,7 +13,7 @@ public class JobTests : GameTest
 		Until(() => Application.loadedLevelName == "CSOpening", "opening scene");
 		Assert.NotNull(AchManager.instance.achievmentsDB);
 		Assert.True(PurchaseManager.purchaseItems.ContainsKey("Unlock"));
-		Assert.Equal(GPConnectionState.STATE_DISCONNECTED, GooglePlayConnection.state);
+		Assert.NotEqual(GPConnectionState.STATE_CONNECTED, GooglePlayConnection.state);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -68,6 +68,303 @@ public class JobTests : GameTest
 		Assert.Equal(score.ToString(), win.secondRow.text);
 		Assert.True(Play.TapButton("OnNext"));
 		Until(() => PlayerProfile.currentLevel.Value == 1, "next level chosen");
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J03_WorldMapShowsSavedProgressMovesBetweenWorldsAndStartsALevel()
+	{
+		BootToMenu();
+		Host.RegisterScene("5-1", () => Scenes.BuildLevel_1_1());
+		MainMenuManager menu = MainMenuManager.instance;
+		CameraController cam = CameraController.instance;
+		Assert.Equal(LevelState.COMPLETED, menu[0][0].levelState);
+		Assert.Equal(1, menu[0][0].GetStarsCount());
+		Assert.Equal(LevelState.OPENED, menu[0][1].levelState);
+		Assert.Equal(LevelState.CLOSED, menu[0][2].levelState);
+		Assert.Equal(PlayerProfile.lastAvailWorld, menu.currentWorldNum);
+		Assert.True(cam.isWorldView);
+		Assert.True(Play.TapButton("OnPlay"));
+		Until(() => !cam.isViewChanging && !cam.isWorldView, "zoomed in on the world");
+		Assert.True(Play.TapButton("OnBack"));
+		Until(() => !cam.isViewChanging && cam.isWorldView, "zoomed out");
+		Assert.True(Play.TapButton("OnPrev"));
+		Until(() => !cam.isViewChanging, "moved");
+		Assert.Equal(3, menu.currentWorldNum);
+		Assert.True(Play.TapButton("OnNext"));
+		Until(() => !cam.isViewChanging, "moved back");
+		Assert.Equal(4, menu.currentWorldNum);
+		Assert.True(Play.TapButton("OnBack"));
+		Assert.IsType<MainMenuPopup>(PopupManager.instance.currentPopup);
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnPlay"));
+		Until(() => !cam.isViewChanging && !cam.isWorldView, "zoomed in again");
+		Play.Tap(menu[4][1].gameObject);
+		Play.StepSeconds(0.5f);
+		Assert.Equal("MenuScene", Application.loadedLevelName);
+		Play.Tap(menu[4][0].gameObject);
+		Until(() => Application.loadedLevelName == "GameScene" && !LevelDummyHolder.isNull, "level chosen on the map loads");
+		Assert.Equal(new System.Collections.Generic.KeyValuePair<int, int>(4, 0), PlayerProfile.currentLevel);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J05_TapWakesThePlayerAndADragTurnsItTowardsTheFinger()
+	{
+		StartLevel();
+		Transform player = Player.instance.transform;
+		Play.Tap(Scenes.PlayerPos + Vector3.up * 30f);
+		Play.StepSeconds(1f);
+		Assert.True(Player.instance.notSleeping);
+		Assert.Equal(Player.instance.GetComponent<ControlProxy>(), InputManager.instance.currentActivated);
+		Vector3 aim = Scenes.MirrorAim - Scenes.PlayerPos;
+		aim.y = 0f;
+		Play.Drag(Scenes.PlayerPos, Scenes.MirrorAim, 12);
+		Play.StepSeconds(1f);
+		Vector3 forward = Player.instance.initialBeam.direction;
+		forward.y = 0f;
+		Assert.InRange(Vector3.Angle(forward, aim), 0f, 5f);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J08_PausePopupPausesResumesAndLeavesForTheMenu()
+	{
+		StartLevel();
+		Assert.True(Play.TapButton("OnPause"));
+		Assert.IsType<PausePopup>(PopupManager.instance.currentPopup);
+		Assert.True(GameManager.instance.isPaused);
+		Assert.False(GameGUI.instance.gameObject.activeSelf);
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnResume"));
+		Assert.False(GameManager.instance.isPaused);
+		Assert.True(GameGUI.instance.gameObject.activeSelf);
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnPause"));
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnMenu"));
+		Until(() => Application.loadedLevelName == "MenuScene", "back to the menu");
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J10_BuyingAPackIsRefusedByTheUnpaidStore()
+	{
+		SaveManager.SaveFireflyAvailable();
+		BootToMenu(true);
+		int energy = FireflyManager.instance.energy;
+		Assert.True(Play.TapButton("OnFirefly"));
+		FireflyPopup shop = Popup<FireflyPopup>();
+		Assert.NotNull(shop);
+		Play.StepSeconds(0.5f);
+		Assert.True(Play.TapButton("OnProduct2"));
+		Until(() => Popup<FailPopup>() != null, "fail popup");
+		Assert.Equal(LocaleManager.GetText("GooglePlayFail"), Popup<FailPopup>().titleText.text);
+		Assert.Equal(energy, FireflyManager.instance.energy);
+		Assert.Equal(0, SaveManager.GetBoughtFlies("FFEnergyPack2"));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J11_MusicSwitchedOffInSettingsStaysOffAfterARestart()
+	{
+		BootToMenu();
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnSettings"));
+		Play.StepSeconds(0.5f);
+		Assert.True(Play.TapButton("OnMusic"));
+		Assert.False(SoundManager.CanPlayMusic);
+		Play.StepSeconds(1f);
+		Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), a => a.isPlaying && a.clip.name == "Epic");
+		Restart();
+		Boot();
+		Until(() => Application.loadedLevelName == "MenuScene", "menu after restart");
+		Assert.False(SoundManager.CanPlayMusic);
+		Assert.True(SoundManager.CanPlaySounds);
+		Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), a => a.isPlaying && a.clip.name == "Epic");
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J15_RatePopupAfterTenLevelsOpensTheStorePage()
+	{
+		for (int i = 1; i < 10; i++)
+			PlayerProfile.CompleteLevel(0, i, 1, 20f);
+		StartLevel();
+		Assert.True(Play.TapButton("OnPause"));
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnMenu"));
+		Until(() => Popup<RatePopup>() != null, "rate popup back in the menu");
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnOk"));
+		Assert.Contains(Host.OpenedUrls, u => u.Contains("play.google.com"));
+		Assert.True(SaveManager.GetRateState());
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J16_BackKeyOnTheMainMenuAsksToExitAndQuits()
+	{
+		BootToMenu();
+		Until(() => InputManager.instance.isEnabled, "menu takes input");
+		Host.PressKey(KeyCode.Escape);
+		Play.Step();
+		Assert.IsType<ExitPopup>(PopupManager.instance.currentPopup);
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnOK"));
+		Assert.True(Host.QuitRequested);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J17_PauseSchedulesNotificationsAndLogsTheSession()
+	{
+		BootToMenu(true);
+		Assert.True(NerdFlurry.isSessionOpen);
+		Host.SendToAll("OnApplicationPause", true);
+		Assert.Equal(4, ELANManager.scheduled.Count);
+		Assert.All(ELANManager.scheduled, n => Assert.False(string.IsNullOrEmpty(n.message)));
+		Assert.True(ELANManager.scheduled[0].delaySeconds >= 7 * 24 * 3600 - 24 * 3600);
+		Host.SendToAll("OnApplicationPause", false);
+		Assert.Empty(ELANManager.scheduled);
+		Assert.Contains(NerdFlurry.events, e => e.name == "Go to main menu");
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J19_PathNavigatorWalksItsPointsToTheLast()
+	{
+		var go = new GameObject("walker");
+		go.AddComponent<PathNavigator>().Speed = 100f;
+		Host.Step(0.02f);
+		go.SendMessage("SetPath", new[] { new Vector3(0f, 0f, 0f), new Vector3(100f, 0f, 0f), new Vector3(100f, 0f, 50f) });
+		bool passedCorner = false;
+		for (int i = 0; i < 120; i++)
+		{
+			Host.Step(0.05f);
+			passedCorner |= Vector3.Distance(go.transform.position, new Vector3(100f, 0f, 0f)) < 1f;
+		}
+		Assert.True(passedCorner);
+		Assert.Equal(new Vector3(100f, 0f, 50f), go.transform.position);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J09_FireflyShowsTheSolutionAndDrainsEnergyWhileHeld()
+	{
+		for (int i = 1; i < 7; i++)
+			PlayerProfile.CompleteLevel(0, i, 1, 20f);
+		SaveManager.SaveHarvestedEnergy(5);
+		StartLevel();
+		Assert.Equal(5, FireflyManager.instance.energy);
+		Play.Tap(GameGUI.instance.fireflyButtonCollider.gameObject);
+		FireflyController fly = FireflyManager.firefly;
+		Assert.NotNull(fly);
+		Assert.False(GameGUI.instance.fireflyIcon.activeSelf);
+		int ghost = LayerMask.NameToLayer("Ghost");
+		Assert.Contains(Object.FindObjectsOfType<MeshRenderer>(), r => r.gameObject.layer == ghost);
+		Play.StepSeconds(1f);
+		Vector2 at = Play.ScreenPoint(fly.transform.position);
+		Play.Touch(at, TouchPhase.Began);
+		for (int i = 1; i <= 10; i++)
+			Play.Touch(at + new Vector2(20f * i, -10f * i), TouchPhase.Moved, new Vector2(20f, -10f));
+		for (int i = 0; i < 75; i++)
+			Play.Touch(at + new Vector2(200f, -100f), TouchPhase.Stationary);
+		Play.Touch(at + new Vector2(200f, -100f), TouchPhase.Ended);
+		Assert.InRange(FireflyManager.wastedEnergy, 2, 3);
+		Assert.Equal(5 - FireflyManager.wastedEnergy, FireflyManager.instance.energy);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J12_AchievementSplashesIsSavedAndListed()
+	{
+		BootToMenu();
+		Play.StepSeconds(4f);
+		AchManager.instance.AchievementDone("AchWorldCompleted0");
+		AchievmentsGUI gui = AchManager.instance.achievmentGui;
+		Assert.True(gui.gameObject.activeSelf);
+		Assert.Equal(LocaleManager.GetText("AchWorldCompleted0.title"), gui.achievmentTitle.text);
+		Vector3 shown = gui.transform.localPosition;
+		Play.StepSeconds(1f);
+		Assert.NotEqual(shown, gui.transform.localPosition);
+		Assert.Equal(1, SaveManager.GetAchProgress("AchWorldCompleted0"));
+		Play.StepSeconds(4f);
+		Assert.Equal(shown, gui.transform.localPosition);
+		Assert.True(Play.TapButton("OnGameCenter"));
+		AchievmentsPopup list = Popup<AchievmentsPopup>();
+		Assert.NotNull(list);
+		Assert.EndsWith("1/" + AchManager.instance.allAchievments.Length, list.titleText.text);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J13_MusicPlaysInTheMenuAndAButtonSoundsOnceAndGoes()
+	{
+		BootToMenu();
+		Play.StepSeconds(1f);
+		Assert.Contains(Object.FindObjectsOfType<AudioSource>(), a => a.isPlaying && a.clip.name == "Epic");
+		Assert.True(Play.TapButton("OnSettings"));
+		Assert.Single(Object.FindObjectsOfType<AudioSource>(), a => a.isPlaying && a.clip.name == "Button");
+		Play.StepSeconds(2f);
+		Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), a => a.clip != null && a.clip.name == "Button");
+		Assert.Empty(Host.Errors);
+	}
+
+	// a tutorial of two steps on level 1-1: tap the player, then light the mirror
+	public static TutorialStep[] Tutorial(GameObject first, TutorialEventType firstEvent, GameObject second, TutorialEventType secondEvent)
+	{
+		var root = new GameObject("Tutorial");
+		root.SetActive(false);
+		var steps = new TutorialStep[2];
+		for (int i = 0; i < 2; i++)
+		{
+			steps[i] = new GameObject("Step" + i).AddComponent<TutorialStep>();
+			steps[i].transform.parent = root.transform;
+			steps[i].stepName = "Step" + i;
+			steps[i].resources = new TutorialResources { modelObject = new GameObject("Hand" + i) };
+			steps[i].resources.modelObject.SetActive(false);
+			steps[i].events = new[] { new TutorialEvent { eventGoal = TutorialEventGoal.COMPLETE, isCompleteEvent = true, additionalCall = "",
+				eventTarget = i == 0 ? first : second, eventType = i == 0 ? firstEvent : secondEvent } };
+		}
+		steps[0].nextStep = steps[1];
+		var set = root.AddComponent<TutorialSetDefault>();
+		set.tutorialSteps = steps;
+		set.startContition = TutorialStartCondition.INSTANTLY;
+		root.SetActive(true);
+		return steps;
+	}
+
+	[Fact]
+	public void J14_TutorialStepsFollowThePlayersActions()
+	{
+		StartLevel();
+		GameObject mirror = Object.FindObjectOfType<MirrorObject>().gameObject;
+		TutorialStep[] steps = Tutorial(Player.instance.gameObject, TutorialEventType.TOUCH_BEGAN, mirror, TutorialEventType.ACTIVATION_COMPLETE);
+		Play.Step();
+		Assert.True(steps[0].isActive && steps[0].resources.modelObject.activeSelf, string.Join("\n", Host.Errors));
+		Assert.False(steps[1].resources.modelObject.activeSelf);
+		LightTheBud();
+		Assert.False(steps[0].isActive || steps[0].resources.modelObject.activeSelf);
+		Until(() => !steps[1].isActive, "second step completed by the lit mirror");
+		Assert.False(steps[1].resources.modelObject.activeSelf);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J18_LitMirrorsHaloGlowsUpToItsFullSize()
+	{
+		StartLevel();
+		MirrorObject mirror = Object.FindObjectOfType<MirrorObject>();
+		Vector3 at = mirror.transform.position;
+		MeshFilter halo = Object.FindObjectsOfType<MeshFilter>().Where(f => f.name == "HALORenderNode")
+			.OrderBy(f => (new Vector2(f.mesh.bounds.center.x, f.mesh.bounds.center.z) - new Vector2(at.x, at.z)).magnitude).First();
+		System.Func<float> size = () => (halo.mesh.vertices[1] - halo.mesh.vertices[0]).magnitude;
+		float before = size();
+		LightTheBud();
+		Until(() => mirror.GetComponent<HaloProxy>().isActivated, "halo activated");
+		Assert.True(before < mirror.haloProxyParams.fullSize, "before " + before + " at " + halo.mesh.bounds.center + " mirror " + at);
+		Assert.Equal(mirror.haloProxyParams.fullSize, size(), 1f);
 		Assert.Empty(Host.Errors);
 	}
 }

@@ -68,6 +68,7 @@ namespace UnityEngine
 		static void MarkAsset(Transform t)
 		{
 			t.gameObject.isAsset = true;
+			Changed();
 			foreach (Transform c in t.children) MarkAsset(c);
 		}
 
@@ -88,6 +89,7 @@ namespace UnityEngine
 				}
 			}
 			_objects.Clear();
+			Changed();
 			_pendingAwake.Clear();
 			_destroyQueue.Clear();
 			_scenes.Clear();
@@ -136,11 +138,11 @@ namespace UnityEngine
 			{
 				_fixedTime -= Time.fixedDeltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
-				Broadcast("FixedUpdate");
+				Broadcast(FixedUpdate);
 				Physics.Simulate();
 			}
 			Time.deltaTime = dt;
-			Broadcast("Update");
+			Broadcast(Update);
 			RunInvokes();
 			RunCoroutines(false);
 			foreach (Component c in Live())
@@ -149,7 +151,7 @@ namespace UnityEngine
 					try { c.EngineTick(); }
 					catch (Exception e) { Report(e); }
 				}
-			Broadcast("LateUpdate");
+			Broadcast(LateUpdate);
 			RunCoroutines(true);
 			RunDestroyQueue();
 			PlayerPrefs.Save();
@@ -214,24 +216,35 @@ namespace UnityEngine
 
 		// ---- registry and lifecycle
 
-		internal static void Register(GameObject go) { _objects.Add(go); }
+		internal static void Register(GameObject go)
+		{
+			_objects.Add(go);
+			Changed();
+		}
+
+		static int _version, _listedVersion = -1;
+		static List<GameObject> _scene;
+		static List<Component> _live;
+
+		internal static void Changed() { _version++; }
 
 		internal static List<GameObject> SceneObjects()
 		{
-			List<GameObject> list = new List<GameObject>(_objects.Count);
+			if (_listedVersion == _version) return _scene;
 			_objects.RemoveAll(go => go.destroyed);
-			foreach (GameObject go in _objects)
-				if (!go.isAsset) list.Add(go);
-			return list;
+			_scene = _objects.FindAll(go => !go.isAsset);
+			_live = new List<Component>();
+			foreach (GameObject go in _scene)
+				foreach (Component c in go.components)
+					if (!c.destroyed) _live.Add(c);
+			_listedVersion = _version;
+			return _scene;
 		}
 
 		static List<Component> Live()
 		{
-			List<Component> list = new List<Component>();
-			foreach (GameObject go in SceneObjects())
-				foreach (Component c in go.components)
-					if (!c.destroyed) list.Add(c);
-			return list;
+			SceneObjects();
+			return _live;
 		}
 
 		internal static void Suspend() { _suspend++; }
@@ -257,12 +270,12 @@ namespace UnityEngine
 			if (!c.awoken)
 			{
 				c.awoken = true;
-				Message(c, "Awake", null);
+				Call(c, Awake);
 			}
 			if (c is Behaviour b && b.enabledField && !c.enabledCalled && !c.destroyed && go.activeInHierarchy)
 			{
 				c.enabledCalled = true;
-				Message(c, "OnEnable", null);
+				Call(c, OnEnable);
 			}
 		}
 
@@ -271,7 +284,7 @@ namespace UnityEngine
 			if (c.enabledCalled)
 			{
 				c.enabledCalled = false;
-				Message(c, "OnDisable", null);
+				Call(c, OnDisable);
 			}
 			if (stopCoroutines && c is MonoBehaviour m) m.StopAllCoroutines();
 		}
@@ -315,19 +328,62 @@ namespace UnityEngine
 			{
 				if (c.started || !c.awoken || !Runs(c)) continue;
 				c.started = true;
-				object r;
-				Message(c, "Start", null, out r);
-				if (r is IEnumerator e && c is MonoBehaviour m) StartCoroutine(m, e, null);
+				if (Call(c, Start) is IEnumerator e && c is MonoBehaviour m) StartCoroutine(m, e, null);
 			}
 		}
 
-		static void Broadcast(string message)
+		static void Broadcast(int message)
 		{
 			foreach (Component c in Live())
-				if (c.started && Runs(c)) Message(c, message, null);
+				if (c.started && Calls(c.GetType())[message] != null && Runs(c)) Call(c, message);
 		}
 
 		// ---- messages
+
+		const int Awake = 0, OnEnable = 1, Start = 2, FixedUpdate = 3, Update = 4, LateUpdate = 5, OnDisable = 6, OnDestroy = 7;
+		static readonly string[] _lifecycle = { "Awake", "OnEnable", "Start", "FixedUpdate", "Update", "LateUpdate", "OnDisable", "OnDestroy" };
+		static readonly Dictionary<Type, Func<Component, object>[]> _calls = new Dictionary<Type, Func<Component, object>[]>();
+
+		static Func<Component, object>[] Calls(Type type)
+		{
+			Func<Component, object>[] calls;
+			if (_calls.TryGetValue(type, out calls)) return calls;
+			calls = new Func<Component, object>[_lifecycle.Length];
+			for (int i = 0; i < calls.Length; i++)
+			{
+				MethodInfo m = FindMethod(type, _lifecycle[i], false);
+				if (m == null || m.GetParameters().Length > 0) continue;
+				calls[i] = (Func<Component, object>)typeof(Host).GetMethod("Bind", BindingFlags.NonPublic | BindingFlags.Static)
+					.MakeGenericMethod(m.DeclaringType).Invoke(null, new object[] { m });
+			}
+			_calls[type] = calls;
+			return calls;
+		}
+
+		static Func<Component, object> Bind<T>(MethodInfo m) where T : Component
+		{
+			if (m.ReturnType == typeof(void))
+			{
+				Action<T> action = (Action<T>)m.CreateDelegate(typeof(Action<T>));
+				return c => { action((T)c); return null; };
+			}
+			if (!m.ReturnType.IsValueType)
+			{
+				Func<T, object> func = (Func<T, object>)m.CreateDelegate(typeof(Func<T, object>));
+				return c => func((T)c);
+			}
+			return c => m.Invoke(c, null);
+		}
+
+		static object Call(Component c, int message)
+		{
+			Func<Component, object> f = Calls(c.GetType())[message];
+			if (f == null) return null;
+			try { return f(c); }
+			catch (TargetInvocationException e) { Report(e.InnerException); }
+			catch (Exception e) { Report(e); }
+			return null;
+		}
 
 		internal static bool Message(Component c, string name, object arg)
 		{
@@ -503,6 +559,7 @@ namespace UnityEngine
 				Transform p = go.transform.parentInternal;
 				if (!ReferenceEquals(p, null)) p.children.Remove(go.transform);
 				foreach (GameObject g in all) g.destroyed = true;
+				Changed();
 			}
 			else if (obj is Transform)
 				Debug.LogError("Destroying the transform component is not allowed.");
@@ -511,6 +568,7 @@ namespace UnityEngine
 				Sleep(comp, true);
 				Finish(comp);
 				comp.gameObject.components.Remove(comp);
+				Changed();
 			}
 			else obj.destroyed = true;
 		}
@@ -524,7 +582,7 @@ namespace UnityEngine
 		static void Finish(Component c)
 		{
 			if (c.destroyed) return;
-			if (c.awoken) Message(c, "OnDestroy", null);
+			if (c.awoken) Call(c, OnDestroy);
 			c.destroyed = true;
 			if (c is MonoBehaviour m) m.invokes.Clear();
 		}
