@@ -255,7 +255,6 @@ public class GameManager : SingleScript<GameManager>
 			{
 				fadeRenderer.gameObject.SetActive(false);
 
-				if (!PlayerProfile.isFirstLaunch)
 				{
 					if (PlayerProfile.currentLevel.Value != 6 || PlayerProfile.currentLevel.Key != 0 || NonScriptableSingleton<PlayerProfile>.instance[0][6].levelState == LevelState.COMPLETED)
 						SingleScript<InputManager>.instance.SetEnable(true);

@@ -319,12 +319,13 @@ public class JobTests : GameTest
 		var steps = new TutorialStep[2];
 		for (int i = 0; i < 2; i++)
 		{
-			steps[i] = new GameObject("Step" + i).AddComponent<TutorialStep>();
-			steps[i].transform.parent = root.transform;
+			var go = new GameObject("Step" + i);
+			go.transform.parent = root.transform;
+			steps[i] = go.AddComponent<TutorialStep>();
 			steps[i].stepName = "Step" + i;
 			steps[i].resources = new TutorialResources { modelObject = new GameObject("Hand" + i) };
 			steps[i].resources.modelObject.SetActive(false);
-			steps[i].events = new[] { new TutorialEvent { eventGoal = TutorialEventGoal.COMPLETE, isCompleteEvent = true, additionalCall = "",
+			steps[i].events = new[] { new TutorialEvent { eventGoal = TutorialEventGoal.DEACTIVATE, isCompleteEvent = true, additionalCall = "",
 				eventTarget = i == 0 ? first : second, eventType = i == 0 ? firstEvent : secondEvent } };
 		}
 		steps[0].nextStep = steps[1];
@@ -342,29 +343,40 @@ public class JobTests : GameTest
 		GameObject mirror = Object.FindObjectOfType<MirrorObject>().gameObject;
 		TutorialStep[] steps = Tutorial(Player.instance.gameObject, TutorialEventType.TOUCH_BEGAN, mirror, TutorialEventType.ACTIVATION_COMPLETE);
 		Play.Step();
-		Assert.True(steps[0].isActive && steps[0].resources.modelObject.activeSelf, string.Join("\n", Host.Errors));
+		Assert.True(steps[0].isActive && steps[0].resources.modelObject.activeSelf);
 		Assert.False(steps[1].resources.modelObject.activeSelf);
-		LightTheBud();
+		Play.Tap(Scenes.PlayerPos + Vector3.up * 30f);
 		Assert.False(steps[0].isActive || steps[0].resources.modelObject.activeSelf);
+		Assert.True(steps[1].isActive && steps[1].resources.modelObject.activeSelf);
+		Play.Drag(Scenes.PlayerPos, Scenes.MirrorAim, 12);
 		Until(() => !steps[1].isActive, "second step completed by the lit mirror");
 		Assert.False(steps[1].resources.modelObject.activeSelf);
 		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
-	public void J18_LitMirrorsHaloGlowsUpToItsFullSize()
+	public void J18_HaloGlowsUpToFullSizeInItsTimeAndBackToActive()
 	{
-		StartLevel();
-		MirrorObject mirror = Object.FindObjectOfType<MirrorObject>();
-		Vector3 at = mirror.transform.position;
-		MeshFilter halo = Object.FindObjectsOfType<MeshFilter>().Where(f => f.name == "HALORenderNode")
-			.OrderBy(f => (new Vector2(f.mesh.bounds.center.x, f.mesh.bounds.center.z) - new Vector2(at.x, at.z)).magnitude).First();
-		System.Func<float> size = () => (halo.mesh.vertices[1] - halo.mesh.vertices[0]).magnitude;
-		float before = size();
-		LightTheBud();
-		Until(() => mirror.GetComponent<HaloProxy>().isActivated, "halo activated");
-		Assert.True(before < mirror.haloProxyParams.fullSize, "before " + before + " at " + halo.mesh.bounds.center + " mirror " + at);
-		Assert.Equal(mirror.haloProxyParams.fullSize, size(), 1f);
+		var go = new GameObject("Lit");
+		var halo = go.AddComponent<HaloProxy>();
+		var p = new HaloProxyParams { activationTime = 1f, initialSize = 0f, activeSize = 100f, fullSize = 200f, deactivationTime = 2f };
+		halo.Setup(p);
+		MeshFilter node = Object.FindObjectsOfType<MeshFilter>().Single(f => f.name == "HALORenderNode");
+		System.Func<float> size = () => (node.mesh.vertices[1] - node.mesh.vertices[0]).magnitude;
+		bool activated = false;
+		halo.Activate_Event += () => activated = true;
+		halo.GlowUp();
+		Play.StepSeconds(0.5f);
+		Assert.InRange(size(), 130f, 170f);
+		Assert.False(activated);
+		Play.StepSeconds(0.6f);
+		Assert.True(activated && halo.isActivated);
+		Assert.Equal(200f, size(), 0.01f);
+		halo.GlowDown();
+		Play.StepSeconds(1f);
+		Assert.InRange(size(), 130f, 170f);
+		Play.StepSeconds(1.1f);
+		Assert.Equal(100f, size(), 0.01f);
 		Assert.Empty(Host.Errors);
 	}
 }
