@@ -76,9 +76,9 @@ public abstract class GameTest
 	}
 
 	// level 1-1 loaded as the world map loads it, ready for touches
-	protected static void StartLevel()
+	protected static void StartLevel(bool online = false)
 	{
-		BootToMenu();
+		BootToMenu(online);
 		PlayerProfile.instance.SetCurrentLevel(0, 0);
 		SceneLoader.LoadScene(SceneType.LEVEL);
 		Until(() => !LevelDummyHolder.isNull && InputManager.instance.isEnabled, "level 1-1 takes touches", 15f);

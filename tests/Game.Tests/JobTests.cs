@@ -27,6 +27,7 @@ public class JobTests : GameTest
 		Assert.False(CSOpenCutscene.instance.isFinished);
 		Until(() => Application.loadedLevelName == "GameScene" && !LevelDummyHolder.isNull, "level 1-1 after the cutscene", 15f);
 		Assert.Equal(0, PlayerProfile.currentLevel.Value);
+		Until(() => InputManager.instance.isEnabled, "the first level takes touches");
 		Assert.Empty(Host.Errors);
 	}
 

@@ -72,21 +72,23 @@ public class ProgressTests : GameTest
 		Assert.Equal(400, PlayerProfile.GetScoreForLevel(0, 0));
 	}
 
-	[Fact]
-	public void ResetProgressKeepsPurchasesAndSettings()
+}
+
+public class FinishTests : GameTest
+{
+	// the win popup shows "record" only when the world's score went up
+	[Theory]
+	[InlineData(1, 20f, true)]
+	[InlineData(3, 1f, false)]
+	public void WinPopupShowsARecordOnlyWhenTheScoreImproves(int savedStars, float savedTime, bool record)
 	{
-		PlayerProfile.CompleteLevel(0, 0, 3, 12f);
-		SaveManager.SaveAchProgress(5, "AchMIRROR");
-		SaveManager.SaveHarvestedEnergy(4);
-		SaveManager.SaveBoughtFlies("FFEnergyPack2", 1);
-		SaveManager.SaveSoundSettings(false, SoundType.MUSIC);
-		SaveManager.ClearProgress();
-		Restart();
-		Assert.True(PlayerProfile.isFirstLaunch);
-		Assert.Equal(0, SaveManager.GetStarsForLevel(0, 0));
-		Assert.Equal(0, SaveManager.GetAchProgress("AchMIRROR"));
-		Assert.Equal(0, SaveManager.GetHarvestedEnergy());
-		Assert.Equal(1, SaveManager.GetBoughtFlies("FFEnergyPack2"));
-		Assert.False(SaveManager.GetSoundSettings(SoundType.MUSIC));
+		PlayerProfile.CompleteLevel(0, 0, savedStars, savedTime);
+		StartLevel();
+		WinPopup win = FinishLevel();
+		Until(() => win.firstRowTotal.text == GameManager.instance.totalTxt, "total score shown", 20f);
+		Play.StepSeconds(1f);
+		Assert.Equal(record, win.textRecord.text == GameManager.instance.recordTxt);
+		Assert.Equal(savedStars, SaveManager.GetStarsForLevel(0, 0));
+		Assert.Equal(record, SaveManager.GetTimeForLevel(0, 0) < savedTime);
 	}
 }

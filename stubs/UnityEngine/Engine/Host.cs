@@ -200,6 +200,7 @@ namespace UnityEngine
 				Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
 				return;
 			}
+			bool first = Application.loadedLevelName == "";
 			if (!additive)
 			{
 				foreach (GameObject go in SceneObjects())
@@ -211,7 +212,8 @@ namespace UnityEngine
 			try { build(); }
 			catch (Exception e) { Report(e); }
 			finally { Resume(); }
-			if (!additive) SendToAll("OnLevelWasLoaded", Application.loadedLevel);
+			// as in Unity, the scene the player starts with gets no OnLevelWasLoaded
+			if (!additive && !first) SendToAll("OnLevelWasLoaded", Application.loadedLevel);
 		}
 
 		// ---- registry and lifecycle

@@ -178,7 +178,7 @@ public static class SaveManager
 
 	public static string GetPrice(string name)
 	{
-		return PlayerPrefs.GetString("Price_" + name, "???");
+		return PlayerPrefs.GetString("Price_" + name, string.Empty);
 	}
 
 	public static void SavePrice(string name, string price)
@@ -252,7 +252,7 @@ public static class SaveManager
 			}
 		}
 
-		foreach (string key in new[] { "HarvestedEnergy", "WastedEnergy", "FreeEnergy", "FireflyAvailable", ACH_PROGRESS, ACH_OBJECTS })
+		foreach (string key in new[] { ACH_PROGRESS, ACH_OBJECTS }) // energy stays: FireflyManager keeps it in memory and saves it back
 			PlayerPrefs.DeleteKey(key);
 
 		PlayerPrefs.Save();

@@ -400,7 +400,7 @@ public class GlassObject: BeamReciever
 
     private void Play()
     {
-        if (_objectState == LevelObjectState.ACTIVATED)
+        if (_objectState == LevelObjectState.DEFAULT)
         {
             animModel.playClip("activation");
         }
@@ -408,7 +408,7 @@ public class GlassObject: BeamReciever
 
     private void ReversePlay()
     {
-        if (_objectState == LevelObjectState.ACTIVATED)
+        if (_objectState == LevelObjectState.DEFAULT)
         {
             animModel.playClip("activation", AnimPlayMode.REVERSE);
         }

@@ -1,0 +1,116 @@
+// Input (J5): a tap against a drag or a long press, GUI buttons acting on the same button, the back key per scene.
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class InputTests : GameTest
+{
+	static Vector2 GuiPoint(string method)
+	{
+		return Play.ScreenPoint(Play.FindButton(method).GetComponent<Collider>().bounds.center, InputManager.instance.guiCam);
+	}
+
+	static void ZoomIn()
+	{
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnPlay"));
+		Until(() => !CameraController.instance.isViewChanging && !CameraController.instance.isWorldView, "zoomed in");
+	}
+
+	[Fact]
+	public void LevelItemStartsOnATapButNotAfterADragOrALongPress()
+	{
+		BootToMenu();
+		Host.RegisterScene("5-1", () => Scenes.BuildLevel_1_1());
+		ZoomIn();
+		Vector2 item = Play.ScreenPoint(MainMenuManager.instance[4][0].GetComponent<Collider>().bounds.center);
+
+		Play.Touch(item, TouchPhase.Began);
+		Play.Touch(item + new Vector2(40f, 0f), TouchPhase.Moved, new Vector2(40f, 0f));
+		Play.Touch(item + new Vector2(40f, 0f), TouchPhase.Ended);
+		Assert.True(InputManager.instance.hasMoved);
+		Play.StepSeconds(0.5f);
+		Assert.Equal("MenuScene", Application.loadedLevelName);
+
+		Play.Touch(item, TouchPhase.Began);
+		Thread.Sleep(450);
+		Play.Touch(item, TouchPhase.Stationary);
+		Play.Touch(item, TouchPhase.Ended);
+		Assert.True(InputManager.instance.hasMoved);
+		Play.StepSeconds(0.5f);
+		Assert.Equal("MenuScene", Application.loadedLevelName);
+
+		Play.Touch(item, TouchPhase.Began);
+		Play.Touch(item + new Vector2(3f, 2f), TouchPhase.Moved, new Vector2(3f, 2f));
+		Play.Touch(item + new Vector2(3f, 2f), TouchPhase.Ended);
+		Assert.False(InputManager.instance.hasMoved);
+		Until(() => Application.loadedLevelName == "GameScene", "tapped level loads");
+	}
+
+	[Fact]
+	public void GuiButtonActsOnlyWhenReleasedOnTheButtonPressed()
+	{
+		BootToMenu();
+		Play.StepSeconds(1f);
+		Play.Touch(GuiPoint("OnSettings"), TouchPhase.Began);
+		Play.Touch(GuiPoint("OnPlay"), TouchPhase.Ended);
+		Play.Step();
+		Assert.IsType<MainMenuPopup>(PopupManager.instance.currentPopup);
+		Assert.False(CameraController.instance.isViewChanging);
+		Play.Touch(GuiPoint("OnSettings"), TouchPhase.Began);
+		Play.Touch(GuiPoint("OnSettings"), TouchPhase.Ended);
+		Assert.IsType<SettingsPopup>(PopupManager.instance.currentPopup);
+	}
+
+	static void Back()
+	{
+		Host.PressKey(KeyCode.Escape);
+		Play.Step();
+	}
+
+	[Fact]
+	public void BackKeyInTheMenuHidesAPopupOpensTheMainMenuAndZoomsOut()
+	{
+		BootToMenu();
+		Until(() => InputManager.instance.isEnabled, "menu takes input");
+		Play.TapButton("OnSettings");
+		Play.StepSeconds(1f);
+		Back();
+		Assert.IsType<MainMenuPopup>(PopupManager.instance.currentPopup);
+		ZoomIn();
+		Back();
+		Until(() => !CameraController.instance.isViewChanging && CameraController.instance.isWorldView, "zoomed out");
+		Assert.False(PopupManager.instance.isPopup);
+		Back();
+		Assert.IsType<MainMenuPopup>(PopupManager.instance.currentPopup);
+	}
+
+	[Fact]
+	public void BackKeyInALevelClosesThePauseAndLeavesTheWinPopupForTheMenu()
+	{
+		StartLevel();
+		Back();
+		Assert.IsType<PausePopup>(PopupManager.instance.currentPopup);
+		Play.StepSeconds(1f);
+		Back();
+		Assert.False(PopupManager.instance.isPopup);
+		Assert.False(GameManager.instance.isPaused);
+		FinishLevel();
+		Back();
+		Until(() => Application.loadedLevelName == "MenuScene", "back to the menu");
+	}
+
+	[Fact]
+	public void BackKeyInTheOpeningAsksToExitAndThenClosesTheQuestion()
+	{
+		Boot();
+		Until(() => Popup<MainMenuPopup>() != null, "opening");
+		Play.StepSeconds(1f);
+		Back();
+		Assert.IsType<ExitPopup>(PopupManager.instance.currentPopup);
+		Play.StepSeconds(1f);
+		Back();
+		Assert.IsType<MainMenuPopup>(PopupManager.instance.currentPopup);
+		Assert.False(Host.QuitRequested);
+	}
+}

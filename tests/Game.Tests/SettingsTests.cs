@@ -1,0 +1,94 @@
+// Settings (J11, J13): sound switched off, language chosen, quality changed.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class SettingsTests : GameTest
+{
+	static bool Playing(string clip)
+	{
+		return Object.FindObjectsOfType<AudioSource>().Any(a => a.isPlaying && a.clip != null && a.clip.name == clip);
+	}
+
+	[Fact]
+	public void SoundOffStopsWhatPlaysSilencesTheRestAndSurvivesARestart()
+	{
+		BootToMenu();
+		var sender = new object();
+		SoundManager.PlaySound(sender, "Rails", true);
+		Assert.True(Playing("Rails"));
+		Assert.True(Play.TapButton("OnSettings"));
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnSound"));
+		Assert.False(Playing("Rails"));
+		Assert.True(Play.TapButton("OnBack"));
+		Assert.False(Playing("Button"));
+		Assert.True(Playing("Epic"));
+		Restart();
+		Boot();
+		Until(() => Application.loadedLevelName == "MenuScene", "menu after restart");
+		Assert.False(SoundManager.CanPlaySounds);
+		Assert.True(SoundManager.CanPlayMusic);
+	}
+
+	[Fact]
+	public void LanguagePopupSwitchesTheLanguageAndTicksIt()
+	{
+		BootToMenu();
+		Play.TapButton("OnSettings");
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnLanguage"));
+		LanguagePopup popup = Popup<LanguagePopup>();
+		Assert.True(popup.LanguageButtons[0].GetComponent<CheckButton>().checkBox.activeSelf);
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnLanguage4"));
+		Assert.Equal("ru", LocaleManager.CurLang);
+		Assert.True(popup.LanguageButtons[3].GetComponent<CheckButton>().checkBox.activeSelf);
+		Assert.False(popup.LanguageButtons[0].GetComponent<CheckButton>().checkBox.activeSelf);
+		Assert.Equal("ru", PlayerPrefs.GetString("Language"));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void ChangedQualityReloadsTheMenuWithTheLowModels()
+	{
+		BootToMenu();
+		MainMenuManager before = MainMenuManager.instance;
+		Play.TapButton("OnSettings");
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnQuality"));
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("On1"));
+		Assert.Equal(HardwareLevel.LOW, Platform.hardwareLevel);
+		Assert.True(Play.TapButton("OnBack"));
+		Until(() => MainMenuManager.instance != before && MainMenuManager.instance != null, "menu reloaded");
+		Assert.Equal("Prefabs/MenuLow/", MainMenuManager.GetPath());
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void ResetProgressStartsOverWithTheOpeningButKeepsPurchasesAndSettings()
+	{
+		PlayerProfile.CompleteLevel(0, 1, 3, 12f);
+		SaveManager.SaveAchProgress(5, "AchMIRROR");
+		SaveManager.SaveHarvestedEnergy(4);
+		SaveManager.SaveBoughtFlies("FFEnergyPack2", 1);
+		BootToMenu();
+		Play.TapButton("OnSettings");
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnMusic"));
+		Assert.True(Play.TapButton("OnReset"));
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnOK"));
+		Until(() => Application.loadedLevelName == "CSOpening", "the opening again");
+		Assert.True(PlayerProfile.isFirstLaunch);
+		Assert.Equal(LevelState.CLOSED, PlayerProfile.instance[0][1].levelState);
+		Assert.Equal(0, AchManager.instance.achievmentsDB["AchMIRROR"].progress);
+		Assert.Equal(0, SaveManager.GetHarvestedEnergy());
+		Assert.Equal(1, SaveManager.GetBoughtFlies("FFEnergyPack2"));
+		Assert.Equal(FireflyManager.ENERGY2, FireflyManager.instance.energy);
+		Assert.False(SaveManager.GetSoundSettings(SoundType.MUSIC));
+		Assert.Empty(Host.Errors);
+	}
+}
