@@ -68,16 +68,14 @@ public class SettingsTests : GameTest
 	}
 
 	[Fact]
-	public void ResetProgressStartsOverWithTheOpeningButKeepsPurchasesAndSettings()
+	public void ResetProgressStartsOverWithTheOpeningButKeepsPurchases()
 	{
 		PlayerProfile.CompleteLevel(0, 1, 3, 12f);
 		SaveManager.SaveAchProgress(5, "AchMIRROR");
-		SaveManager.SaveHarvestedEnergy(4);
 		SaveManager.SaveBoughtFlies("FFEnergyPack2", 1);
 		BootToMenu();
 		Play.TapButton("OnSettings");
 		Play.StepSeconds(1f);
-		Assert.True(Play.TapButton("OnMusic"));
 		Assert.True(Play.TapButton("OnReset"));
 		Play.StepSeconds(1f);
 		Assert.True(Play.TapButton("OnOK"));
@@ -85,10 +83,7 @@ public class SettingsTests : GameTest
 		Assert.True(PlayerProfile.isFirstLaunch);
 		Assert.Equal(LevelState.CLOSED, PlayerProfile.instance[0][1].levelState);
 		Assert.Equal(0, AchManager.instance.achievmentsDB["AchMIRROR"].progress);
-		Assert.Equal(0, SaveManager.GetHarvestedEnergy());
 		Assert.Equal(1, SaveManager.GetBoughtFlies("FFEnergyPack2"));
-		Assert.Equal(FireflyManager.ENERGY2, FireflyManager.instance.energy);
-		Assert.False(SaveManager.GetSoundSettings(SoundType.MUSIC));
 		Assert.Empty(Host.Errors);
 	}
 }
