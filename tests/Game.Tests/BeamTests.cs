@@ -1,4 +1,4 @@
-// Beams (J6) on level 1-1: a mirror reflects by the angle of incidence; colour shields stop other colours.
+// Beams (J6) on level 1-1: colour shields, lenses, the collector, the hoarder and the black hole.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -16,18 +16,6 @@ public class BeamTests : GameTest
 		PlayerProfile.instance.SetCurrentLevel(0, 0);
 		SceneLoader.LoadScene(SceneType.LEVEL);
 		Until(() => !LevelDummyHolder.isNull && InputManager.instance.isEnabled, "level 1-1 takes touches", 15f);
-	}
-
-	[Fact]
-	public void MirrorReflectsByTheAngleOfIncidence()
-	{
-		StartLevel();
-		BudObject bud = LightTheBud();
-		BeamObject beam = Player.instance.initialBeam;
-		Assert.Same(Object.FindObjectOfType<MirrorObject>(), beam.targetObject);
-		Vector3 expected = Vector3.Reflect(beam.direction, beam.currentHitInfo.normal);
-		Assert.True(Vector3.Angle(expected, beam.reflection.direction) < 0.5f);
-		Assert.Same(bud, beam.reflection.targetObject);
 	}
 
 	[Theory]

@@ -32,47 +32,6 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J04_LevelLoadShowsTitleFadesInAndTakesTouches()
-	{
-		StartLevel();
-		Assert.Equal(LocaleManager.GetText("LevelName") + " 1", GameManager.instance.levelTitle.text);
-		Assert.False(GameManager.instance.fadeRenderer.gameObject.activeSelf);
-		Play.StepSeconds(2f);
-		Assert.False(GameManager.instance.levelTitle.gameObject.activeSelf);
-		Host.PressKey(KeyCode.Escape);
-		Play.Step();
-		Assert.IsType<PausePopup>(PopupManager.instance.currentPopup);
-		Assert.Empty(Host.Errors);
-	}
-
-	[Fact]
-	public void J06_BeamReflectsOffTheMirrorThroughTheStarToTheBud()
-	{
-		StartLevel();
-		LightTheBud();
-		Assert.True(Player.instance.notSleeping);
-		Assert.Equal(LevelObjectState.ACTIVATED, Object.FindObjectOfType<MirrorObject>().objectState);
-		Assert.Equal(1, StarsManager.StarsCount);
-		Assert.Empty(Host.Errors);
-	}
-
-	[Fact]
-	public void J07_TappingTheLitBudWinsRecordsAndSaves()
-	{
-		StartLevel();
-		WinPopup win = FinishLevel();
-		Until(() => win.firstRowTotal.text == GameManager.instance.totalTxt, "total score shown", 20f);
-		Assert.Equal(1, SaveManager.GetStarsForLevel(0, 0));
-		Assert.Equal(LevelState.OPENED, SaveManager.GetLevelCompleteness(0, 1));
-		Assert.True(SaveManager.GetTimeForLevel(0, 0) < 20f);
-		int score = 100 + Mathf.Min(300, (int)ScoreManager.GetScoreForTime(GameManager.instance.playTime, PlayerProfile.currentLevel));
-		Assert.Equal(score.ToString(), win.secondRow.text);
-		Assert.True(Play.TapButton("OnNext"));
-		Until(() => PlayerProfile.currentLevel.Value == 1, "next level chosen");
-		Assert.Empty(Host.Errors);
-	}
-
-	[Fact]
 	public void J03_WorldMapShowsSavedProgressMovesBetweenWorldsAndStartsALevel()
 	{
 		BootToMenu();
@@ -110,6 +69,24 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
+	public void J04_LevelLoadShowsTitleFadesInAndTakesTouches()
+	{
+		StartLevel();
+		Assert.Equal(LocaleManager.GetText("LevelName") + " 1", GameManager.instance.levelTitle.text);
+		Assert.False(GameManager.instance.fadeRenderer.gameObject.activeSelf);
+		Play.StepSeconds(2f);
+		Assert.False(GameManager.instance.levelTitle.gameObject.activeSelf);
+		Play.Tap(Scenes.PlayerPos + Vector3.up * 30f);
+		Play.StepSeconds(14f);
+		Assert.False(GameGUI.instance.reminder.activeSelf);
+		Until(() => GameGUI.instance.reminder.activeSelf, "a reminder after 15 s without a touch", 2f);
+		Host.PressKey(KeyCode.Escape);
+		Play.Step();
+		Assert.IsType<PausePopup>(PopupManager.instance.currentPopup);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
 	public void J05_TapWakesThePlayerAndADragTurnsItTowardsTheFinger()
 	{
 		StartLevel();
@@ -125,6 +102,39 @@ public class JobTests : GameTest
 		Vector3 forward = Player.instance.initialBeam.direction;
 		forward.y = 0f;
 		Assert.InRange(Vector3.Angle(forward, aim), 0f, 5f);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J06_BeamReflectsOffTheMirrorThroughTheStarToTheBud()
+	{
+		StartLevel();
+		LightTheBud();
+		Assert.True(Player.instance.notSleeping);
+		MirrorObject mirror = Object.FindObjectOfType<MirrorObject>();
+		Assert.Equal(LevelObjectState.ACTIVATED, mirror.objectState);
+		BeamObject beam = Player.instance.initialBeam;
+		Assert.Same(mirror, beam.targetObject);
+		Assert.True(Vector3.Angle(Vector3.Reflect(beam.direction, beam.currentHitInfo.normal), beam.reflection.direction) < 0.5f);
+		Assert.Same(Object.FindObjectOfType<BudObject>(), beam.reflection.targetObject);
+		Assert.Equal(1, StarsManager.StarsCount);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J07_TappingTheLitBudWinsRecordsAndSaves()
+	{
+		StartLevel();
+		WinPopup win = FinishLevel();
+		Until(() => win.firstRowTotal.text == GameManager.instance.totalTxt, "total score shown", 20f);
+		Until(() => win.textRecord.text == GameManager.instance.recordTxt, "a faster finish is a record", 2f);
+		Assert.Equal(1, SaveManager.GetStarsForLevel(0, 0));
+		Assert.Equal(LevelState.OPENED, SaveManager.GetLevelCompleteness(0, 1));
+		Assert.True(SaveManager.GetTimeForLevel(0, 0) < 20f);
+		int score = 100 + Mathf.Min(300, (int)ScoreManager.GetScoreForTime(GameManager.instance.playTime, PlayerProfile.currentLevel));
+		Assert.Equal(score.ToString(), win.secondRow.text);
+		Assert.True(Play.TapButton("OnNext"));
+		Until(() => PlayerProfile.currentLevel.Value == 1, "next level chosen");
 		Assert.Empty(Host.Errors);
 	}
 
@@ -145,6 +155,33 @@ public class JobTests : GameTest
 		Play.StepSeconds(1f);
 		Assert.True(Play.TapButton("OnMenu"));
 		Until(() => Application.loadedLevelName == "MenuScene", "back to the menu");
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J09_FireflyShowsTheSolutionAndDrainsEnergyWhileHeld()
+	{
+		for (int i = 1; i < 7; i++)
+			PlayerProfile.CompleteLevel(0, i, 1, 20f);
+		SaveManager.SaveHarvestedEnergy(5);
+		StartLevel();
+		Assert.Equal(5, FireflyManager.instance.energy);
+		Play.Tap(GameGUI.instance.fireflyButtonCollider.gameObject);
+		FireflyController fly = FireflyManager.firefly;
+		Assert.NotNull(fly);
+		Assert.False(GameGUI.instance.fireflyIcon.activeSelf);
+		int ghost = LayerMask.NameToLayer("Ghost");
+		Assert.Contains(Object.FindObjectsOfType<MeshRenderer>(), r => r.gameObject.layer == ghost);
+		Play.StepSeconds(1f);
+		Vector2 at = Play.ScreenPoint(fly.transform.position);
+		Play.Touch(at, TouchPhase.Began);
+		for (int i = 1; i <= 10; i++)
+			Play.Touch(at + new Vector2(20f * i, -10f * i), TouchPhase.Moved, new Vector2(20f, -10f));
+		for (int i = 0; i < 75; i++)
+			Play.Touch(at + new Vector2(200f, -100f), TouchPhase.Stationary);
+		Play.Touch(at + new Vector2(200f, -100f), TouchPhase.Ended);
+		Assert.InRange(FireflyManager.wastedEnergy, 2, 3);
+		Assert.Equal(5 - FireflyManager.wastedEnergy, FireflyManager.instance.energy);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -187,97 +224,6 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void J15_RatePopupAfterTenLevelsOpensTheStorePage()
-	{
-		for (int i = 1; i < 10; i++)
-			PlayerProfile.CompleteLevel(0, i, 1, 20f);
-		StartLevel();
-		Assert.True(Play.TapButton("OnPause"));
-		Play.StepSeconds(1f);
-		Assert.True(Play.TapButton("OnMenu"));
-		Until(() => Popup<RatePopup>() != null, "rate popup back in the menu");
-		Play.StepSeconds(1f);
-		Assert.True(Play.TapButton("OnOk"));
-		Assert.Contains(Host.OpenedUrls, u => u.Contains("play.google.com"));
-		Assert.True(SaveManager.GetRateState());
-		Assert.Empty(Host.Errors);
-	}
-
-	[Fact]
-	public void J16_BackKeyOnTheMainMenuAsksToExitAndQuits()
-	{
-		BootToMenu();
-		Until(() => InputManager.instance.isEnabled, "menu takes input");
-		Host.PressKey(KeyCode.Escape);
-		Play.Step();
-		Assert.IsType<ExitPopup>(PopupManager.instance.currentPopup);
-		Play.StepSeconds(1f);
-		Assert.True(Play.TapButton("OnOK"));
-		Assert.True(Host.QuitRequested);
-		Assert.Empty(Host.Errors);
-	}
-
-	[Fact]
-	public void J17_PauseSchedulesNotificationsAndLogsTheSession()
-	{
-		BootToMenu(true);
-		Assert.True(NerdFlurry.isSessionOpen);
-		Host.SendToAll("OnApplicationPause", true);
-		Assert.Equal(4, ELANManager.scheduled.Count);
-		Assert.All(ELANManager.scheduled, n => Assert.False(string.IsNullOrEmpty(n.message)));
-		Assert.True(ELANManager.scheduled[0].delaySeconds >= 7 * 24 * 3600 - 24 * 3600);
-		Host.SendToAll("OnApplicationPause", false);
-		Assert.Empty(ELANManager.scheduled);
-		Assert.Contains(NerdFlurry.events, e => e.name == "Go to main menu");
-		Assert.Empty(Host.Errors);
-	}
-
-	[Fact]
-	public void J19_PathNavigatorWalksItsPointsToTheLast()
-	{
-		var go = new GameObject("walker");
-		go.AddComponent<PathNavigator>().Speed = 100f;
-		Host.Step(0.02f);
-		go.SendMessage("SetPath", new[] { new Vector3(0f, 0f, 0f), new Vector3(100f, 0f, 0f), new Vector3(100f, 0f, 50f) });
-		bool passedCorner = false;
-		for (int i = 0; i < 120; i++)
-		{
-			Host.Step(0.05f);
-			passedCorner |= Vector3.Distance(go.transform.position, new Vector3(100f, 0f, 0f)) < 1f;
-		}
-		Assert.True(passedCorner);
-		Assert.Equal(new Vector3(100f, 0f, 50f), go.transform.position);
-		Assert.Empty(Host.Errors);
-	}
-
-	[Fact]
-	public void J09_FireflyShowsTheSolutionAndDrainsEnergyWhileHeld()
-	{
-		for (int i = 1; i < 7; i++)
-			PlayerProfile.CompleteLevel(0, i, 1, 20f);
-		SaveManager.SaveHarvestedEnergy(5);
-		StartLevel();
-		Assert.Equal(5, FireflyManager.instance.energy);
-		Play.Tap(GameGUI.instance.fireflyButtonCollider.gameObject);
-		FireflyController fly = FireflyManager.firefly;
-		Assert.NotNull(fly);
-		Assert.False(GameGUI.instance.fireflyIcon.activeSelf);
-		int ghost = LayerMask.NameToLayer("Ghost");
-		Assert.Contains(Object.FindObjectsOfType<MeshRenderer>(), r => r.gameObject.layer == ghost);
-		Play.StepSeconds(1f);
-		Vector2 at = Play.ScreenPoint(fly.transform.position);
-		Play.Touch(at, TouchPhase.Began);
-		for (int i = 1; i <= 10; i++)
-			Play.Touch(at + new Vector2(20f * i, -10f * i), TouchPhase.Moved, new Vector2(20f, -10f));
-		for (int i = 0; i < 75; i++)
-			Play.Touch(at + new Vector2(200f, -100f), TouchPhase.Stationary);
-		Play.Touch(at + new Vector2(200f, -100f), TouchPhase.Ended);
-		Assert.InRange(FireflyManager.wastedEnergy, 2, 3);
-		Assert.Equal(5 - FireflyManager.wastedEnergy, FireflyManager.instance.energy);
-		Assert.Empty(Host.Errors);
-	}
-
-	[Fact]
 	public void J12_AchievementSplashesIsSavedAndListed()
 	{
 		BootToMenu();
@@ -313,7 +259,7 @@ public class JobTests : GameTest
 	}
 
 	// a tutorial of two steps on level 1-1: tap the player, then light the mirror
-	public static TutorialStep[] Tutorial(GameObject first, TutorialEventType firstEvent, GameObject second, TutorialEventType secondEvent)
+	static TutorialStep[] Tutorial(GameObject first, TutorialEventType firstEvent, GameObject second, TutorialEventType secondEvent)
 	{
 		var root = new GameObject("Tutorial");
 		root.SetActive(false);
@@ -356,6 +302,57 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
+	public void J15_RatePopupAfterTenLevelsOpensTheStorePage()
+	{
+		for (int i = 1; i < 10; i++)
+			PlayerProfile.CompleteLevel(0, i, 1, 20f);
+		StartLevel();
+		Assert.True(Play.TapButton("OnPause"));
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnMenu"));
+		Until(() => Popup<RatePopup>() != null, "rate popup back in the menu");
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnOk"));
+		Assert.Contains(Host.OpenedUrls, u => u.Contains("play.google.com"));
+		Assert.True(SaveManager.GetRateState());
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J16_BackKeyOnTheMainMenuAsksToExitAndQuits()
+	{
+		BootToMenu();
+		Until(() => InputManager.instance.isEnabled, "menu takes input");
+		Host.PressKey(KeyCode.Escape);
+		Play.Step();
+		Assert.IsType<ExitPopup>(PopupManager.instance.currentPopup);
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnOK"));
+		Assert.True(Host.QuitRequested);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J17_ServicesLogScheduleAndRewardFromAds()
+	{
+		BootToMenu(true);
+		Assert.Contains("main_menu", Playhaven.contentRequests);
+		int energy = FireflyManager.instance.energy;
+		PlayhavenManager.TestUnlockReward("firefly", 5);
+		Assert.Equal(energy + 5, FireflyManager.instance.energy);
+		Assert.IsType<RewardFliesPopup>(PopupManager.instance.currentPopup);
+		Assert.True(NerdFlurry.isSessionOpen);
+		Host.SendToAll("OnApplicationPause", true);
+		Assert.Equal(4, ELANManager.scheduled.Count);
+		Assert.All(ELANManager.scheduled, n => Assert.False(string.IsNullOrEmpty(n.message)));
+		Assert.True(ELANManager.scheduled[0].delaySeconds >= 7 * 24 * 3600 - 24 * 3600);
+		Host.SendToAll("OnApplicationPause", false);
+		Assert.Empty(ELANManager.scheduled);
+		Assert.Contains(NerdFlurry.events, e => e.name == "Go to main menu");
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
 	public void J18_HaloGlowsUpToFullSizeInItsTimeAndBackToActive()
 	{
 		var go = new GameObject("Lit");
@@ -378,6 +375,24 @@ public class JobTests : GameTest
 		Assert.InRange(size(), 130f, 170f);
 		Play.StepSeconds(1.1f);
 		Assert.Equal(100f, size(), 0.01f);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void J19_PathNavigatorWalksItsPointsToTheLast()
+	{
+		var go = new GameObject("walker");
+		go.AddComponent<PathNavigator>().Speed = 100f;
+		Host.Step(0.02f);
+		go.SendMessage("SetPath", new[] { new Vector3(0f, 0f, 0f), new Vector3(100f, 0f, 0f), new Vector3(100f, 0f, 50f) });
+		bool passedCorner = false;
+		for (int i = 0; i < 120; i++)
+		{
+			Host.Step(0.05f);
+			passedCorner |= Vector3.Distance(go.transform.position, new Vector3(100f, 0f, 0f)) < 1f;
+		}
+		Assert.True(passedCorner);
+		Assert.Equal(new Vector3(100f, 0f, 50f), go.transform.position);
 		Assert.Empty(Host.Errors);
 	}
 }

@@ -76,19 +76,45 @@ public class ProgressTests : GameTest
 
 public class FinishTests : GameTest
 {
-	// the win popup shows "record" only when the world's score went up
-	[Theory]
-	[InlineData(1, 20f, true)]
-	[InlineData(3, 1f, false)]
-	public void WinPopupShowsARecordOnlyWhenTheScoreImproves(int savedStars, float savedTime, bool record)
+	// after a better finish J07 shows "record"; a worse one shows none and keeps the best
+	[Fact]
+	public void WorseFinishShowsNoRecordAndKeepsTheBest()
 	{
-		PlayerProfile.CompleteLevel(0, 0, savedStars, savedTime);
+		PlayerProfile.CompleteLevel(0, 0, 3, 1f);
 		StartLevel();
 		WinPopup win = FinishLevel();
 		Until(() => win.firstRowTotal.text == GameManager.instance.totalTxt, "total score shown", 20f);
 		Play.StepSeconds(1f);
-		Assert.Equal(record, win.textRecord.text == GameManager.instance.recordTxt);
-		Assert.Equal(savedStars, SaveManager.GetStarsForLevel(0, 0));
-		Assert.Equal(record, SaveManager.GetTimeForLevel(0, 0) < savedTime);
+		Assert.NotEqual(GameManager.instance.recordTxt, win.textRecord.text);
+		Assert.Equal(3, SaveManager.GetStarsForLevel(0, 0));
+		Assert.Equal(1f, SaveManager.GetTimeForLevel(0, 0));
+	}
+
+	[Fact]
+	public void FinishingAWorldsLastLevelCelebratesItAndMovesOnToTheNextWorld()
+	{
+		for (int i = 1; i < 24; i++)
+			PlayerProfile.CompleteLevel(0, i, 1, 20f);
+		BootToMenu();
+		Host.RegisterScene("1-25", () => Scenes.BuildLevel_1_1());
+		PlayerProfile.instance.SetCurrentLevel(0, 24);
+		SceneLoader.LoadScene(SceneType.LEVEL);
+		Until(() => !LevelDummyHolder.isNull && InputManager.instance.isEnabled, "level 1-25 takes touches", 15f);
+		FinishLevel();
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnMenu"));
+		Until(() => Popup<CompletePopup>() != null, "world completion in the menu", 15f);
+		Assert.Equal(LocaleManager.GetText("World1Name"), Popup<CompletePopup>().titleLabel.text);
+		Assert.True(PlayerProfile.IsWorldComplited(0));
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnFacebook"));
+		Assert.Equal(LocaleManager.GetText("FacebookFail"), Popup<FailPopup>().titleText.text);
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnOK"));
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnOK"));
+		Until(() => CSCompleteWorld.worldCompleted == OpenWorld.NONE && InputManager.instance.isEnabled, "moved on", 10f);
+		Assert.Equal(1, MainMenuManager.instance.currentWorldNum);
+		Assert.Empty(Host.Errors);
 	}
 }
