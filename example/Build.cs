@@ -28,7 +28,7 @@ public static class Build
 		return Go(name, parent, x, y, z).AddComponent<T>();
 	}
 
-	public static Material Mat(string name)
+	public static Material BlankMaterial(string name)
 	{
 		return new Material(Shader.Find("Diffuse")) { name = name };
 	}
@@ -36,9 +36,9 @@ public static class Build
 	public static MeshRenderer Quad(GameObject go, string material = null)
 	{
 		go.AddComponent<MeshFilter>().sharedMesh = QuadMesh;
-		var r = go.AddComponent<MeshRenderer>();
-		r.sharedMaterial = Mat(material ?? go.name);
-		return r;
+		var renderer = go.AddComponent<MeshRenderer>();
+		renderer.sharedMaterial = BlankMaterial(material ?? go.name);
+		return renderer;
 	}
 
 	public static TextMesh Text(Transform parent, string name, float x = 0f, float y = 0f, float z = 0f)
@@ -50,10 +50,10 @@ public static class Build
 
 	public static BoxCollider Box(GameObject go, float sx, float sy, float sz, bool trigger = false)
 	{
-		var c = go.AddComponent<BoxCollider>();
-		c.size = new Vector3(sx, sy, sz);
-		c.isTrigger = trigger;
-		return c;
+		var collider = go.AddComponent<BoxCollider>();
+		collider.size = new Vector3(sx, sy, sz);
+		collider.isTrigger = trigger;
+		return collider;
 	}
 
 	public static AnimationClip Clip(string name, float length, string endEvent = null)
@@ -81,6 +81,14 @@ public static class Build
 		return go.AddComponent<AnimationProxy>();
 	}
 
+	// a TextureMover over a blank `part` of its own
+	public static TextureMover Mover(Transform parent, string name, string part)
+	{
+		var mover = Child<TextureMover>(parent, name);
+		mover.objects = new[] { Quad(Go(part, mover.transform)).gameObject };
+		return mover;
+	}
+
 	// a GolButton (GUI layer) sending `method` to `target` when tapped
 	public static GolButton Button(Transform parent, string name, GameObject target, string method, float x, float y, float z, Type type = null)
 	{
@@ -89,11 +97,11 @@ public static class Build
 		Go("button_body", go.transform);
 		Go("button_body_ON", go.transform).SetActive(false);
 		Text(go.transform, "label");
-		var b = (GolButton)go.AddComponent(type ?? typeof(GolButton));
-		b.target = target;
-		b.invokeOnDown = b.helperMethod = "";
-		b.invokeOnUp = method;
-		return b;
+		var button = (GolButton)go.AddComponent(type ?? typeof(GolButton));
+		button.target = target;
+		button.invokeOnDown = button.helperMethod = "";
+		button.invokeOnUp = method;
+		return button;
 	}
 
 	// a collider on the touch layer that hands touches to `listener`
@@ -123,11 +131,11 @@ public static class Build
 			return "";
 		if (t.IsArray)
 		{
-			Type e = t.GetElementType();
-			Array a = Array.CreateInstance(e, arrayLength);
+			Type elementType = t.GetElementType();
+			Array array = Array.CreateInstance(elementType, arrayLength);
 			for (int i = 0; i < arrayLength; i++)
-				a.SetValue(Blank(e, name + i, parent, arrayLength), i);
-			return a;
+				array.SetValue(Blank(elementType, name + i, parent, arrayLength), i);
+			return array;
 		}
 		if (t == typeof(GameObject))
 			return Go(name, parent);
@@ -154,11 +162,11 @@ public static class Build
 
 	static Mesh MakeQuad()
 	{
-		var m = new Mesh();
-		m.vertices = new[] { new Vector3(-0.5f, 0f, -0.5f), new Vector3(0.5f, 0f, -0.5f), new Vector3(-0.5f, 0f, 0.5f), new Vector3(0.5f, 0f, 0.5f) };
-		m.uv = new[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) };
-		m.triangles = new[] { 0, 2, 1, 2, 3, 1 };
-		m.RecalculateBounds();
-		return m;
+		var mesh = new Mesh();
+		mesh.vertices = new[] { new Vector3(-0.5f, 0f, -0.5f), new Vector3(0.5f, 0f, -0.5f), new Vector3(-0.5f, 0f, 0.5f), new Vector3(0.5f, 0f, 0.5f) };
+		mesh.uv = new[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) };
+		mesh.triangles = new[] { 0, 2, 1, 2, 3, 1 };
+		mesh.RecalculateBounds();
+		return mesh;
 	}
 }

@@ -60,8 +60,8 @@ public static class Play
 	// a tap on an object: GUI ones through the GUI camera
 	public static void Tap(GameObject target)
 	{
-		Collider c = target.GetComponent<Collider>();
-		Vector3 at = c != null ? c.bounds.center : target.transform.position;
+		Collider collider = target.GetComponent<Collider>();
+		Vector3 at = collider != null ? collider.bounds.center : target.transform.position;
 		Tap(at, target.layer == LayerMask.NameToLayer("GUI") ? InputManager.instance.guiCam : null);
 	}
 
@@ -81,12 +81,18 @@ public static class Play
 		Step();
 	}
 
-	// level 1-1: wakes the player with a tap, turns its beam onto the mirror and waits until the bud and a star are lit
-	public static bool LightLevel_1_1()
+	// level 1-1: wakes the player with a tap and turns its beam onto the mirror
+	public static void AimAtMirror()
 	{
 		Tap(Scenes.PlayerPos + Vector3.up * 30f);
 		StepSeconds(1f);
 		Drag(Scenes.PlayerPos, Scenes.MirrorAim, 12);
+	}
+
+	// level 1-1: aims at the mirror and waits until the bud and a star are lit
+	public static bool LightLevel_1_1()
+	{
+		AimAtMirror();
 		BudObject bud = UnityEngine.Object.FindObjectOfType<BudObject>();
 		bool lit = StepUntil(() => bud.objectState == LevelObjectState.ACTIVATED && StarsManager.StarsCount > 0, 10f);
 		StepSeconds(0.5f);
@@ -105,10 +111,10 @@ public static class Play
 
 	public static bool TapButton(string method)
 	{
-		GolButton b = FindButton(method);
-		if (b == null)
+		GolButton button = FindButton(method);
+		if (button == null)
 			return false;
-		Tap(b.gameObject);
+		Tap(button.gameObject);
 		return true;
 	}
 }

@@ -55,7 +55,6 @@ public class AndroidInAppPurchaseManager : Singleton<AndroidInAppPurchaseManager
 	public AndroidInventory inventory = new AndroidInventory();
 
 	private List<string> _skus = new List<string>();
-	private Dictionary<string, string> _storePrices = new Dictionary<string, string>();
 	private bool _isConnected;
 	private Outcome _nextPurchase = Outcome.Fail;
 
@@ -87,11 +86,7 @@ public class AndroidInAppPurchaseManager : Singleton<AndroidInAppPurchaseManager
 			{
 				inventory.products.Clear();
 				foreach (string sku in _skus)
-				{
-					string price;
-					_storePrices.TryGetValue(sku, out price);
-					inventory.products.Add(new AndroidProduct { SKU = sku, price = price ?? string.Empty });
-				}
+					inventory.products.Add(new AndroidProduct { SKU = sku, price = string.Empty });
 				result = new BillingResult(RESPONSE_OK, "Inventory refresh successful.");
 			}
 			dispatch("on_retrieve_produc_finished", result);
@@ -145,7 +140,7 @@ public class AndroidInAppPurchaseManager : Singleton<AndroidInAppPurchaseManager
 		});
 	}
 
-	// test and host controls
+	// test controls
 	public void TestPayNextPurchase()
 	{
 		_nextPurchase = Outcome.Pay;
@@ -154,10 +149,5 @@ public class AndroidInAppPurchaseManager : Singleton<AndroidInAppPurchaseManager
 	public void TestCancelNextPurchase()
 	{
 		_nextPurchase = Outcome.Cancel;
-	}
-
-	public void TestSetStorePrice(string SKU, string price)
-	{
-		_storePrices[SKU] = price;
 	}
 }

@@ -31,7 +31,7 @@ public abstract class EventDispatcher : MonoBehaviour
 		if (!_listeners.TryGetValue(eventName, out list))
 			return;
 
-		CEvent e = new CEvent(eventName, data);
+		CEvent e = new CEvent(data);
 		foreach (Delegate listener in list.ToArray())
 		{
 			if (listener is Action)

@@ -16,15 +16,12 @@ public enum GPAchievementState
 
 public enum GPBoardTimeSpan
 {
-	TODAY,
-	WEEK,
 	ALL_TIME
 }
 
 public enum GPCollectionType
 {
-	GLOBAL,
-	FRIENDS
+	GLOBAL
 }
 
 public class GooglePlayResult
@@ -43,40 +40,29 @@ public class GPAchievement
 {
 	public string id;
 	public GPAchievementType type;
-	public GPAchievementState state = GPAchievementState.STATE_REVEALED;
+	public GPAchievementState state;
 	public int currentSteps;
 }
 
 public class GPScore
 {
 	public long score;
-	public GPBoardTimeSpan timeSpan;
-	public GPCollectionType collection;
 }
 
 public class GPLeaderBoard
 {
-	public string id;
-	private List<GPScore> _playerScores = new List<GPScore>();
+	// the player's best; one time span and one collection only, so one score (0 until the player scores)
+	private GPScore _playerScore = new GPScore();
 
-	// a player who has not scored on the board yet has a score of 0
 	public GPScore GetCurrentPlayerScore(GPBoardTimeSpan timeSpan, GPCollectionType collection)
 	{
-		GPScore best = _playerScores.Find(s => s.timeSpan == timeSpan && s.collection == collection);
-		if (best == null)
-			_playerScores.Add(best = new GPScore { timeSpan = timeSpan, collection = collection });
-		return best;
+		return _playerScore;
 	}
 
 	internal void Submit(long score)
 	{
-		foreach (GPBoardTimeSpan span in Enum.GetValues(typeof(GPBoardTimeSpan)))
-			foreach (GPCollectionType collection in Enum.GetValues(typeof(GPCollectionType)))
-			{
-				GPScore best = GetCurrentPlayerScore(span, collection);
-				if (score > best.score)
-					best.score = score;
-			}
+		if (score > _playerScore.score)
+			_playerScore.score = score;
 	}
 }
 
@@ -141,7 +127,7 @@ public class GooglePlayManager : Singleton<GooglePlayManager>
 	public void TestAddLeaderBoard(string leaderboardId)
 	{
 		if (GetLeaderBoard(leaderboardId) == null)
-			_leaderBoards[leaderboardId] = new GPLeaderBoard { id = leaderboardId };
+			_leaderBoards[leaderboardId] = new GPLeaderBoard();
 	}
 
 	private GooglePlayResult Result()

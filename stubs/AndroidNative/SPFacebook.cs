@@ -1,21 +1,15 @@
-// Stand-in for the Android Native plugin's SPFacebook: not logged in; Login is recorded and does not succeed unless a test calls TestLogIn(); feed posts are recorded.
+// Stand-in for the Android Native plugin's SPFacebook: not logged in; Login is recorded and does not succeed unless a test calls TestLogIn(); the links of feed posts are recorded.
 using System.Collections.Generic;
 using UnityEngine;
-
-public class SPFacebookPost
-{
-	public string toId, link, linkName, linkCaption, linkDescription, picture, actionName, actionLink, reference;
-}
 
 public class SPFacebook : Singleton<SPFacebook>
 {
 	private bool _isInited;
-	private bool _isLoggedIn;
 
 	public List<string> loginRequests = new List<string>();
-	public List<SPFacebookPost> posts = new List<SPFacebookPost>();
+	public List<string> postedLinks = new List<string>();
 
-	public bool IsLoggedIn { get { return _isLoggedIn; } }
+	public bool IsLoggedIn { get; private set; }
 
 	public void Init()
 	{
@@ -34,18 +28,17 @@ public class SPFacebook : Singleton<SPFacebook>
 
 	public void Post(string toId, string link, string linkName, string linkCaption, string linkDescription, string picture, string actionName, string actionLink, string reference)
 	{
-		if (!_isLoggedIn)
+		if (!IsLoggedIn)
 		{
 			Debug.LogWarning("SPFacebook: Post while not logged in");
 			return;
 		}
-		posts.Add(new SPFacebookPost { toId = toId, link = link, linkName = linkName, linkCaption = linkCaption, linkDescription = linkDescription,
-			picture = picture, actionName = actionName, actionLink = actionLink, reference = reference });
+		postedLinks.Add(link);
 	}
 
 	// test control: the user logs in
 	public void TestLogIn()
 	{
-		_isLoggedIn = true;
+		IsLoggedIn = true;
 	}
 }

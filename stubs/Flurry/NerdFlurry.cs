@@ -1,4 +1,4 @@
-// Stand-in for the NerdFlurry analytics plugin: sessions, events, timed events and their ends recorded in memory (static, shared by every NerdFlurry).
+// Stand-in for the NerdFlurry analytics plugin: whether a session is open, and events (timed ones until ended) recorded in memory (static, shared by every NerdFlurry).
 using System.Collections.Generic;
 
 public class NerdFlurry
@@ -9,12 +9,9 @@ public class NerdFlurry
 		public Dictionary<string, string> parameters;
 		public bool timed;
 		public bool ended;
-		public Dictionary<string, string> endParameters;
 	}
 
-	public static readonly List<string> sessionKeys = new List<string>();
 	public static readonly List<LoggedEvent> events = new List<LoggedEvent>();
-	public static int endedSessions { get; private set; }
 	public static bool isSessionOpen { get; private set; }
 
 	static NerdFlurry()
@@ -24,14 +21,11 @@ public class NerdFlurry
 
 	public void StartSession(string apiKey)
 	{
-		sessionKeys.Add(apiKey);
 		isSessionOpen = true;
 	}
 
 	public void EndSession()
 	{
-		if (isSessionOpen)
-			endedSessions++;
 		isSessionOpen = false;
 	}
 
@@ -45,26 +39,16 @@ public class NerdFlurry
 		events.Add(new LoggedEvent { name = eventName, parameters = parameters, timed = isTimed });
 	}
 
-	public void EndTimedEvent(string eventName)
-	{
-		EndTimedEvent(eventName, null);
-	}
-
-	public void EndTimedEvent(string eventName, Dictionary<string, string> parameters)
+	public void EndTimedEvent(string eventName, Dictionary<string, string> parameters = null)
 	{
 		LoggedEvent open = events.FindLast(e => e.name == eventName && e.timed && !e.ended);
 		if (open != null)
-		{
 			open.ended = true;
-			open.endParameters = parameters;
-		}
 	}
 
-	public static void ResetStandIn()
+	private static void ResetStandIn()
 	{
-		sessionKeys.Clear();
 		events.Clear();
-		endedSessions = 0;
 		isSessionOpen = false;
 	}
 }

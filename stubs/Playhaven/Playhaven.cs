@@ -5,22 +5,18 @@ using UnityEngine;
 
 public static class Playhaven
 {
-	public static string token { get; private set; }
-	public static string secret { get; private set; }
-	public static string projectNumber { get; private set; }
+	private static string _token;
 	public static int appOpenRequests { get; private set; }
 	public static readonly List<string> contentRequests = new List<string>();
 
 	static Playhaven()
 	{
-		UnityEngine.Host.OnReset += ResetStandIn;
+		Host.OnReset += ResetStandIn;
 	}
 
 	public static void init(string token, string secret, string projectNumber)
 	{
-		Playhaven.token = token;
-		Playhaven.secret = secret;
-		Playhaven.projectNumber = projectNumber;
+		_token = token;
 	}
 
 	public static void requestAppOpen()
@@ -35,18 +31,18 @@ public static class Playhaven
 			contentRequests.Add(placement);
 	}
 
-	public static void ResetStandIn()
+	private static void ResetStandIn()
 	{
-		token = secret = projectNumber = null;
+		_token = null;
 		appOpenRequests = 0;
 		contentRequests.Clear();
 	}
 
 	private static bool Initialised()
 	{
-		if (token == null)
+		if (_token == null)
 			Debug.LogWarning("Playhaven: request before init");
-		return token != null;
+		return _token != null;
 	}
 }
 
@@ -62,7 +58,7 @@ public static class PlayhavenManager
 
 	static PlayhavenManager()
 	{
-		UnityEngine.Host.OnReset += ResetStandIn;
+		Host.OnReset += () => unlockedRewardEvent = null;
 	}
 
 	// test control: the ad server unlocks a reward
@@ -70,10 +66,5 @@ public static class PlayhavenManager
 	{
 		if (unlockedRewardEvent != null)
 			unlockedRewardEvent(new PlayhavenReward { name = name, quantity = quantity });
-	}
-
-	public static void ResetStandIn()
-	{
-		unlockedRewardEvent = null;
 	}
 }

@@ -66,17 +66,14 @@ namespace UnityEngine
 				if (s != state)
 					Stop(s);
 			state.enabled = true;
-			state.weight = 1f;
 			return true;
 		}
 
-		public void Blend(string name, float targetWeight = 1f)
+		public void Blend(string name)
 		{
 			AnimationState state = this[name];
-			if (state == null)
-				return;
-			state.enabled = true;
-			state.weight = targetWeight;
+			if (state != null)
+				state.enabled = true;
 		}
 
 		public void Stop()
@@ -99,18 +96,18 @@ namespace UnityEngine
 					Advance(list[i], Time.deltaTime);
 		}
 
-		// Loop runs on for ever; ClampForever holds the end; Once and Default stop at the end (or at 0 going backward),
+		// Loop runs on for ever; the others stop at the end (or at 0 going backward),
 		// before the events are sent, so that a receiver may play the clip again
 		private void Advance(AnimationState state, float dt)
 		{
 			if (state.speed == 0f)
 				return;
 			float from = state.time, len = state.length, to = from + state.speed * dt;
-			bool loop = state.wrapMode == WrapMode.Loop;
+			bool loop = state.clip.wrapMode == WrapMode.Loop;
 			if (!loop)
 				to = Mathf.Clamp(to, 0f, len);
 			state.time = to;
-			if (!loop && state.wrapMode != WrapMode.ClampForever && (state.speed > 0f ? to >= len : to <= 0f))
+			if (!loop && (state.speed > 0f ? to >= len : to <= 0f))
 				Stop(state);
 			SendEvents(state, from, to, loop);
 		}
@@ -130,7 +127,7 @@ namespace UnityEngine
 				else
 					hits = forward ? (from < t && t <= to ? 1 : 0) : (to <= t && t < from ? 1 : 0);
 				for (int i = 0; i < hits; i++)
-					gameObject.SendMessage(evt.functionName, evt.parameter);
+					gameObject.SendMessage(evt.functionName, null);
 			}
 		}
 	}

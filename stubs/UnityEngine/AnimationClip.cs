@@ -24,9 +24,7 @@ namespace UnityEngine
 
 	public enum WrapMode
 	{
-		Default = 0,
-		Once = 1,
-		Loop = 2,
-		ClampForever = 8
+		Default,
+		Loop
 	}
 }

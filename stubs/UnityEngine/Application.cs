@@ -3,22 +3,14 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public static class Application
 	{
 		public static string loadedLevelName { get; internal set; } = "";
-		public static int loadedLevel { get; internal set; }
+		internal static int loadedLevel;
 		public static NetworkReachability internetReachability { get { return Host.Reachability; } }
 		public static string dataPath { get { return Path.GetDirectoryName(Path.GetFullPath(Host.ResourcesFolder).TrimEnd('/', '\\')); } }
-		public static string persistentDataPath
-		{
-			get
-			{
-				Directory.CreateDirectory(Host.PersistentDataPath);
-				return Host.PersistentDataPath;
-			}
-		}
 
 		public static void LoadLevel(string name) { Host.RequestLoad(name); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Host.RequestLoadAdditive(name); }
@@ -38,13 +30,6 @@ namespace UnityEngine
 
 	public class AsyncOperation : YieldInstruction
 	{
-		public bool isDone { get; private set; }
-		public float progress { get; private set; }
-
-		internal void Finish()
-		{
-			isDone = true;
-			progress = 1f;
-		}
+		public float progress { get; internal set; }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's AudioSource (UnityEngine): plays its clip for the clip's length (at its pitch), or until stopped when looping; no sound.
+// Stand-in for Unity's AudioSource (UnityEngine): plays its clip for the clip's length, or until stopped when looping; no sound.
 namespace UnityEngine
 {
 	public class AudioSource : Behaviour
@@ -10,8 +10,6 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public bool ignoreListenerVolume { get; set; }
 
@@ -40,7 +38,7 @@ namespace UnityEngine
 			}
 			if (!_playing || loop)
 				return;
-			_time += Time.deltaTime * Mathf.Abs(pitch);
+			_time += Time.deltaTime;
 			if (clip == null || _time >= clip.length)
 				Stop();
 		}

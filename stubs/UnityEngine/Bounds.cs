@@ -3,35 +3,18 @@ namespace UnityEngine
 {
 	public struct Bounds
 	{
-		Vector3 _center;
-		Vector3 _extents;
+		public readonly Vector3 center;
+		public readonly Vector3 size;
 
-		public Bounds(Vector3 center, Vector3 size)
-		{
-			_center = center;
-			_extents = size * 0.5f;
-		}
+		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
 
-		public Vector3 center { get { return _center; } set { _center = value; } }
-		public Vector3 size { get { return _extents * 2f; } set { _extents = value * 0.5f; } }
-		public Vector3 extents { get { return _extents; } set { _extents = value; } }
-		public Vector3 min { get { return _center - _extents; } }
-		public Vector3 max { get { return _center + _extents; } }
-
-		public void SetMinMax(Vector3 min, Vector3 max)
-		{
-			_extents = (max - min) * 0.5f;
-			_center = min + _extents;
-		}
-
-
+		public Vector3 min { get { return center - size * 0.5f; } }
+		public Vector3 max { get { return center + size * 0.5f; } }
 
 		public bool Intersects(Bounds other)
 		{
 			Vector3 a = min, b = max, c = other.min, d = other.max;
 			return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
 		}
-
-		public override string ToString() { return "Center: " + _center + ", Extents: " + _extents; }
 	}
 }

@@ -3,9 +3,7 @@ namespace UnityEngine
 {
 	public abstract class Collider : Component
 	{
-		bool _enabled = true;
-
-		public bool enabled { get { return _enabled; } set { _enabled = value; } }
+		public bool enabled { get; set; } = true;
 		public bool isTrigger;
 
 		public Bounds bounds
@@ -14,9 +12,7 @@ namespace UnityEngine
 			{
 				Vector3 lo = new Vector3(Support(Vector3.left).x, Support(Vector3.down).y, Support(Vector3.back).z);
 				Vector3 hi = new Vector3(Support(Vector3.right).x, Support(Vector3.up).y, Support(Vector3.forward).z);
-				Bounds b = new Bounds();
-				b.SetMinMax(lo, hi);
-				return b;
+				return new Bounds((lo + hi) * 0.5f, hi - lo);
 			}
 		}
 
@@ -26,7 +22,7 @@ namespace UnityEngine
 			float t;
 			Vector3 normal;
 			if (!IntersectRay(ray.origin, ray.direction, out t, out normal) || t > distance) return false;
-			hitInfo.point = ray.GetPoint(t);
+			hitInfo.point = ray.origin + ray.direction * t;
 			hitInfo.normal = normal;
 			hitInfo.distance = t;
 			hitInfo.collider = this;

@@ -15,15 +15,12 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject(string name) : this(name, null) { }
-		public GameObject(string name, params Type[] components)
+		public GameObject(string name)
 		{
 			base.name = name;
 			isAsset = Host.BuildingAssets;
 			Host.Register(this);
 			_transform = (Transform)Attach(typeof(Transform));
-			if (components != null)
-				foreach (Type t in components) AddComponent(t);
 		}
 
 		public Transform transform { get { return _transform; } }
@@ -64,20 +61,18 @@ namespace UnityEngine
 			return c;
 		}
 
-		public Component GetComponent(Type type)
+		public T GetComponent<T>()
 		{
 			foreach (Component c in components)
-				if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-			return null;
+				if (!c.destroyed && c is T t) return t;
+			return default(T);
 		}
-		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
-		public Component GetComponentInChildren(Type type)
+		public T GetComponentInChildren<T>()
 		{
-			List<Component> all = Collect(type, false);
-			return all.Count > 0 ? all[0] : null;
+			List<Component> all = Collect(typeof(T), false);
+			return all.Count > 0 ? (T)(object)all[0] : default(T);
 		}
-		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Collect(typeof(T), includeInactive).ConvertAll(c => (T)(object)c).ToArray(); }
 
 		List<Component> Collect(Type type, bool includeInactive)
@@ -94,7 +89,6 @@ namespace UnityEngine
 			foreach (Transform child in t.children.ToArray()) CollectDeep(child, type, includeInactive, found);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -102,16 +96,13 @@ namespace UnityEngine
 			bool received = false;
 			if (activeInHierarchy)
 				foreach (Component c in components.ToArray())
-					if (!c.destroyed && c is MonoBehaviour) received |= Host.Message(c, methodName, value);
+					if (!c.destroyed && c is MonoBehaviour) received |= Host.Message(c, methodName, value, out _);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 	}
 }

@@ -3,17 +3,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public struct LayerMask
+	public static class LayerMask
 	{
 		static readonly string[] _builtIn = { "Default", "TransparentFX", "Ignore Raycast", null, "Water" };
 		static readonly List<string> _user = new List<string>();
-
-		int _mask;
-
-		public int value { get { return _mask; } set { _mask = value; } }
-
-		public static implicit operator int(LayerMask mask) { return mask._mask; }
-		public static implicit operator LayerMask(int mask) { return new LayerMask { _mask = mask }; }
 
 		public static int NameToLayer(string layerName)
 		{
@@ -28,12 +21,6 @@ namespace UnityEngine
 				i = _user.Count - 1;
 			}
 			return 8 + i;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			if (layer >= 0 && layer < _builtIn.Length) return _builtIn[layer] ?? "";
-			return layer >= 8 && layer - 8 < _user.Count ? _user[layer - 8] : "";
 		}
 	}
 }

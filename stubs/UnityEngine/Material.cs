@@ -1,4 +1,4 @@
-// Stand-in for Unity's Material (UnityEngine): a shader and named colour, float, texture and texture offset properties as data.
+// Stand-in for Unity's Material (UnityEngine): named colour, float, texture and texture offset properties as data.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,17 +10,13 @@ namespace UnityEngine
 		private Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
 		private Dictionary<string, Vector2> _offsets = new Dictionary<string, Vector2>();
 
-		public Shader shader { get; set; }
-
 		public Material(Shader shader)
 		{
-			this.shader = shader;
 			name = shader != null ? shader.name : "";
 		}
 
 		public Material(Material source)
 		{
-			shader = source.shader;
 			name = source.name;
 			_colors = new Dictionary<string, Color>(source._colors);
 			_floats = new Dictionary<string, float>(source._floats);
@@ -29,11 +25,8 @@ namespace UnityEngine
 		}
 
 		public void SetColor(string propertyName, Color color) { _colors[propertyName] = color; }
-		public Color GetColor(string propertyName) { Color c; _colors.TryGetValue(propertyName, out c); return c; }
 		public void SetFloat(string propertyName, float value) { _floats[propertyName] = value; }
-		public float GetFloat(string propertyName) { float f; _floats.TryGetValue(propertyName, out f); return f; }
 		public void SetTexture(string propertyName, Texture texture) { _textures[propertyName] = texture; }
-		public Texture GetTexture(string propertyName) { Texture t; _textures.TryGetValue(propertyName, out t); return t; }
 		public void SetTextureOffset(string propertyName, Vector2 offset) { _offsets[propertyName] = offset; }
 		public Vector2 GetTextureOffset(string propertyName) { Vector2 o; _offsets.TryGetValue(propertyName, out o); return o; }
 	}

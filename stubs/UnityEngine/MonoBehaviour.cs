@@ -10,9 +10,11 @@ namespace UnityEngine
 		internal readonly List<Host.Invocation> invokes = new List<Host.Invocation>();
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName, object value = null)
+		public Coroutine StartCoroutine(string methodName)
 		{
-			IEnumerator routine = Host.CallForResult(this, methodName, value) as IEnumerator;
+			object result;
+			Host.Message(this, methodName, null, out result);
+			IEnumerator routine = result as IEnumerator;
 			if (routine == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			return Host.StartCoroutine(this, routine, methodName);
 		}

@@ -34,13 +34,10 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, position, rotation); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, null); }
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t)
+		public static void Destroy(Object obj)
 		{
-			if (!obj) return;
-			if (!obj.destroyQueued) Host.QueueDestroy(obj, t);
+			if (obj && !obj.destroyQueued) Host.QueueDestroy(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)

@@ -5,29 +5,18 @@ namespace UnityEngine
 {
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4;
-		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
 		{
-			return Cast(new Ray(origin, direction), out hitInfo, distance, layerMask);
+			return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask);
 		}
 
-
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Cast(ray, out hitInfo, distance, layerMask);
-		}
-
-		public static bool Raycast(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		public static bool Raycast(Ray ray, float distance, int layerMask)
 		{
 			RaycastHit hit;
-			return Cast(ray, out hit, distance, layerMask);
+			return Raycast(ray, out hit, distance, layerMask);
 		}
 
-
-		static bool Cast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
 		{
 			hitInfo = new RaycastHit();
 			bool found = false;
@@ -63,9 +52,7 @@ namespace UnityEngine
 
 		static Dictionary<long, Pair> _touching = new Dictionary<long, Pair>();
 
-		static Physics() { Host.OnReset += ResetState; }
-
-		internal static void ResetState() { _touching.Clear(); }
+		static Physics() { Host.OnReset += () => _touching.Clear(); }
 
 		// called once per fixed step: OnTriggerEnter / OnTriggerStay / OnTriggerExit for pairs where one collider is a trigger
 		internal static void Simulate()

@@ -1,4 +1,4 @@
-// Stand-in for Unity's PlayerPrefs (UnityEngine): key/value preferences kept in a file under persistentDataPath.
+// Stand-in for Unity's PlayerPrefs (UnityEngine): key/value preferences kept in a file under the host's persistent data path.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -11,7 +11,14 @@ namespace UnityEngine
 		static Dictionary<string, object> _values;
 		static bool _dirty;
 
-		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
+		static string FilePath
+		{
+			get
+			{
+				Directory.CreateDirectory(Host.PersistentDataPath);
+				return Path.Combine(Host.PersistentDataPath, "PlayerPrefs.txt");
+			}
+		}
 
 		static Dictionary<string, object> Values
 		{
@@ -33,13 +40,12 @@ namespace UnityEngine
 			}
 		}
 
-		public static int GetInt(string key, int defaultValue = 0) { object v; return Values.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { object v; return Values.TryGetValue(key, out v) && v is float f ? f : defaultValue; }
+		public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
+		public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { object v; return Values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
 		public static void SetInt(string key, int value) { Set(key, value); }
 		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { _dirty |= Values.Remove(key); }
 		public static void DeleteAll() { Values.Clear(); _dirty = true; }
 

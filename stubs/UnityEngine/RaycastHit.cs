@@ -3,10 +3,9 @@ namespace UnityEngine
 {
 	public struct RaycastHit
 	{
-		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
-		public Collider collider { get; internal set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
+		public Vector3 point;
+		public Vector3 normal;
+		public float distance;
+		public Collider collider;
 	}
 }

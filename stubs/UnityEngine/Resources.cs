@@ -1,6 +1,5 @@
 // Stand-in for Unity's Resources and TextAsset (UnityEngine): assets registered by the host, text files under its resources folder.
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -29,10 +28,8 @@ namespace UnityEngine
 	{
 		readonly byte[] _bytes;
 
-		public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] bytes) { _bytes = bytes; }
 
 		public byte[] bytes { get { return (byte[])_bytes.Clone(); } }
-		public string text { get { return new UTF8Encoding(false).GetString(_bytes).TrimStart('\uFEFF'); } }
 	}
 }

@@ -3,10 +3,11 @@ namespace UnityEngine
 {
 	public static class Time
 	{
+		internal const float fixedDeltaTime = 0.02f;
+
 		public static float time { get; private set; }
 		public static float deltaTime { get; internal set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static int frameCount { get; private set; }
+		internal static int frameCount;
 
 		internal static void Advance(float dt)
 		{
@@ -18,7 +19,6 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			time = deltaTime = 0f;
-			fixedDeltaTime = 0.02f;
 			frameCount = 0;
 		}
 	}

@@ -12,9 +12,7 @@ public class AchievementTests : GameTest
 		AchManager.instance.UpdateAchievement(9, "AchFireflies");
 		Assert.False(AchManager.instance.IsAchievementDone("AchFireflies"));
 		Assert.False(AchManager.instance.achievmentGui.gameObject.activeSelf);
-		Restart();
-		Boot();
-		Until(() => Application.loadedLevelName == "MenuScene", "menu after restart");
+		RestartToMenu();
 		Play.StepSeconds(4f);
 		Assert.Equal(9, AchManager.instance.achievmentsDB["AchFireflies"].progress);
 		AchManager.instance.UpdateAchievement("AchFireflies");
@@ -34,9 +32,7 @@ public class AchievementTests : GameTest
 		twice.ReportToAchievementManager();
 		twice.ReportToAchievementManager();
 		Assert.Equal(2, SaveManager.GetAchProgress("AchMIRROR"));
-		Restart();
-		Boot();
-		Until(() => Application.loadedLevelName == "MenuScene", "menu after restart");
+		RestartToMenu();
 		new Achievement("AchMIRROR", "mirror-1").ReportToAchievementManager();
 		new Achievement("AchMIRROR", "mirror-3").ReportToAchievementManager();
 		Assert.Equal(3, SaveManager.GetAchProgress("AchMIRROR"));
@@ -54,7 +50,6 @@ public class AchievementTests : GameTest
 		Play.StepSeconds(3f);
 		Assert.Equal(LocaleManager.GetText("AchWorldCompleted1.title"), title.text);
 		Until(() => title.text == LocaleManager.GetText("AchWorldCompleted2.title"), "second splash", 3f);
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
-// Base of the tests: a fresh stand-in engine and fresh game statics for every test; a restart keeps only the saved prefs.
+// Base of the tests: a fresh stand-in engine and fresh game statics for every test, which ends with no error;
+// a restart keeps only the saved prefs.
 using System;
 using System.Collections;
 using System.Runtime.CompilerServices;
@@ -8,12 +9,23 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using Xunit.Sdk;
 using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+[GameTest.NoErrors]
 public abstract class GameTest
 {
+	// every test ends with no error thrown in the game's code
+	public class NoErrorsAttribute : BeforeAfterTestAttribute
+	{
+		public override void After(MethodInfo test)
+		{
+			Assert.Empty(Host.Errors);
+		}
+	}
+
 	protected GameTest()
 	{
 		Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
@@ -21,11 +33,22 @@ public abstract class GameTest
 		ResetGameStatics();
 	}
 
+	public void Dispose()
+	{
+	}
+
 	// quits and starts again: the engine and the game's statics go, the PlayerPrefs file stays
 	protected static void Restart()
 	{
 		Host.Reset(false);
 		ResetGameStatics();
+	}
+
+	protected static void RestartToMenu()
+	{
+		Restart();
+		Boot();
+		Until(() => Application.loadedLevelName == "MenuScene", "menu after restart");
 	}
 
 	// the static state of the game's own classes (singletons, caches, static events) as at process start:
@@ -64,10 +87,17 @@ public abstract class GameTest
 		Application.LoadLevel(Scenes.First);
 	}
 
+	// world 1's first `count` levels finished, each with a star in 20 s
+	protected static void CompleteLevels(int count)
+	{
+		for (int i = 0; i < count; i++)
+			PlayerProfile.CompleteLevel(0, i, 1, 20f);
+	}
+
 	// a player who has finished 1-1 before: the game starts at the menu
 	protected static void BootToMenu(bool online = false)
 	{
-		PlayerProfile.CompleteLevel(0, 0, 1, 20f);
+		CompleteLevels(1);
 		Restart();
 		if (online)
 			Host.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -75,39 +105,45 @@ public abstract class GameTest
 		Until(() => Application.loadedLevelName == "MenuScene" && Popup<MainMenuPopup>() != null, "menu with its popup");
 	}
 
-	// level 1-1 loaded as the world map loads it, ready for touches
-	protected static void StartLevel(bool online = false)
+	// level 1-`level + 1` (built as 1-1, then changed by `change` before its objects wake) loaded as the world map loads it, ready for touches
+	protected static void StartLevel(int level = 0, Action<GameObject> change = null, bool online = false)
 	{
 		BootToMenu(online);
-		PlayerProfile.instance.SetCurrentLevel(0, 0);
+		Host.RegisterScene("1-" + (level + 1), () =>
+		{
+			GameObject built = Scenes.BuildLevel_1_1();
+			if (change != null)
+				change(built);
+		});
+		PlayerProfile.instance.SetCurrentLevel(0, level);
 		SceneLoader.LoadScene(SceneType.LEVEL);
-		Until(() => !LevelDummyHolder.isNull && InputManager.instance.isEnabled, "level 1-1 takes touches", 15f);
+		Until(() => !LevelDummyHolder.isNull && InputManager.instance.isEnabled, "level takes touches", 15f);
 	}
 
-	// wakes the player and turns its beam onto the mirror, whose reflection lights the star and the bud
-	protected static BudObject LightTheBud()
-	{
-		Play.Tap(Scenes.PlayerPos + Vector3.up * 30f);
-		Play.StepSeconds(1f);
-		Play.Drag(Scenes.PlayerPos, Scenes.MirrorAim, 12);
-		BudObject bud = Object.FindObjectOfType<BudObject>();
-		Until(() => bud.objectState == LevelObjectState.ACTIVATED, "the reflection lights the bud");
-		return bud;
-	}
-
+	// lights level 1-1's bud and star, then taps the bud
 	protected static WinPopup FinishLevel()
 	{
-		LightTheBud();
-		Play.StepSeconds(0.5f);
+		Assert.True(Play.LightLevel_1_1(), "the reflection lights the bud and the star");
 		Play.Tap(Scenes.BudPos + Vector3.up * 30f);
 		Until(() => Popup<WinPopup>() != null, "win popup", 15f);
 		return Popup<WinPopup>();
+	}
+
+	protected static void Back()
+	{
+		Host.PressKey(KeyCode.Escape);
+		Play.Step();
 	}
 
 	protected static void Until(Func<bool> done, string what, float seconds = 10f)
 	{
 		if (!Play.StepUntil(done, seconds))
 			Assert.Fail(what + " (scene " + Application.loadedLevelName + ")" + (Host.Errors.Count > 0 ? "; first error: " + Host.Errors[0] : ""));
+	}
+
+	protected static bool Playing(string clip)
+	{
+		return Object.FindObjectsOfType<AudioSource>().Any(a => a.isPlaying && a.clip != null && a.clip.name == clip);
 	}
 
 	protected static T Popup<T>() where T : PopupBase

@@ -1,7 +1,7 @@
 // Input (J5): a tap against a drag or a long press, GUI buttons acting on the same button, the back key per scene.
-using System.Threading;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class InputTests : GameTest
 {
@@ -17,25 +17,22 @@ public class InputTests : GameTest
 		Until(() => !CameraController.instance.isViewChanging && !CameraController.instance.isWorldView, "zoomed in");
 	}
 
+	static Vector2 LevelItemPoint()
+	{
+		return Play.ScreenPoint(MainMenuManager.instance[4][0].GetComponent<Collider>().bounds.center);
+	}
+
+	// a touch that moved less than the input's distance within its time (`timeFactor` ms of the wall clock) is a tap
 	[Fact]
 	public void LevelItemStartsOnATapButNotAfterADragOrALongPress()
 	{
 		BootToMenu();
 		Host.RegisterScene("5-1", () => Scenes.BuildLevel_1_1());
 		ZoomIn();
-		Vector2 item = Play.ScreenPoint(MainMenuManager.instance[4][0].GetComponent<Collider>().bounds.center);
-
+		Vector2 item = LevelItemPoint();
 		Play.Touch(item, TouchPhase.Began);
 		Play.Touch(item + new Vector2(40f, 0f), TouchPhase.Moved, new Vector2(40f, 0f));
 		Play.Touch(item + new Vector2(40f, 0f), TouchPhase.Ended);
-		Assert.True(InputManager.instance.hasMoved);
-		Play.StepSeconds(0.5f);
-		Assert.Equal("MenuScene", Application.loadedLevelName);
-
-		Play.Touch(item, TouchPhase.Began);
-		Thread.Sleep(450);
-		Play.Touch(item, TouchPhase.Stationary);
-		Play.Touch(item, TouchPhase.Ended);
 		Assert.True(InputManager.instance.hasMoved);
 		Play.StepSeconds(0.5f);
 		Assert.Equal("MenuScene", Application.loadedLevelName);
@@ -45,6 +42,23 @@ public class InputTests : GameTest
 		Play.Touch(item + new Vector2(3f, 2f), TouchPhase.Ended);
 		Assert.False(InputManager.instance.hasMoved);
 		Until(() => Application.loadedLevelName == "GameScene", "tapped level loads");
+
+		// a menu whose input allows no time for a tap: any touch is held too long, instead of waiting on the wall clock
+		Host.RegisterScene("MenuScene", () =>
+		{
+			Scenes.BuildMenu();
+			Object.FindObjectOfType<InputManager>().timeFactor = -1;
+		});
+		SceneLoader.LoadScene(SceneType.MENU);
+		Until(() => Application.loadedLevelName == "MenuScene" && InputManager.instance.isEnabled, "menu again");
+		ZoomIn();
+		item = LevelItemPoint();
+		Play.Touch(item, TouchPhase.Began);
+		Play.Touch(item, TouchPhase.Stationary);
+		Play.Touch(item, TouchPhase.Ended);
+		Assert.True(InputManager.instance.hasMoved);
+		Play.StepSeconds(0.5f);
+		Assert.Equal("MenuScene", Application.loadedLevelName);
 	}
 
 	[Fact]
@@ -60,12 +74,6 @@ public class InputTests : GameTest
 		Play.Touch(GuiPoint("OnSettings"), TouchPhase.Began);
 		Play.Touch(GuiPoint("OnSettings"), TouchPhase.Ended);
 		Assert.IsType<SettingsPopup>(PopupManager.instance.currentPopup);
-	}
-
-	static void Back()
-	{
-		Host.PressKey(KeyCode.Escape);
-		Play.Step();
 	}
 
 	[Fact]

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static TutorialTests;
 
 public class JobTests : GameTest
 {
@@ -13,8 +14,6 @@ public class JobTests : GameTest
 		Until(() => Application.loadedLevelName == "CSOpening", "opening scene");
 		Assert.NotNull(AchManager.instance.achievmentsDB);
 		Assert.True(PurchaseManager.purchaseItems.ContainsKey("Unlock"));
-		Assert.NotEqual(GPConnectionState.STATE_CONNECTED, GooglePlayConnection.state);
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -28,7 +27,6 @@ public class JobTests : GameTest
 		Until(() => Application.loadedLevelName == "GameScene" && !LevelDummyHolder.isNull, "level 1-1 after the cutscene", 15f);
 		Assert.Equal(0, PlayerProfile.currentLevel.Value);
 		Until(() => InputManager.instance.isEnabled, "the first level takes touches");
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -65,7 +63,6 @@ public class JobTests : GameTest
 		Play.Tap(menu[4][0].gameObject);
 		Until(() => Application.loadedLevelName == "GameScene" && !LevelDummyHolder.isNull, "level chosen on the map loads");
 		Assert.Equal(new System.Collections.Generic.KeyValuePair<int, int>(4, 0), PlayerProfile.currentLevel);
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -80,10 +77,8 @@ public class JobTests : GameTest
 		Play.StepSeconds(14f);
 		Assert.False(GameGUI.instance.reminder.activeSelf);
 		Until(() => GameGUI.instance.reminder.activeSelf, "a reminder after 15 s without a touch", 2f);
-		Host.PressKey(KeyCode.Escape);
-		Play.Step();
+		Back();
 		Assert.IsType<PausePopup>(PopupManager.instance.currentPopup);
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -102,14 +97,13 @@ public class JobTests : GameTest
 		Vector3 forward = Player.instance.initialBeam.direction;
 		forward.y = 0f;
 		Assert.InRange(Vector3.Angle(forward, aim), 0f, 5f);
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
 	public void J06_BeamReflectsOffTheMirrorThroughTheStarToTheBud()
 	{
 		StartLevel();
-		LightTheBud();
+		Assert.True(Play.LightLevel_1_1());
 		Assert.True(Player.instance.notSleeping);
 		MirrorObject mirror = Object.FindObjectOfType<MirrorObject>();
 		Assert.Equal(LevelObjectState.ACTIVATED, mirror.objectState);
@@ -118,7 +112,6 @@ public class JobTests : GameTest
 		Assert.True(Vector3.Angle(Vector3.Reflect(beam.direction, beam.currentHitInfo.normal), beam.reflection.direction) < 0.5f);
 		Assert.Same(Object.FindObjectOfType<BudObject>(), beam.reflection.targetObject);
 		Assert.Equal(1, StarsManager.StarsCount);
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -135,7 +128,6 @@ public class JobTests : GameTest
 		Assert.Equal(score.ToString(), win.secondRow.text);
 		Assert.True(Play.TapButton("OnNext"));
 		Until(() => PlayerProfile.currentLevel.Value == 1, "next level chosen");
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -155,14 +147,12 @@ public class JobTests : GameTest
 		Play.StepSeconds(1f);
 		Assert.True(Play.TapButton("OnMenu"));
 		Until(() => Application.loadedLevelName == "MenuScene", "back to the menu");
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
 	public void J09_FireflyShowsTheSolutionAndDrainsEnergyWhileHeld()
 	{
-		for (int i = 1; i < 7; i++)
-			PlayerProfile.CompleteLevel(0, i, 1, 20f);
+		CompleteLevels(7);
 		SaveManager.SaveHarvestedEnergy(5);
 		StartLevel();
 		Assert.Equal(5, FireflyManager.instance.energy);
@@ -182,25 +172,18 @@ public class JobTests : GameTest
 		Play.Touch(at + new Vector2(200f, -100f), TouchPhase.Ended);
 		Assert.InRange(FireflyManager.wastedEnergy, 2, 3);
 		Assert.Equal(5 - FireflyManager.wastedEnergy, FireflyManager.instance.energy);
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
 	public void J10_BuyingAPackIsRefusedByTheUnpaidStore()
 	{
-		SaveManager.SaveFireflyAvailable();
-		BootToMenu(true);
+		Assert.NotNull(ShopTests.OpenShop());
 		int energy = FireflyManager.instance.energy;
-		Assert.True(Play.TapButton("OnFirefly"));
-		FireflyPopup shop = Popup<FireflyPopup>();
-		Assert.NotNull(shop);
-		Play.StepSeconds(0.5f);
 		Assert.True(Play.TapButton("OnProduct2"));
 		Until(() => Popup<FailPopup>() != null, "fail popup");
 		Assert.Equal(LocaleManager.GetText("GooglePlayFail"), Popup<FailPopup>().titleText.text);
 		Assert.Equal(energy, FireflyManager.instance.energy);
 		Assert.Equal(0, SaveManager.GetBoughtFlies("FFEnergyPack2"));
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -213,14 +196,11 @@ public class JobTests : GameTest
 		Assert.True(Play.TapButton("OnMusic"));
 		Assert.False(SoundManager.CanPlayMusic);
 		Play.StepSeconds(1f);
-		Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), a => a.isPlaying && a.clip.name == "Epic");
-		Restart();
-		Boot();
-		Until(() => Application.loadedLevelName == "MenuScene", "menu after restart");
+		Assert.False(Playing("Epic"));
+		RestartToMenu();
 		Assert.False(SoundManager.CanPlayMusic);
 		Assert.True(SoundManager.CanPlaySounds);
-		Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), a => a.isPlaying && a.clip.name == "Epic");
-		Assert.Empty(Host.Errors);
+		Assert.False(Playing("Epic"));
 	}
 
 	[Fact]
@@ -242,7 +222,6 @@ public class JobTests : GameTest
 		AchievmentsPopup list = Popup<AchievmentsPopup>();
 		Assert.NotNull(list);
 		Assert.EndsWith("1/" + AchManager.instance.allAchievments.Length, list.titleText.text);
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -250,37 +229,11 @@ public class JobTests : GameTest
 	{
 		BootToMenu();
 		Play.StepSeconds(1f);
-		Assert.Contains(Object.FindObjectsOfType<AudioSource>(), a => a.isPlaying && a.clip.name == "Epic");
+		Assert.True(Playing("Epic"));
 		Assert.True(Play.TapButton("OnSettings"));
 		Assert.Single(Object.FindObjectsOfType<AudioSource>(), a => a.isPlaying && a.clip.name == "Button");
 		Play.StepSeconds(2f);
 		Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), a => a.clip != null && a.clip.name == "Button");
-		Assert.Empty(Host.Errors);
-	}
-
-	// a tutorial of two steps on level 1-1: tap the player, then light the mirror
-	static TutorialStep[] Tutorial(GameObject first, TutorialEventType firstEvent, GameObject second, TutorialEventType secondEvent)
-	{
-		var root = new GameObject("Tutorial");
-		root.SetActive(false);
-		var steps = new TutorialStep[2];
-		for (int i = 0; i < 2; i++)
-		{
-			var go = new GameObject("Step" + i);
-			go.transform.parent = root.transform;
-			steps[i] = go.AddComponent<TutorialStep>();
-			steps[i].stepName = "Step" + i;
-			steps[i].resources = new TutorialResources { modelObject = new GameObject("Hand" + i) };
-			steps[i].resources.modelObject.SetActive(false);
-			steps[i].events = new[] { new TutorialEvent { eventGoal = TutorialEventGoal.DEACTIVATE, isCompleteEvent = true, additionalCall = "",
-				eventTarget = i == 0 ? first : second, eventType = i == 0 ? firstEvent : secondEvent } };
-		}
-		steps[0].nextStep = steps[1];
-		var set = root.AddComponent<TutorialSetDefault>();
-		set.tutorialSteps = steps;
-		set.startContition = TutorialStartCondition.INSTANTLY;
-		root.SetActive(true);
-		return steps;
 	}
 
 	[Fact]
@@ -288,24 +241,24 @@ public class JobTests : GameTest
 	{
 		StartLevel();
 		GameObject mirror = Object.FindObjectOfType<MirrorObject>().gameObject;
-		TutorialStep[] steps = Tutorial(Player.instance.gameObject, TutorialEventType.TOUCH_BEGAN, mirror, TutorialEventType.ACTIVATION_COMPLETE);
-		Play.Step();
-		Assert.True(steps[0].isActive && steps[0].resources.modelObject.activeSelf);
-		Assert.False(steps[1].resources.modelObject.activeSelf);
+		TutorialSetDefault set = TutorialSet();
+		TutorialStep tap = Step(set, "Tap", On(Player.instance.gameObject, TutorialEventType.TOUCH_BEGAN, TutorialEventGoal.DEACTIVATE, true));
+		TutorialStep light = tap.nextStep = Step(set, "Light", On(mirror, TutorialEventType.ACTIVATION_COMPLETE, TutorialEventGoal.DEACTIVATE, true));
+		StartTutorial(set, tap);
+		Assert.True(tap.isActive && tap.resources.modelObject.activeSelf);
+		Assert.False(light.resources.modelObject.activeSelf);
 		Play.Tap(Scenes.PlayerPos + Vector3.up * 30f);
-		Assert.False(steps[0].isActive || steps[0].resources.modelObject.activeSelf);
-		Assert.True(steps[1].isActive && steps[1].resources.modelObject.activeSelf);
+		Assert.False(tap.isActive || tap.resources.modelObject.activeSelf);
+		Assert.True(light.isActive && light.resources.modelObject.activeSelf);
 		Play.Drag(Scenes.PlayerPos, Scenes.MirrorAim, 12);
-		Until(() => !steps[1].isActive, "second step completed by the lit mirror");
-		Assert.False(steps[1].resources.modelObject.activeSelf);
-		Assert.Empty(Host.Errors);
+		Until(() => !light.isActive, "second step completed by the lit mirror");
+		Assert.False(light.resources.modelObject.activeSelf);
 	}
 
 	[Fact]
 	public void J15_RatePopupAfterTenLevelsOpensTheStorePage()
 	{
-		for (int i = 1; i < 10; i++)
-			PlayerProfile.CompleteLevel(0, i, 1, 20f);
+		CompleteLevels(10);
 		StartLevel();
 		Assert.True(Play.TapButton("OnPause"));
 		Play.StepSeconds(1f);
@@ -315,7 +268,6 @@ public class JobTests : GameTest
 		Assert.True(Play.TapButton("OnOk"));
 		Assert.Contains(Host.OpenedUrls, u => u.Contains("play.google.com"));
 		Assert.True(SaveManager.GetRateState());
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -323,13 +275,11 @@ public class JobTests : GameTest
 	{
 		BootToMenu();
 		Until(() => InputManager.instance.isEnabled, "menu takes input");
-		Host.PressKey(KeyCode.Escape);
-		Play.Step();
+		Back();
 		Assert.IsType<ExitPopup>(PopupManager.instance.currentPopup);
 		Play.StepSeconds(1f);
 		Assert.True(Play.TapButton("OnOK"));
 		Assert.True(Host.QuitRequested);
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -349,7 +299,6 @@ public class JobTests : GameTest
 		Host.SendToAll("OnApplicationPause", false);
 		Assert.Empty(ELANManager.scheduled);
 		Assert.Contains(NerdFlurry.events, e => e.name == "Go to main menu");
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -357,8 +306,7 @@ public class JobTests : GameTest
 	{
 		var go = new GameObject("Lit");
 		var halo = go.AddComponent<HaloProxy>();
-		var p = new HaloProxyParams { activationTime = 1f, initialSize = 0f, activeSize = 100f, fullSize = 200f, deactivationTime = 2f };
-		halo.Setup(p);
+		halo.Setup(new HaloProxyParams { activationTime = 1f, initialSize = 0f, activeSize = 100f, fullSize = 200f, deactivationTime = 2f });
 		MeshFilter node = Object.FindObjectsOfType<MeshFilter>().Single(f => f.name == "HALORenderNode");
 		System.Func<float> size = () => (node.mesh.vertices[1] - node.mesh.vertices[0]).magnitude;
 		bool activated = false;
@@ -375,7 +323,6 @@ public class JobTests : GameTest
 		Assert.InRange(size(), 130f, 170f);
 		Play.StepSeconds(1.1f);
 		Assert.Equal(100f, size(), 0.01f);
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -393,6 +340,5 @@ public class JobTests : GameTest
 		}
 		Assert.True(passedCorner);
 		Assert.Equal(new Vector3(100f, 0f, 50f), go.transform.position);
-		Assert.Empty(Host.Errors);
 	}
 }

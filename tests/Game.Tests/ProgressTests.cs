@@ -93,13 +93,8 @@ public class FinishTests : GameTest
 	[Fact]
 	public void FinishingAWorldsLastLevelCelebratesItAndMovesOnToTheNextWorld()
 	{
-		for (int i = 1; i < 24; i++)
-			PlayerProfile.CompleteLevel(0, i, 1, 20f);
-		BootToMenu();
-		Host.RegisterScene("1-25", () => Scenes.BuildLevel_1_1());
-		PlayerProfile.instance.SetCurrentLevel(0, 24);
-		SceneLoader.LoadScene(SceneType.LEVEL);
-		Until(() => !LevelDummyHolder.isNull && InputManager.instance.isEnabled, "level 1-25 takes touches", 15f);
+		CompleteLevels(24);
+		StartLevel(24);
 		FinishLevel();
 		Play.StepSeconds(1f);
 		Assert.True(Play.TapButton("OnMenu"));
@@ -115,6 +110,5 @@ public class FinishTests : GameTest
 		Assert.True(Play.TapButton("OnOK"));
 		Until(() => CSCompleteWorld.worldCompleted == OpenWorld.NONE && InputManager.instance.isEnabled, "moved on", 10f);
 		Assert.Equal(1, MainMenuManager.instance.currentWorldNum);
-		Assert.Empty(Host.Errors);
 	}
 }

@@ -16,8 +16,7 @@ public class RateTests : GameTest
 	[Fact]
 	public void LaterWaitsFiveMenuVisitsAndNeverStopsIt()
 	{
-		for (int i = 1; i < 9; i++)
-			PlayerProfile.CompleteLevel(0, i, 1, 20f);
+		CompleteLevels(9);
 		BootToMenu();
 		Assert.False(Shown());
 		PlayerProfile.CompleteLevel(0, 9, 1, 20f);

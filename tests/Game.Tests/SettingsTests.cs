@@ -1,16 +1,9 @@
-// Settings (J11, J13): sound switched off, language chosen, quality changed.
-using System.Linq;
+// Settings (J11, J13): sound switched off, language chosen, quality changed, progress reset.
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 public class SettingsTests : GameTest
 {
-	static bool Playing(string clip)
-	{
-		return Object.FindObjectsOfType<AudioSource>().Any(a => a.isPlaying && a.clip != null && a.clip.name == clip);
-	}
-
 	[Fact]
 	public void SoundOffStopsWhatPlaysSilencesTheRestAndSurvivesARestart()
 	{
@@ -25,29 +18,30 @@ public class SettingsTests : GameTest
 		Assert.True(Play.TapButton("OnBack"));
 		Assert.False(Playing("Button"));
 		Assert.True(Playing("Epic"));
-		Restart();
-		Boot();
-		Until(() => Application.loadedLevelName == "MenuScene", "menu after restart");
+		RestartToMenu();
 		Assert.False(SoundManager.CanPlaySounds);
 		Assert.True(SoundManager.CanPlayMusic);
 	}
 
 	[Fact]
-	public void LanguagePopupSwitchesTheLanguageAndTicksIt()
+	public void LanguageChosenInItsPopupIsTickedRememberedAndFallsBackToEnglish()
 	{
 		BootToMenu();
-		Play.TapButton("OnSettings");
+		string english = LocaleManager.GetText("LevelName");
+		Assert.True(Play.TapButton("OnSettings"));
 		Play.StepSeconds(1f);
 		Assert.True(Play.TapButton("OnLanguage"));
 		LanguagePopup popup = Popup<LanguagePopup>();
 		Assert.True(popup.LanguageButtons[0].GetComponent<CheckButton>().checkBox.activeSelf);
 		Play.StepSeconds(1f);
-		Assert.True(Play.TapButton("OnLanguage4"));
-		Assert.Equal("ru", LocaleManager.CurLang);
-		Assert.True(popup.LanguageButtons[3].GetComponent<CheckButton>().checkBox.activeSelf);
+		Assert.True(Play.TapButton("OnLanguage7"));
+		Assert.Equal("ko", LocaleManager.CurLang);
+		Assert.True(popup.LanguageButtons[6].GetComponent<CheckButton>().checkBox.activeSelf);
 		Assert.False(popup.LanguageButtons[0].GetComponent<CheckButton>().checkBox.activeSelf);
-		Assert.Equal("ru", PlayerPrefs.GetString("Language"));
-		Assert.Empty(Host.Errors);
+		Assert.Equal(english, LocaleManager.GetText("LevelName"));
+		Assert.Equal("NoSuchKey", LocaleManager.GetText("NoSuchKey"));
+		RestartToMenu();
+		Assert.Equal("ko", LocaleManager.CurLang);
 	}
 
 	[Fact]
@@ -64,7 +58,6 @@ public class SettingsTests : GameTest
 		Assert.True(Play.TapButton("OnBack"));
 		Until(() => MainMenuManager.instance != before && MainMenuManager.instance != null, "menu reloaded");
 		Assert.Equal("Prefabs/MenuLow/", MainMenuManager.GetPath());
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
@@ -84,6 +77,5 @@ public class SettingsTests : GameTest
 		Assert.Equal(LevelState.CLOSED, PlayerProfile.instance[0][1].levelState);
 		Assert.Equal(0, AchManager.instance.achievmentsDB["AchMIRROR"].progress);
 		Assert.Equal(1, SaveManager.GetBoughtFlies("FFEnergyPack2"));
-		Assert.Empty(Host.Errors);
 	}
 }

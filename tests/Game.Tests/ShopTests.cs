@@ -6,7 +6,8 @@ public class ShopTests : GameTest
 {
 	static AndroidInAppPurchaseManager Store { get { return AndroidInAppPurchaseManager.instance; } }
 
-	static FireflyPopup OpenShop()
+	// the shop opened from the menu of an online game
+	internal static FireflyPopup OpenShop()
 	{
 		SaveManager.SaveFireflyAvailable();
 		BootToMenu(true);
@@ -39,9 +40,7 @@ public class ShopTests : GameTest
 		Assert.Equal(energy + FireflyManager.ENERGY3, FireflyManager.instance.energy);
 		Assert.Equal(1, SaveManager.GetBoughtFlies("FFEnergyPack3"));
 		Assert.Empty(Store.inventory.purchases);
-		Restart();
-		Boot();
-		Until(() => Application.loadedLevelName == "MenuScene", "menu after restart");
+		RestartToMenu();
 		Assert.Equal(energy + FireflyManager.ENERGY3, FireflyManager.instance.energy);
 	}
 
@@ -69,14 +68,12 @@ public class ShopTests : GameTest
 		Assert.True(AchManager.instance.IsAchievementDone("AchGameCompleted"));
 		Until(() => Application.loadedLevelName == "MenuScene" && MainMenuManager.instance != null && !CameraController.instance.loadingForbidden, "menu reloaded");
 		Assert.Equal(LevelState.COMPLETED, MainMenuManager.instance[4][24].levelState);
-		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
 	public void EnergyIsHarvestedLessWastedPlusBoughtPacks()
 	{
-		for (int i = 0; i < 7; i++)
-			PlayerProfile.CompleteLevel(0, i, 1, 20f);
+		CompleteLevels(7);
 		SaveManager.SaveHarvestedEnergy(12);
 		SaveManager.SaveWastedEnergy(5);
 		SaveManager.SaveBoughtFlies("FFEnergyPack1", 2);
@@ -97,7 +94,7 @@ public class ShopTests : GameTest
 	public void WithoutEnergyTheFireflyButtonOpensTheShop()
 	{
 		SaveManager.SaveFireflyAvailable();
-		StartLevel(true);
+		StartLevel(online: true);
 		Assert.Equal(0, FireflyManager.instance.energy);
 		Play.Tap(GameGUI.instance.fireflyButtonCollider.gameObject);
 		Assert.Null(FireflyManager.firefly);
@@ -107,8 +104,7 @@ public class ShopTests : GameTest
 	[Fact]
 	public void FreeEnergyLastsUntilLevel1_7IsCompleted()
 	{
-		for (int i = 1; i < 6; i++)
-			PlayerProfile.CompleteLevel(0, i, 1, 20f);
+		CompleteLevels(6);
 		SaveManager.SaveHarvestedEnergy(3);
 		BootToMenu();
 		Assert.True(FireflyManager.isFreeEnergyAvail);

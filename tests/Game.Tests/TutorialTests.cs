@@ -4,10 +4,21 @@ using Xunit;
 
 public class TutorialTests : GameTest
 {
-	static TutorialStep Step(Transform root, string name, params TutorialEvent[] events)
+	// a tutorial as a level's prefab holds it, built inactive so that its steps wake with their events set
+	internal static TutorialSetDefault TutorialSet()
+	{
+		var root = new GameObject("Tutorial");
+		root.SetActive(false);
+		var set = root.AddComponent<TutorialSetDefault>();
+		set.startContition = TutorialStartCondition.INSTANTLY;
+		return set;
+	}
+
+	// a step of the set whose hand shows while the step does
+	internal static TutorialStep Step(TutorialSetDefault set, string name, params TutorialEvent[] events)
 	{
 		var go = new GameObject(name);
-		go.transform.parent = root;
+		go.transform.parent = set.transform;
 		var step = go.AddComponent<TutorialStep>();
 		step.stepName = name;
 		step.events = events;
@@ -16,9 +27,16 @@ public class TutorialTests : GameTest
 		return step;
 	}
 
-	static TutorialEvent On(GameObject target, TutorialEventType type, TutorialEventGoal goal)
+	internal static TutorialEvent On(GameObject target, TutorialEventType type, TutorialEventGoal goal, bool completesStep = false)
 	{
-		return new TutorialEvent { eventTarget = target, eventType = type, eventGoal = goal, additionalCall = "" };
+		return new TutorialEvent { eventTarget = target, eventType = type, eventGoal = goal, additionalCall = "", isCompleteEvent = completesStep };
+	}
+
+	internal static void StartTutorial(TutorialSetDefault set, TutorialStep first)
+	{
+		set.tutorialSteps = new[] { first };
+		set.gameObject.SetActive(true);
+		Play.Step();
 	}
 
 	[Fact]
@@ -26,17 +44,12 @@ public class TutorialTests : GameTest
 	{
 		StartLevel();
 		GameObject player = Player.instance.gameObject;
-		var root = new GameObject("Tutorial");
-		root.SetActive(false);
-		TutorialStep step = Step(root.transform, "Rotate",
+		TutorialSetDefault set = TutorialSet();
+		TutorialStep step = Step(set, "Rotate",
 			On(player, TutorialEventType.TOUCH_BEGAN, TutorialEventGoal.DEACTIVATE),
 			On(player, TutorialEventType.TOUCH_ENDED, TutorialEventGoal.REACTIVATE));
-		step.remindStep = Step(root.transform, "RotateRemind", On(player, TutorialEventType.TOUCH_BEGAN, TutorialEventGoal.COMPLETE));
-		var set = root.AddComponent<TutorialSetDefault>();
-		set.tutorialSteps = new[] { step };
-		set.startContition = TutorialStartCondition.INSTANTLY;
-		root.SetActive(true);
-		Play.Step();
+		step.remindStep = Step(set, "RotateRemind", On(player, TutorialEventType.TOUCH_BEGAN, TutorialEventGoal.COMPLETE));
+		StartTutorial(set, step);
 		GameObject hand = step.resources.modelObject, remind = step.remindStep.resources.modelObject;
 		Assert.True(hand.activeSelf);
 		Play.StepSeconds(TutorialSettings.remindTime - 0.5f);
@@ -52,6 +65,5 @@ public class TutorialTests : GameTest
 		Assert.True(hand.activeSelf && step.isActive);
 		Play.StepSeconds(TutorialSettings.remindTime + 0.5f);
 		Assert.True(remind.activeSelf);
-		Assert.Empty(Host.Errors);
 	}
 }

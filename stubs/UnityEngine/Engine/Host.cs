@@ -21,7 +21,7 @@ namespace UnityEngine
 
 		static readonly List<GameObject> _objects = new List<GameObject>();
 		static readonly List<Component> _pendingAwake = new List<Component>();
-		static readonly List<KeyValuePair<Object, float>> _destroyQueue = new List<KeyValuePair<Object, float>>();
+		static readonly List<Object> _destroyQueue = new List<Object>();
 		static readonly Dictionary<string, Action> _scenes = new Dictionary<string, Action>();
 		static readonly List<string> _sceneOrder = new List<string>();
 		internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
@@ -75,9 +75,8 @@ namespace UnityEngine
 		public static void SetTouches(params Touch[] touches) { _nextTouches = touches ?? new Touch[0]; }
 		public static void PressKey(KeyCode key) { _nextKeys.Add(key); }
 		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
-		public static void LoadScene(string name) { Application.LoadLevel(name); }
 
-		public static void Reset(bool clearSaves = false)
+		public static void Reset(bool clearSaves)
 		{
 			foreach (GameObject go in _objects)
 			{
@@ -128,7 +127,7 @@ namespace UnityEngine
 			{
 				_additiveLoads.Remove(load);
 				Load(load.Key, true);
-				load.Value.Finish();
+				load.Value.progress = 1f;
 			}
 
 			StartPass();
@@ -162,7 +161,7 @@ namespace UnityEngine
 		public static void SendToAll(string message, object value = null)
 		{
 			foreach (Component c in Live())
-				if (c is MonoBehaviour && c.gameObject.activeInHierarchy) Message(c, message, value);
+				if (c is MonoBehaviour && c.gameObject.activeInHierarchy) Message(c, message, value, out _);
 		}
 
 		// ---- scenes
@@ -387,12 +386,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		internal static bool Message(Component c, string name, object arg)
-		{
-			object result;
-			return Message(c, name, arg, out result);
-		}
-
 		internal static bool Message(Component c, string name, object arg, out object result)
 		{
 			result = null;
@@ -405,13 +398,6 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Report(e.InnerException); }
 			catch (ArgumentException e) { Report(e); }
 			return true;
-		}
-
-		internal static object CallForResult(Component c, string name, object arg)
-		{
-			object result;
-			Message(c, name, arg, out result);
-			return result;
 		}
 
 		static MethodInfo FindMethod(Type type, string name, bool preferArg)
@@ -459,7 +445,7 @@ namespace UnityEngine
 				foreach (Invocation i in m.invokes.ToArray())
 				{
 					if (i.time > Time.time || m.destroyed || !m.invokes.Remove(i)) continue;
-					if (!Message(m, i.method, null))
+					if (!Message(m, i.method, null, out _))
 						Debug.LogError("Trying to Invoke method: " + m.GetType().Name + "." + i.method + " couldn't be called.");
 				}
 			}
@@ -523,7 +509,6 @@ namespace UnityEngine
 			if (w is WaitForEndOfFrame) return endOfFrame;
 			if (endOfFrame) return false;
 			if (w is Coroutine other) return other.done;
-			if (w is AsyncOperation op) return op.isDone;
 			if (co.yieldFrame == Time.frameCount) return false;
 			if (w is WaitForSeconds) return Time.time >= co.resumeAt;
 			return true;
@@ -531,20 +516,18 @@ namespace UnityEngine
 
 		// ---- destruction
 
-		internal static void QueueDestroy(Object obj, float t)
+		internal static void QueueDestroy(Object obj)
 		{
-			if (t <= 0f) obj.destroyQueued = true;
-			_destroyQueue.Add(new KeyValuePair<Object, float>(obj, t <= 0f ? float.MinValue : Time.time + t));
+			obj.destroyQueued = true;
+			_destroyQueue.Add(obj);
 		}
 
 		static void RunDestroyQueue()
 		{
-			foreach (KeyValuePair<Object, float> d in _destroyQueue.ToArray())
-			{
-				if (d.Value > Time.time) continue;
-				_destroyQueue.Remove(d);
-				if (d.Key) DestroyNow(d.Key);
-			}
+			Object[] queue = _destroyQueue.ToArray();
+			_destroyQueue.Clear();
+			foreach (Object obj in queue)
+				if (obj) DestroyNow(obj);
 		}
 
 		internal static void DestroyNow(Object obj)
@@ -552,15 +535,12 @@ namespace UnityEngine
 			if (obj.destroyed) return;
 			if (obj is GameObject go)
 			{
-				List<GameObject> all = new List<GameObject>();
-				Collect(go.transform, all);
-				foreach (GameObject g in all)
-					foreach (Component c in g.components.ToArray()) Sleep(c, true);
-				foreach (GameObject g in all)
-					foreach (Component c in g.components.ToArray()) Finish(c);
+				Component[] all = go.GetComponentsInChildren<Component>(true);
+				foreach (Component c in all) Sleep(c, true);
+				foreach (Component c in all) Finish(c);
 				Transform p = go.transform.parentInternal;
 				if (!ReferenceEquals(p, null)) p.children.Remove(go.transform);
-				foreach (GameObject g in all) g.destroyed = true;
+				foreach (Component c in all) c.gameObject.destroyed = true;
 				Changed();
 			}
 			else if (obj is Transform)
@@ -573,12 +553,6 @@ namespace UnityEngine
 				Changed();
 			}
 			else obj.destroyed = true;
-		}
-
-		static void Collect(Transform t, List<GameObject> all)
-		{
-			all.Add(t.gameObject);
-			foreach (Transform c in t.children) Collect(c, all);
 		}
 
 		static void Finish(Component c)

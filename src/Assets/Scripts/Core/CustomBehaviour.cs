@@ -1,5 +1,4 @@
 using UnityEngine;
 
-public class CustomBehaviour : MonoBehaviour
-{
+public class CustomBehaviour : MonoBehaviour {
 }

@@ -1,17 +1,14 @@
 using UnityEngine;
 
-public static class Platform
-{
-	private const string LEVEL_KEY = "HardwareLevel";
+public static class Platform {
+    private const string LEVEL_KEY = "HardwareLevel";
 
-	public static HardwareLevel hardwareLevel
-	{
-		get { return (HardwareLevel)PlayerPrefs.GetInt(LEVEL_KEY, (int)HardwareLevel.HIGH); }
-	}
+    public static HardwareLevel hardwareLevel {
+        get { return (HardwareLevel)PlayerPrefs.GetInt(LEVEL_KEY, (int)HardwareLevel.HIGH); }
+    }
 
-	public static void SetLevel(HardwareLevel level)
-	{
-		PlayerPrefs.SetInt(LEVEL_KEY, (int)level);
-		PlayerPrefs.Save();
-	}
+    public static void SetLevel(HardwareLevel level) {
+        PlayerPrefs.SetInt(LEVEL_KEY, (int)level);
+        PlayerPrefs.Save();
+    }
 }

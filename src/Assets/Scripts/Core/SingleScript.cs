@@ -1,21 +1,17 @@
 using UnityEngine;
 
-public class SingleScript<T> : CustomBehaviour where T : CustomBehaviour
-{
-	private static T _instance;
+public class SingleScript<T> : CustomBehaviour where T : CustomBehaviour {
+    private static T _instance;
 
-	public static T instance
-	{
-		get { return _instance; }
-	}
+    public static T instance {
+        get { return _instance; }
+    }
 
-	public static bool isNull
-	{
-		get { return _instance == null; }
-	}
+    public static bool isNull {
+        get { return _instance == null; }
+    }
 
-	protected void InitialiseInstance()
-	{
-		_instance = this as T;
-	}
+    protected void InitialiseInstance() {
+        _instance = this as T;
+    }
 }

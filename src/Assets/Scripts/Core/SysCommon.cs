@@ -1,8 +1,6 @@
-public static class SysCommon
-{
-	// no Android package manager to ask: the apps open through their web links
-	public static bool IsPackageAppPresent(string package)
-	{
-		return false;
-	}
+public static class SysCommon {
+    // no Android package manager to ask: the apps open through their web links
+    public static bool IsPackageAppPresent(string package) {
+        return false;
+    }
 }

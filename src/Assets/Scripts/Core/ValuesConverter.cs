@@ -1,7 +1,5 @@
-public static class ValuesConverter
-{
-	public static string LevelName(int world, int level)
-	{
-		return world + "-" + level;
-	}
+public static class ValuesConverter {
+    public static string LevelName(int world, int level) {
+        return world + "-" + level;
+    }
 }

@@ -47,20 +47,10 @@ public class AnimationProxy : CustomBehaviour
 		animation.Play(clipName);
 
 		AnimationState state = animation[clipName];
-		switch (mode)
-		{
-			case AnimPlayMode.FORWARD:
-				state.speed = speed;
-				if (!wasPlaying) state.time = 0f;
-				break;
-			case AnimPlayMode.REVERSE:
-				state.speed = -speed;
-				if (!wasPlaying) state.time = state.length;
-				break;
-			default:
-				state.speed = state.speed < 0f ? -speed : speed;
-				break;
-		}
+		bool reverse = mode == AnimPlayMode.REVERSE;
+		state.speed = reverse ? -speed : speed;
+		if (!wasPlaying)
+			state.time = reverse ? state.length : 0f;
 	}
 
 	public void stopPlaying()

@@ -418,7 +418,7 @@ public class GlassObject: BeamReciever
 
     private void PlaySound()
     {
-        if (_objectState == LevelObjectState.ACTIVATED)
+        if (_objectState == LevelObjectState.DEFAULT)
         {
             SoundManager.PlaySound(this, "ObjLightUp", false);
             SoundManager.PlaySound(this, _soundName, false);
@@ -428,7 +428,7 @@ public class GlassObject: BeamReciever
 
     private void StopSound()
     {
-        if (_objectState == LevelObjectState.ACTIVATED)
+        if (_objectState == LevelObjectState.DEFAULT)
         {
             SoundManager.StopSound(this, "ObjLightUp");
             SoundManager.StopSound(this, _soundName);
