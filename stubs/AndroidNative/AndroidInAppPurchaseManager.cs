@@ -1,4 +1,4 @@
-// Stand-in for the Android Native plugin's Google Play billing (AndroidInAppPurchaseManager, its inventory and BillingResult). It answers unpaid: only a test's own call makes a purchase pay or cancel.
+// Stand-in for the Android Native plugin's Google Play billing (AndroidInAppPurchaseManager, its inventory and BillingResult). It answers unpaid: only a test's own call makes a purchase pay or cancel, or gives a product its price (none otherwise).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -55,6 +55,7 @@ public class AndroidInAppPurchaseManager : Singleton<AndroidInAppPurchaseManager
 	public AndroidInventory inventory = new AndroidInventory();
 
 	private List<string> _skus = new List<string>();
+	private Dictionary<string, string> _prices = new Dictionary<string, string>();
 	private bool _isConnected;
 	private Outcome _nextPurchase = Outcome.Fail;
 
@@ -86,7 +87,7 @@ public class AndroidInAppPurchaseManager : Singleton<AndroidInAppPurchaseManager
 			{
 				inventory.products.Clear();
 				foreach (string sku in _skus)
-					inventory.products.Add(new AndroidProduct { SKU = sku, price = string.Empty });
+					inventory.products.Add(new AndroidProduct { SKU = sku, price = _prices.ContainsKey(sku) ? _prices[sku] : string.Empty });
 				result = new BillingResult(RESPONSE_OK, "Inventory refresh successful.");
 			}
 			dispatch("on_retrieve_produc_finished", result);
@@ -149,5 +150,10 @@ public class AndroidInAppPurchaseManager : Singleton<AndroidInAppPurchaseManager
 	public void TestCancelNextPurchase()
 	{
 		_nextPurchase = Outcome.Cancel;
+	}
+
+	public void TestSetStorePrice(string SKU, string price)
+	{
+		_prices[SKU] = price;
 	}
 }

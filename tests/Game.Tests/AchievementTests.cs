@@ -1,4 +1,4 @@
-// Achievements (J12): cumulative progress, done once, per-object counting, the splash queue and "everything".
+// Achievements (J12): cumulative progress, done once, per-object counting, the splash queue, "everything" and the Google Play sign-in.
 using UnityEngine;
 using Xunit;
 
@@ -65,5 +65,28 @@ public class AchievementTests : GameTest
 		}
 		Assert.True(AchManager.instance.IsAchievementDone("AchEverything"));
 		Assert.Equal(all.Length, AchManager.instance.doneAchievements.Length);
+	}
+
+	// the list's Google Play button opens the sign-in; once the player is in, what was done offline is sent to the service
+	[Fact]
+	public void GoogleSignInFailsOfflineAndOnceConnectedReportsLocallyDoneAchievements()
+	{
+		BootToMenu(true);
+		AchManager.instance.AchievementDone("AchWorldCompleted0");
+		string id = AchManager.instance.achievmentsDB["AchWorldCompleted0"].id;
+		GooglePlayManager.instance.achievements[id] = new GPAchievement { id = id };
+		Assert.True(Play.TapButton("OnGameCenter"));
+		Assert.True(Play.TapButton("OnAch"));
+		Assert.IsType<GooglePopup>(PopupManager.instance.currentPopup);
+		Host.Reachability = NetworkReachability.NotReachable;
+		Assert.True(Play.TapButton("OnGPlus"));
+		Assert.IsType<FailPopup>(PopupManager.instance.currentPopup);
+		Assert.True(Play.TapButton("OnOK"));
+		Host.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Assert.True(Play.TapButton("OnGPlus"));
+		GooglePlayConnection.instance.TestConnectPlayer();
+		Play.StepSeconds(0.5f);
+		Assert.IsType<AchievmentsPopup>(PopupManager.instance.currentPopup);
+		Assert.Equal(GPAchievementState.STATE_UNLOCKED, GooglePlayManager.instance.achievements[id].state);
 	}
 }

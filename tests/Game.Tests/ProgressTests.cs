@@ -1,4 +1,4 @@
-// Saved progress, level completion and score: the rules J1, J3 and J7 rest on.
+// Saved progress, level completion and score: the rules J1, J3, J7 and J16 (sharing, leaderboard) rest on.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -90,18 +90,24 @@ public class FinishTests : GameTest
 		Assert.Equal(1f, SaveManager.GetTimeForLevel(0, 0));
 	}
 
-	[Fact]
-	public void FinishingAWorldsLastLevelCelebratesItAndMovesOnToTheNextWorld()
+	// 1-25 won, back to the menu, where world 1's completion is shown
+	static void CompleteWorld1(bool online = false)
 	{
 		CompleteLevels(24);
-		StartLevel(24);
+		StartLevel(24, online: online);
 		FinishLevel();
 		Play.StepSeconds(1f);
 		Assert.True(Play.TapButton("OnMenu"));
 		Until(() => Popup<CompletePopup>() != null, "world completion in the menu", 15f);
+		Play.StepSeconds(1f);
+	}
+
+	[Fact]
+	public void FinishingAWorldsLastLevelCelebratesItAndMovesOnToTheNextWorld()
+	{
+		CompleteWorld1();
 		Assert.Equal(LocaleManager.GetText("World1Name"), Popup<CompletePopup>().titleLabel.text);
 		Assert.True(PlayerProfile.IsWorldComplited(0));
-		Play.StepSeconds(1f);
 		Assert.True(Play.TapButton("OnFacebook"));
 		Assert.Equal(LocaleManager.GetText("FacebookFail"), Popup<FailPopup>().titleText.text);
 		Play.StepSeconds(1f);
@@ -110,5 +116,33 @@ public class FinishTests : GameTest
 		Assert.True(Play.TapButton("OnOK"));
 		Until(() => CSCompleteWorld.worldCompleted == OpenWorld.NONE && InputManager.instance.isEnabled, "moved on", 10f);
 		Assert.Equal(1, MainMenuManager.instance.currentWorldNum);
+	}
+
+	[Fact]
+	public void SharingACompletedWorldOnFacebookAsksForLoginFirstThenPostsItsLink()
+	{
+		CompleteWorld1(true);
+		SPFacebook fb = SPFacebook.instance;
+		Assert.True(Play.TapButton("OnFacebook"));
+		Assert.Single(fb.loginRequests);
+		Assert.Empty(fb.postedLinks);
+		fb.TestLogIn();
+		Assert.True(Play.TapButton("OnFacebook"));
+		Assert.Equal(new[] { SocialManager.FB_LINK }, fb.postedLinks);
+	}
+
+	// signed in to Google Play during a level, a better world score is submitted to the world's board after the win
+	[Fact]
+	public void WinSubmitsTheBetterWorldScoreToItsLoadedLeaderboard()
+	{
+		StartLevel(1, online: true);
+		GooglePlayManager.instance.TestAddLeaderBoard("LEADERBOARD_ID_1");
+		GooglePlayConnection.instance.TestConnectPlayer();
+		Play.Step();
+		GPScore best = GooglePlayManager.instance.GetLeaderBoard("LEADERBOARD_ID_1").GetCurrentPlayerScore(GPBoardTimeSpan.ALL_TIME, GPCollectionType.GLOBAL);
+		long before = best.score;
+		FinishLevel();
+		Until(() => best.score > before, "the new world score submitted", 20f);
+		Assert.Equal(ScoreManager.instance[0].curScore, best.score);
 	}
 }

@@ -1,4 +1,5 @@
 // Purchases (J10) and fireflies' energy (J9) through the billing stand-in, which pays only when a test says so.
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -11,10 +12,29 @@ public class ShopTests : GameTest
 	{
 		SaveManager.SaveFireflyAvailable();
 		BootToMenu(true);
+		return TapShop();
+	}
+
+	static FireflyPopup TapShop()
+	{
 		Play.StepSeconds(0.5f);
 		Assert.True(Play.TapButton("OnFirefly"));
 		Play.StepSeconds(0.5f);
-		return Popup<FireflyPopup>();
+		return Object.FindObjectOfType<FireflyPopup>();
+	}
+
+	[Fact]
+	public void StorePricesAreShownAndSavedForTheShopOffline()
+	{
+		SaveManager.SaveFireflyAvailable();
+		BootToMenu(true);
+		string[] prices = { "$0.99", "$1.99", "$3.99", "$7.99" };
+		for (int i = 0; i < 4; i++)
+			Store.TestSetStorePrice(PurchaseManager.purchaseItems["FFEnergyPack" + (i + 1)].id, prices[i]);
+		Assert.Equal(prices, TapShop().prices.Select(p => p.text));
+		RestartToMenu();
+		Assert.Equal(prices, TapShop().prices.Select(p => p.text));
+		Assert.Equal("$7.99", SaveManager.GetPrice("FFEnergyPack4"));
 	}
 
 	[Fact]
