@@ -8,5 +8,7 @@ namespace UnityEngine
 		public static void Log(object message) { Console.WriteLine(message); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
+		// errors the engine itself detects are also recorded for the host
+		internal static void LogEngineError(object message) { Host.Errors.Add(message.ToString()); LogError(message); }
 	}
 }

@@ -98,7 +98,7 @@ namespace UnityEngine
 				foreach (Component c in components.ToArray())
 					if (!c.destroyed && c is MonoBehaviour) received |= Host.Message(c, methodName, value, out _);
 			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+				Debug.LogEngineError("SendMessage " + methodName + " has no receiver!");
 		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }

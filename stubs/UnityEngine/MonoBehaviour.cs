@@ -15,7 +15,7 @@ namespace UnityEngine
 			object result;
 			Host.Message(this, methodName, null, out result);
 			IEnumerator routine = result as IEnumerator;
-			if (routine == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+			if (routine == null) { Debug.LogEngineError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			return Host.StartCoroutine(this, routine, methodName);
 		}
 		public void StopCoroutine(string methodName)

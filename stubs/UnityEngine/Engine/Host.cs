@@ -196,7 +196,7 @@ namespace UnityEngine
 			Action build;
 			if (!_scenes.TryGetValue(name, out build))
 			{
-				Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+				Debug.LogEngineError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
 				return;
 			}
 			bool first = Application.loadedLevelName == "";
@@ -446,7 +446,7 @@ namespace UnityEngine
 				{
 					if (i.time > Time.time || m.destroyed || !m.invokes.Remove(i)) continue;
 					if (!Message(m, i.method, null, out _))
-						Debug.LogError("Trying to Invoke method: " + m.GetType().Name + "." + i.method + " couldn't be called.");
+						Debug.LogEngineError("Trying to Invoke method: " + m.GetType().Name + "." + i.method + " couldn't be called.");
 				}
 			}
 		}
@@ -457,7 +457,7 @@ namespace UnityEngine
 		{
 			if (!owner.gameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+				Debug.LogEngineError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
 			Coroutine co = new Coroutine(owner, routine, methodName);
@@ -544,7 +544,7 @@ namespace UnityEngine
 				Changed();
 			}
 			else if (obj is Transform)
-				Debug.LogError("Destroying the transform component is not allowed.");
+				Debug.LogEngineError("Destroying the transform component is not allowed.");
 			else if (obj is Component comp)
 			{
 				Sleep(comp, true);
