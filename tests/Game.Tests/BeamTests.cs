@@ -1,4 +1,4 @@
-// Beams (J6) on level 1-1: colour shields, lenses, the collector, the hoarder and the black hole.
+// Beams (J6) on level 1-1: colour shields, lenses, the collector, the hoarder, the black hole and energy.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -191,5 +191,29 @@ public class BeamTests : GameTest
 		Vector3 bent = passing.reflection.direction;
 		Assert.True(bent.z < -0.05f, "bent towards the hole: " + bent);
 		Assert.True(Vector3.Angle(Vector3.right, bent) > 5f);
+	}
+
+	// the energy's model, with its animation, below the object, as EnergyObject hides the model once lit
+	[Fact]
+	public void LitEnergyFliesToTheSpawnerAndIsHarvested()
+	{
+		StartLevel(7, level =>
+		{
+			EnergyObject placed = Place<EnergyObject>(level, "Energy");
+			placed.transform.position = (Scenes.PlayerPos + Scenes.MirrorPos) * 0.5f;
+			placed.animProxy = Proxy(Go("Model", placed.transform), "ActivateHandler", "born");
+			placed.rayCastCollider = Box(Go("Body", placed.transform, 0f, 30f, 0f), 60f, 60f, 60f);
+			placed.rayCastCollider.gameObject.AddComponent<BeamRecieverHolder>().reciever = placed;
+			placed.overrideEnergy = true;
+			placed.energyAmount = 3;
+			Wire(placed);
+		});
+		EnergyObject energy = Object.FindObjectOfType<EnergyObject>();
+		Transform flight = energy.moveParticles.transform;
+		Play.AimAtMirror();
+		Until(() => !energy, "the energy flies to the spawner and goes");
+		Assert.True((FireflyManager.spawner.transform.position - flight.position).magnitude <= 0.1f);
+		Assert.Equal(3, FireflyManager.instance.energy);
+		Assert.True(SaveManager.GetEnergyState(0, 7));
 	}
 }

@@ -57,4 +57,32 @@ public class AnimationProxy : CustomBehaviour
 	{
 		animation.Stop();
 	}
+
+	// clip-end events reach the animated model; a model below its level object hands them on
+	private LevelObject levelObject
+	{
+		get
+		{
+			if (GetComponent<LevelObject>() != null)
+				return null;
+			for (Transform parent = transform.parent; parent != null; parent = parent.parent)
+				if (parent.GetComponent<LevelObject>() != null)
+					return parent.GetComponent<LevelObject>();
+			return null;
+		}
+	}
+
+	private void ActivateHandler()
+	{
+		LevelObject owner = levelObject;
+		if (owner != null)
+			owner.ActivateHandler();
+	}
+
+	private void DeactivateHandler()
+	{
+		LevelObject owner = levelObject;
+		if (owner != null)
+			owner.DeactivateHandler();
+	}
 }
