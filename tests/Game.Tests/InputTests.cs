@@ -1,4 +1,5 @@
-// Input (J5): a tap against a drag or a long press, GUI buttons acting on the same button, the back key per scene.
+// Input (J5): a tap against a drag or a long press, GUI buttons acting on the same button, the back key per scene,
+// rotation within limits.
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -120,5 +121,29 @@ public class InputTests : GameTest
 		Back();
 		Assert.IsType<MainMenuPopup>(PopupManager.instance.currentPopup);
 		Assert.False(Host.QuitRequested);
+	}
+
+	// a lit mirror turns so that it reflects the beam towards the finger, within its limits around its start angle
+	[Fact]
+	public void TurnedMirrorFollowsADragWithinItsLimits()
+	{
+		StartLevel(change: level =>
+		{
+			MirrorObject placed = level.GetComponentInChildren<MirrorObject>();
+			placed.transform.localRotation = Quaternion.Euler(0f, 150f, 0f);
+			ControlProxy control = placed.GetComponent<ControlProxy>();
+			control.controlCaps = ControlType.ROTATION;
+			control.downLimits = -30f;
+			control.upLimits = 30f;
+		});
+		Transform mirror = Object.FindObjectOfType<MirrorObject>().transform;
+		Play.AimAtMirror();
+		Until(() => Object.FindObjectOfType<MirrorObject>().objectState == LevelObjectState.ACTIVATED, "the mirror is lit");
+		Play.Drag(Scenes.MirrorAim, Scenes.MirrorAim + Vector3.forward * 100f, 1);
+		Assert.InRange(mirror.localRotation.eulerAngles.y, 152f, 170f);
+		Play.Drag(Scenes.MirrorAim, Scenes.MirrorAim + Vector3.right * 100f);
+		Assert.Equal(180f, mirror.localRotation.eulerAngles.y, 2);
+		Play.Drag(Scenes.MirrorAim, Scenes.MirrorAim + Vector3.back * 100f);
+		Assert.Equal(120f, mirror.localRotation.eulerAngles.y, 2);
 	}
 }

@@ -147,7 +147,7 @@ public class ControlProxy : InputListener
 		if(controlCaps == ControlType.ROTATION)
 		{
 			_initialRot = rotateTarget.localRotation.eulerAngles;
-			_currentRot = _initialRot.y;
+			_currentRot = 0f;
 		}
 		else if(controlCaps == ControlType.MOVING)
 		{
