@@ -24,10 +24,9 @@ public class SettingsTests : GameTest
 	}
 
 	[Fact]
-	public void LanguageChosenInItsPopupIsTickedRememberedAndFallsBackToEnglish()
+	public void LanguageChosenInItsPopupIsTickedRememberedAndShown()
 	{
 		BootToMenu();
-		string english = LocaleManager.GetText("LevelName");
 		Assert.True(Play.TapButton("OnSettings"));
 		Play.StepSeconds(1f);
 		Assert.True(Play.TapButton("OnLanguage"));
@@ -38,10 +37,13 @@ public class SettingsTests : GameTest
 		Assert.Equal("ko", LocaleManager.CurLang);
 		Assert.True(popup.LanguageButtons[6].GetComponent<CheckButton>().checkBox.activeSelf);
 		Assert.False(popup.LanguageButtons[0].GetComponent<CheckButton>().checkBox.activeSelf);
-		Assert.Equal(english, LocaleManager.GetText("LevelName"));
 		Assert.Equal("NoSuchKey", LocaleManager.GetText("NoSuchKey"));
 		RestartToMenu();
 		Assert.Equal("ko", LocaleManager.CurLang);
+		Assert.True(Play.TapButton("OnSettings"));
+		Play.StepSeconds(1f);
+		Assert.True(Play.TapButton("OnQuality"));
+		Assert.Equal("그래픽 품질", Popup<QualityPopup>().text.text);
 	}
 
 	[Fact]
