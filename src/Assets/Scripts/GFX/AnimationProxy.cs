@@ -66,8 +66,11 @@ public class AnimationProxy : CustomBehaviour
 			if (GetComponent<LevelObject>() != null)
 				return null;
 			for (Transform parent = transform.parent; parent != null; parent = parent.parent)
-				if (parent.GetComponent<LevelObject>() != null)
-					return parent.GetComponent<LevelObject>();
+			{
+				LevelObject found = parent.GetComponent<LevelObject>();
+				if (found != null)
+					return found;
+			}
 			return null;
 		}
 	}
