@@ -128,6 +128,8 @@ public class GameManager : SingleScript<GameManager>
 			
 			if (Time.time - _remindForceStart >= REMIND_FORCE_TIME)
 			{
+				SingleScript<GameGUI>.instance.ShowReminder();
+
 				_remindForceStart = Time.time;
 				_remindControlsStart = Time.time;
 			}

@@ -86,7 +86,8 @@ public class AchievementTests : GameTest
 		Assert.True(Play.TapButton("OnGPlus"));
 		GooglePlayConnection.instance.TestConnectPlayer();
 		Play.StepSeconds(0.5f);
-		Assert.IsType<AchievmentsPopup>(PopupManager.instance.currentPopup);
+		AchievmentsPopup list = Assert.IsType<AchievmentsPopup>(PopupManager.instance.currentPopup);
 		Assert.Equal(GPAchievementState.STATE_UNLOCKED, GooglePlayManager.instance.achievements[id].state);
+		Assert.Equal(AchManager.instance.allAchievments.Length, list.parent.childCount);
 	}
 }

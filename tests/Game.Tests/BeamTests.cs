@@ -191,6 +191,60 @@ public class BeamTests : GameTest
 		Vector3 bent = passing.reflection.direction;
 		Assert.True(bent.z < -0.05f, "bent towards the hole: " + bent);
 		Assert.True(Vector3.Angle(Vector3.right, bent) > 5f);
+		// a beam grazing the edge of the hole's pull leaves it after its first step, from where it left
+		BeamObject grazing = Shoot(new Vector3(-300f, 30f, -250f + 69.99f), Vector3.right);
+		Play.StepSeconds(0.5f);
+		Assert.Same(hole, grazing.targetObject);
+		Assert.True((grazing.reflection.origin - new Vector3(2.8f, 30f, -180f)).magnitude < 0.5f, "leaves past the edge: " + grazing.reflection.origin);
+		Assert.True(Vector3.Angle(Vector3.right, grazing.reflection.direction) < 1f);
+	}
+
+	// a mirror turned in the level reflects off the surface it turned to
+	[Fact]
+	public void TurnedMirrorReflectsOffItsTurnedSurface()
+	{
+		StartLevel(change: level => level.GetComponentInChildren<MirrorObject>().transform.rotation = Quaternion.Euler(0f, 90f, 0f));
+		MirrorObject mirror = Object.FindObjectOfType<MirrorObject>();
+		BeamObject beam = Shoot(new Vector3(300f, 30f, 0f), Vector3.left);
+		Until(() => beam.reflection != null, "the turned mirror reflects");
+		Assert.Same(mirror, beam.targetObject);
+		Assert.True(Vector3.Angle(Vector3.right, beam.reflection.direction) < 1f);
+	}
+
+	static Vector3 Centre(MeshFilter node)
+	{
+		Vector3[] v = node.mesh.vertices;
+		return v.Aggregate(Vector3.zero, (a, b) => a + b) / v.Length;
+	}
+
+	// a minigame jumper lit while idle jumps on, its halo glowing and following it until it idles again
+	[Fact]
+	public void LitJumperJumpsWithItsHaloFollowing()
+	{
+		StartLevel(change: level =>
+		{
+			JumperController placed = Place<JumperController>(level, "Jumper");
+			placed.anim = Anim(placed.gameObject);
+			for (int i = 0; i < 9; i++)
+				placed.anim.AddClip(Clip("jump" + i / 3 + "-" + i % 3, 0.6f), "jump" + i / 3 + "-" + i % 3);
+			Box(Go("Body", placed.transform, 0f, 30f, 0f), 60f, 60f, 60f).gameObject.AddComponent<BeamRecieverHolder>().reciever = placed;
+			Wire(placed);
+		});
+		JumperController jumper = Object.FindObjectOfType<JumperController>();
+		MeshFilter halo = Object.FindObjectsOfType<MeshFilter>().Where(f => f.name == "HALORenderNode")
+			.OrderBy(f => (Centre(f) - jumper.transform.position).magnitude).First();
+		Shoot(new Vector3(-300f, 30f, -250f), Vector3.right);
+		Play.StepSeconds(0.3f);
+		Vector3 before = Centre(halo);
+		jumper.transform.position += Vector3.right * 50f;
+		Play.Step();
+		Assert.Equal(50f, (Centre(halo) - before).x, 1);
+		Assert.True(jumper.anim.isPlaying && !jumper.anim.IsPlaying("idle0"));
+		Play.StepSeconds(0.5f);
+		Vector3 v0 = halo.mesh.vertices[0], v1 = halo.mesh.vertices[1];
+		Assert.True((v1 - v0).magnitude > 150f, "glows up through the jump");
+		Play.StepSeconds(4f);
+		Assert.Equal(100f, (halo.mesh.vertices[1] - halo.mesh.vertices[0]).magnitude, 1);
 	}
 
 	// the energy's model, with its animation, below the object, as EnergyObject hides the model once lit

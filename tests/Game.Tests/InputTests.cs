@@ -146,4 +146,61 @@ public class InputTests : GameTest
 		Play.Drag(Scenes.MirrorAim, Scenes.MirrorAim + Vector3.back * 100f);
 		Assert.Equal(120f, mirror.localRotation.eulerAngles.y, 2);
 	}
+
+	// a gamepad's stick pushed up turns the player's beam, recast every frame, up the screen
+	[Fact]
+	public void StickTurnsThePlayerTowardsItsDirection()
+	{
+		StartLevel();
+		Play.AimAtMirror();
+		ControlProxy control = Player.instance.GetComponent<ControlProxy>();
+		for (int i = 0; i < 90; i++)
+		{
+			control.GamepadToTouchControl(Vector2.up);
+			Player.instance.initialBeam.Act();
+			Play.Step();
+		}
+		Vector3 beam = Player.instance.initialBeam.direction;
+		Assert.True(Vector3.Angle(Vector3.forward, new Vector3(beam.x, 0f, beam.z)) < 10f, "beam " + beam);
+	}
+
+	// a lit mirror on rails shorter than one segment grows its rails and then moves along them
+	[Fact]
+	public void ShortRailsGrowAndLetTheLitMirrorMove()
+	{
+		StartLevel(change: level =>
+		{
+			MirrorObject placed = level.GetComponentInChildren<MirrorObject>();
+			ControlProxy control = placed.GetComponent<ControlProxy>();
+			control.controlCaps = ControlType.MOVING;
+			control.waypoints = new[] { Build.Child<WaypointProxy>(level.transform, "WP0", -15f), Build.Child<WaypointProxy>(level.transform, "WP1", 15f) };
+			control.RightWPIndex = 1;
+			placed.gameObject.AddComponent<MovingRailsProxy>()._pathSegmentGO = Build.Go("RailSegment", level.transform).transform;
+		});
+		Transform mirror = Object.FindObjectOfType<MirrorObject>().transform;
+		Play.AimAtMirror();
+		Until(() => Object.FindObjectOfType<MirrorObject>().objectState == LevelObjectState.ACTIVATED, "the mirror is lit");
+		Play.StepSeconds(1f);
+		Assert.False(mirror.GetComponent<MovingRailsProxy>().isInMotion);
+		Play.Drag(Scenes.MirrorAim, Scenes.MirrorAim + Vector3.right * 40f);
+		Assert.Equal(15f, mirror.position.x, 1);
+	}
+
+	// touches put the reminder off, but not past the forced one
+	[Fact]
+	public void TouchesPutOffTheReminderButNotPastTheForcedOne()
+	{
+		StartLevel();
+		Play.Tap(Scenes.PlayerPos + Vector3.up * 30f);
+		int shownAt = -1;
+		for (int s = 0; s < 110 && shownAt < 0; s++)
+		{
+			if (s % 10 == 0)
+				Play.Tap(new Vector3(0f, 0f, 300f));
+			Play.StepSeconds(1f);
+			if (GameGUI.instance.reminder.activeSelf)
+				shownAt = s;
+		}
+		Assert.InRange(shownAt, 95, 105);
+	}
 }

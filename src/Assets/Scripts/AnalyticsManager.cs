@@ -118,7 +118,7 @@ public static class AnalyticsManager
 
 	static public void LogPurchaseTrying(string purchaseID, string buyFrom)
 	{
-		Dictionary<string, string> args = new Dictionary<string, string> { {"PurchaseID", purchaseID} };
+		Dictionary<string, string> args = new Dictionary<string, string> { {"PurchaseID", purchaseID}, {"BuyFrom", buyFrom} };
 		_logWithArgsImpl("Try to purchase item from", args);
 	}
 

@@ -11,6 +11,7 @@ public class CombinerPoolProxy : CustomBehaviour, IPoolable
 
 	public void ResetForPool()
 	{
+		Destroy(Filter.sharedMesh);
 		Filter.sharedMesh = null;
 	}
 }

@@ -41,7 +41,10 @@ public abstract class RenderNode
 		_mesh = new Mesh();
 		_rendGameObject.AddComponent<MeshFilter>().mesh = _mesh;
 		_renderer = _rendGameObject.AddComponent<MeshRenderer>();
-		_renderer.sharedMaterial = material != null ? material : new Material(Shader.Find(NODE_SHADER));
+		if (material != null)
+			_renderer.sharedMaterial = material;
+		else
+			_renderer.material = new Material(Shader.Find(NODE_SHADER));
 	}
 
 	public GameObject gameObject
@@ -112,6 +115,10 @@ public abstract class RenderNode
 	public void CleanUp()
 	{
 		if (_rendGameObject != null)
+		{
+			Object.Destroy(_renderer.material);
+			Object.Destroy(_mesh);
 			Object.Destroy(_rendGameObject);
+		}
 	}
 }

@@ -90,7 +90,7 @@ public class SplineRenderNode : RenderNode
 			totalLenth += lengths[i];
 		}
 		var periodFactor = totalLenth / _splineWidth * _uvBaseVerticalLimits.y; 
-		var periodicity = periodFactor / Mathf.Round(periodFactor);
+		var periodicity = periodFactor / Mathf.Max(1f, Mathf.Round(periodFactor));
 
 		// calculate verts, inds and uvs
 		for (var vert_i = 0; vert_i < (_shapeLen - 1); vert_i++)

@@ -40,6 +40,7 @@ public class SuperOptimizer : SingleScript<SuperOptimizer>
         }
 		_combiners.Clear();
 		_combineInstances.Clear();
+		var bakedMeshes = new List<Mesh>();
 
 		for (var i = 0; i < _levelObjects.Count; i++)
 		{
@@ -65,9 +66,10 @@ public class SuperOptimizer : SingleScript<SuperOptimizer>
 				var skinned = _levelObjects[i].GetComponent<SkinnedMeshRenderer>();
 				combine.transform = _levelObjects[i].transform.worldToLocalMatrix;
 				combine.transform = combine.transform.inverse;
-				combine.mesh = new Mesh();
 				if(skinned != null)
 				{
+					combine.mesh = new Mesh();
+					bakedMeshes.Add(combine.mesh);
 					skinned.BakeMesh(combine.mesh);
 					if (!_combineInstances.ContainsKey(skinned.sharedMaterial))
 					{
@@ -109,6 +111,8 @@ public class SuperOptimizer : SingleScript<SuperOptimizer>
 				_combiners.Add(proxy);
 			}
 		}
+		foreach (var baked in bakedMeshes)
+			Destroy(baked);
     }
 
 	private void LateUpdate()

@@ -10,10 +10,10 @@ public class AdvancedTweener : UITweener
 		transform.localPosition = from * (1f - factor) + to * factor;
 	}
 
-	static public TweenPosition Begin (GameObject go, float duration, Vector3 pos, GameObject target, string method)
+	static public AdvancedTweener Begin (GameObject go, float duration, Vector3 pos, GameObject target, string method)
 	{
-		TweenPosition comp = UITweener.Begin<TweenPosition>(go, duration);
-		comp.from = comp.position;
+		AdvancedTweener comp = UITweener.Begin<AdvancedTweener>(go, duration);
+		comp.from = go.transform.localPosition;
 		comp.to = pos;
 		comp.eventReceiver = target;
 		comp.callWhenFinished = method;

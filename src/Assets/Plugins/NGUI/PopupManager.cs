@@ -132,6 +132,8 @@ public class PopupManager : NonScriptableSingleton<PopupManager>
 			_activePopups.RemoveAt(0);
 			popup.Close(false);
 
+			if (_activePopups.Count == 0 && PopupFirstShownEvent != null)
+				PopupFirstShownEvent(false);
 		}
 	}
 

@@ -529,7 +529,7 @@ public class ControlProxy : InputListener
 				}
 
 		float magnitude = direction.magnitude < 1? direction.magnitude : 1.0f;
-		Vector3 rotated = Vector3.RotateTowards(sourceVector, direction.normalized, Mathf.Deg2Rad * TURN_RATE_MAX * Mathf.Pow(magnitude,3) * Time.deltaTime, 1.0f);
+		Vector3 rotated = Vector3.RotateTowards(sourceVector, new Vector3(direction.x, 0f, direction.y).normalized, Mathf.Deg2Rad * TURN_RATE_MAX * Mathf.Pow(magnitude,3) * Time.deltaTime, 1.0f);
 		rotated = Vector3.SmoothDamp(sourceVector, rotated, ref _rotationVelosity, 0.1f);
 
 

@@ -20,7 +20,7 @@ public static class Extensions {
 
     public static string GetTimeStringFromSeconds(this float seconds) {
         int total = (int)seconds;
-        return total / 60 + ":" + total % 60;
+        return total / 60 + ":" + (total % 60).ToString("00");
     }
 
     public static iPhoneTouch ToEmulTouch(this Touch touch) {

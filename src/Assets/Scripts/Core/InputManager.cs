@@ -277,6 +277,10 @@ public class InputManager : SingleScript<InputManager> {
             iPhoneTouch tyc = Input.touches[0].ToEmulTouch(_prevTouchPos[0]);
 
             if(tyc.phase == iPhoneTouchPhase.Began) {
+                _hasMoved = false;
+                _startTime = DateTime.Now;
+                _startTouch = tyc.position;
+
                 if(Physics.Raycast(cam.ScreenPointToRay(tyc.position), out _hitInfo, Mathf.Infinity, Layers.TOUCH_COLLIDER_MASK)) {
                     InputListenerHolder holder = _hitInfo.collider.gameObject.GetComponent<InputListenerHolder>();
 
@@ -352,7 +356,7 @@ public class InputManager : SingleScript<InputManager> {
     }
 
     void Verify(iPhoneTouch tyc) {
-        if(!_hasMoved) _hasMoved = ((DateTime.Now - _startTime).Milliseconds > SINGLE_TOUCH_TIME) || ((tyc.position - _startTouch).magnitude > SINGLE_TOUCH_LEN);
+        if(!_hasMoved) _hasMoved = ((DateTime.Now - _startTime).TotalMilliseconds > SINGLE_TOUCH_TIME) || ((tyc.position - _startTouch).magnitude > SINGLE_TOUCH_LEN);
     }
     #endregion
 }

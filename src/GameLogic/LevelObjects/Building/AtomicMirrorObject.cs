@@ -58,7 +58,7 @@ public class MirrorObject : BeamReciever
     //
     public bool IsTrueSurface(string colliderName, Vector3 normal)
     {
-        Vector3 surfNormal = reflSurf.transform.TransformDirection(reflSurf.transform.forward);
+        Vector3 surfNormal = reflSurf.transform.forward;
         return (colliderName == "ReflectingSurface" && MathExt.CompareVectorsAngle(normal, surfNormal, ANGLE_ACCURACY_DEG));
     }
 
@@ -177,7 +177,7 @@ public class MirrorObject : BeamReciever
 
     void SparksPlay()
     {
-        if (sparksForvard == null && sparksVzad == null) return;
+        if (sparksForvard == null || sparksVzad == null) return;
         
         if (_objectState == LevelObjectState.DEFAULT)        
         {
@@ -189,7 +189,7 @@ public class MirrorObject : BeamReciever
 
     void SparksReversePlay()
     {
-        if (sparksForvard == null && sparksVzad == null) return;
+        if (sparksForvard == null || sparksVzad == null) return;
         
         if (_objectState == LevelObjectState.DEFAULT)        
         {

@@ -194,7 +194,7 @@ public class BlackHoleObject : BeamReciever {
 
         List<Vector3> trajectory = _dictBeamInfos[beam].points;
         int length = trajectory.Count;
-        if(length > 2) {
+        if(length > 1) {
             beam.reflection.SetOrigin(trajectory[length - 1]);
             beam.reflection.SetDirection(trajectory[length - 1] - trajectory[length - 2]);
             beam.reflection.Act();

@@ -350,7 +350,7 @@ public class MovingRailsProxy : CustomBehaviour
         int startIndex = stack.startIndex;
         int expandedCount = 0;
 
-        while (expandedCount <= startIndex)
+        while (expandedCount <= startIndex && startIndex < stack.length)
         {
             int curIndex = startIndex - expandedCount;
             if (curIndex == stack.length - 1)

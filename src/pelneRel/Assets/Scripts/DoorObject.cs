@@ -39,7 +39,7 @@ public class DoorObject: ButtonTarget
         {
             _haloProxy.GlowDown();
             animModel.playClip("open", AnimPlayMode.REVERSE);
-            SoundManager.StopSound(this, "DoorClose");
+            SoundManager.PlaySound(this, "DoorClose", false);
         }
 
         StartCoroutine(WhileOpening());

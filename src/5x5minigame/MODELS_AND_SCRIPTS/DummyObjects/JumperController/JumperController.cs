@@ -73,7 +73,7 @@ public class JumperController : BeamReciever
 
     private System.Collections.IEnumerator MoveHalo()
     {
-        while (isIdle)
+        while (!isIdle)
         {
             _haloProxy.UpdatePosition(transform.position);
             yield return null;

@@ -34,6 +34,7 @@ public class TutorialStep : MonoBehaviour
 	{
 		if (isActive) return;
 
+		CancelInvoke("_hideResources");
 		if (resources.showDelay == 0)
 		{
 			_showResources();
@@ -66,7 +67,9 @@ public class TutorialStep : MonoBehaviour
 	
 	public void HideInstantly()
 	{
+		CancelInvoke("_showResources");
 		_hideResources();
+		_isActive = false;
 	}
 
 	public void SetCustomTarget(GameObject target)

@@ -55,8 +55,8 @@ public class StarController : LevelObject
             }
 
             _prevFrameActive = _thisFrameActive;
-            _thisFrameActive = false;
         }
+        _thisFrameActive = false;
 	}
 
 	public void PlayTracerParticles(bool state)

@@ -42,7 +42,7 @@ public static class iPhoneInput {
     public static iPhoneOrientation orientation;
 
     public static iPhoneTouch GetTouch(int index) {
-        return touches[0];
+        return touches[index];
     }
 }
 

@@ -100,6 +100,8 @@ public class TutorialSetBase : SingleScript<TutorialSetBase>
             {
                 _currentStep.Hide();
                 _currentStep.UnlinkEvents();
+                if (_currentStep.remindStep != null)
+                    _currentStep.remindStep.UnlinkEvents();
                 if (_currentStep.resources.hideDelay != 0f)
                     _delayedPrevStep = _currentStep;
 

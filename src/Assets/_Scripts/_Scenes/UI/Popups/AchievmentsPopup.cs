@@ -41,6 +41,8 @@ public class AchievmentsPopup : PopupBase
         Singleton<GooglePlayManager>.instance.removeEventListener("achievement_updated", Recreate);
         _removed = true;
 
+        foreach (AchievmentButton button in parent.GetComponentsInChildren<AchievmentButton>())
+            Destroy(button.gameObject);
         Configure();
     }
 
