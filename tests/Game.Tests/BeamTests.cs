@@ -240,11 +240,11 @@ public class BeamTests : GameTest
 		Play.Step();
 		Assert.Equal(50f, (Centre(halo) - before).x, 1);
 		Assert.True(jumper.anim.isPlaying && !jumper.anim.IsPlaying("idle0"));
+		System.Func<float> size = () => (halo.mesh.vertices[1] - halo.mesh.vertices[0]).magnitude;
 		Play.StepSeconds(0.5f);
-		Vector3 v0 = halo.mesh.vertices[0], v1 = halo.mesh.vertices[1];
-		Assert.True((v1 - v0).magnitude > 150f, "glows up through the jump");
+		Assert.True(size() > 150f, "glows up through the jump");
 		Play.StepSeconds(4f);
-		Assert.Equal(100f, (halo.mesh.vertices[1] - halo.mesh.vertices[0]).magnitude, 1);
+		Assert.Equal(100f, size(), 1);
 	}
 
 	// the energy's model, with its animation, below the object, as EnergyObject hides the model once lit
