@@ -262,14 +262,14 @@ public class BeamObject : CustomBehaviour
 
 	static BeamObject CreateNewBeam(BeamType type, BeamIntensity rayIntensity, BeamColor rayColor, IControlable source)
 	{
-		BeamObject clone = Instantiate(SingleScript<Player>.instance.pureBeam, Vector3.zero, Quaternion.identity) as BeamObject;
+		BeamObject clone = Instantiate(Player.instance.pureBeam, Vector3.zero, Quaternion.identity) as BeamObject;
 		clone.Setup(type, rayIntensity, rayColor, source);
 		
 		if (!_beams) _beams = (new GameObject("Beams")).transform;
 		clone.transform.parent = _beams;
 
 		if (type != BeamType.NORMAL)
-			SingleScript<LevelDummyHolder>.instance.GenerateNewBeamEvent();
+			LevelDummyHolder.instance.GenerateNewBeamEvent();
 
 		return clone;
 	}

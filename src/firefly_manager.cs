@@ -67,7 +67,7 @@ public class FireflyManager : NonScriptableSingleton<FireflyManager>
 		_isFireflyAvailable = SaveManager.IsFireflyAvailable();
 		_isFreeEnergyAvail = SaveManager.FreeEnergyAvailable();
 
-		if (_isFreeEnergyAvail && NonScriptableSingleton<PlayerProfile>.instance[0][6].levelState == LevelState.COMPLETED)
+		if (_isFreeEnergyAvail && PlayerProfile.instance[0][6].levelState == LevelState.COMPLETED)
 		{
 			SaveManager.FreeEnergyDisable();
 			_isFreeEnergyAvail = false;
@@ -115,7 +115,7 @@ public class FireflyManager : NonScriptableSingleton<FireflyManager>
 
 	void CheckTutorStatus(int val = 0)
 	{
-		if (NonScriptableSingleton<PlayerProfile>.instance[0][6].levelState == LevelState.COMPLETED)
+		if (PlayerProfile.instance[0][6].levelState == LevelState.COMPLETED)
 		{
 			SaveManager.FreeEnergyDisable();
 			_isFreeEnergyAvail = false;

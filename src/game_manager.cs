@@ -120,7 +120,7 @@ public class GameManager : SingleScript<GameManager>
 		{
 			if (Time.time - _remindControlsStart >= REMIND_BY_CONTROLS_TIME)
 			{
-				SingleScript<GameGUI>.instance.ShowReminder();
+				GameGUI.instance.ShowReminder();
 				
 				_remindControlsStart = Time.time;
 				_remindForceStart = Time.time;
@@ -128,7 +128,7 @@ public class GameManager : SingleScript<GameManager>
 			
 			if (Time.time - _remindForceStart >= REMIND_FORCE_TIME)
 			{
-				SingleScript<GameGUI>.instance.ShowReminder();
+				GameGUI.instance.ShowReminder();
 
 				_remindForceStart = Time.time;
 				_remindControlsStart = Time.time;
@@ -190,7 +190,7 @@ public class GameManager : SingleScript<GameManager>
 
 	public void UnloadWithFade(SceneType scene)
 	{
-		SingleScript<InputManager>.instance.SetEnable(false);
+		InputManager.instance.SetEnable(false);
 
 		StartCoroutine(FadeDown(scene));
 	}
@@ -258,8 +258,8 @@ public class GameManager : SingleScript<GameManager>
 				fadeRenderer.gameObject.SetActive(false);
 
 				{
-					if (PlayerProfile.currentLevel.Value != 6 || PlayerProfile.currentLevel.Key != 0 || NonScriptableSingleton<PlayerProfile>.instance[0][6].levelState == LevelState.COMPLETED)
-						SingleScript<InputManager>.instance.SetEnable(true);
+					if (PlayerProfile.currentLevel.Value != 6 || PlayerProfile.currentLevel.Key != 0 || PlayerProfile.instance[0][6].levelState == LevelState.COMPLETED)
+						InputManager.instance.SetEnable(true);
 				}
 			
 				Invoke("HideTitle", 1.5f);

@@ -28,7 +28,7 @@ public class PlayhavenWrapper : NonScriptableSingleton<PlayhavenWrapper>
 		{
 			case "firefly":
 				FireflyManager.SuckFliesForAd(reward.quantity);
-				NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.R_FLIES);
+				PopupManager.instance.ShowPopup(PopupTypes.R_FLIES);
 				break;
 		}
 	}

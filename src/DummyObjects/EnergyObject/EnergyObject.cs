@@ -105,7 +105,7 @@ public class EnergyObject : BeamReciever
         bool isAllLevlesCompleted = levels.All(level => level.flyHarvested);
         if (isAllLevlesCompleted)
         {
-            var managerInstance = SingleScript<AchManager>.instance;
+            var managerInstance = AchManager.instance;
             managerInstance.AchievementDone("AchAllEnergyWorld" + worldKey);
 
             bool[] worldDone = new bool[5];

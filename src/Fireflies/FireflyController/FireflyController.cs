@@ -63,9 +63,9 @@ public class FireflyController : InputListener
         _camera = UnityEngine.Camera.main as UnityEngine.Camera;
         _justCreated = true;
 
-        SingleScript<InputManager>.instance.TouchEnded_Event += TouchEndedHandler;
-        SingleScript<InputManager>.instance.TouchMoved_Event += TouchMovedHandler;
-        SingleScript<InputManager>.instance.TouchStationary_Event += TouchStateHandler;
+        InputManager.instance.TouchEnded_Event += TouchEndedHandler;
+        InputManager.instance.TouchMoved_Event += TouchMovedHandler;
+        InputManager.instance.TouchStationary_Event += TouchStateHandler;
 
         _haloProxy = base.gameObject.GetComponent<HaloProxy>();
         _haloProxy.Setup(haloProxyParams);
@@ -78,11 +78,11 @@ public class FireflyController : InputListener
 
         if (!SaveManager.GetFireflyUsed(worldKey, levelValue))
         {
-            SingleScript<AchManager>.instance.UpdateAchievement("AchFireflies", null);
+            AchManager.instance.UpdateAchievement("AchFireflies", null);
             SaveManager.SaveFireflyUsed(worldKey, levelValue);
         }
 
-        SingleScript<SolutionManager>.instance.CreateSolution(
+        SolutionManager.instance.CreateSolution(
             PlayerProfile.currentLevel.Key,
             PlayerProfile.currentLevel.Value
         );
@@ -106,12 +106,12 @@ public class FireflyController : InputListener
 
     public void Enable(UnityEngine.Vector3 pos, FireflySpawner spawnerRef)
     {
-        SingleScript<GameGUI>.instance.HideFirefly(true);
+        GameGUI.instance.HideFirefly(true);
 
         _spawnPoint = pos;
         _spawner = spawnerRef;
 
-        SingleScript<SolutionManager>.instance.Enable(true);
+        SolutionManager.instance.Enable(true);
 
         StartCoroutine("showCor");
         _haloProxy.GlowUp();
@@ -131,16 +131,16 @@ public class FireflyController : InputListener
             FireflyDisable_Event(byTime);
         }
 
-        SingleScript<GameGUI>.instance.HideFirefly(false);
+        GameGUI.instance.HideFirefly(false);
 
-        SingleScript<SolutionManager>.instance.Enable(false);
+        SolutionManager.instance.Enable(false);
 
-        SingleScript<InputManager>.instance.TouchEnded_Event -= TouchEndedHandler;
-        SingleScript<InputManager>.instance.TouchMoved_Event -= TouchMovedHandler;
-        SingleScript<InputManager>.instance.TouchStationary_Event -= TouchStateHandler;
-        if (SingleScript<InputManager>.instance.currentActivated != null)
+        InputManager.instance.TouchEnded_Event -= TouchEndedHandler;
+        InputManager.instance.TouchMoved_Event -= TouchMovedHandler;
+        InputManager.instance.TouchStationary_Event -= TouchStateHandler;
+        if (InputManager.instance.currentActivated != null)
         {
-            SingleScript<InputManager>.instance.currentActivated.IgnoreTouches(false);
+            InputManager.instance.currentActivated.IgnoreTouches(false);
         }
 
         touchCollider.enabled = false;
@@ -173,7 +173,7 @@ public class FireflyController : InputListener
 
     private void DeactivateCallback()
     {
-        SingleScript<GameGUI>.instance.fireflyButtonCollider.enabled = true;
+        GameGUI.instance.fireflyButtonCollider.enabled = true;
         _spawner.NullRef();
         Destroy(gameObject);
     }
@@ -198,9 +198,9 @@ public class FireflyController : InputListener
 
         energyLabel.gameObject.SetActive(true);
 
-        if (SingleScript<InputManager>.instance.currentActivated != null)
+        if (InputManager.instance.currentActivated != null)
         {
-            SingleScript<InputManager>.instance.currentActivated.IgnoreTouches(true);
+            InputManager.instance.currentActivated.IgnoreTouches(true);
         }
 
         selectionParticles.enableEmission = true;
@@ -215,7 +215,7 @@ public class FireflyController : InputListener
             FireflyTap_Event();
         }
 
-        SingleScript<GameGUI>.instance.fireflyButtonCollider.enabled = false;
+        GameGUI.instance.fireflyButtonCollider.enabled = false;
 
         UpdateEnergyState();
 
@@ -265,9 +265,9 @@ public class FireflyController : InputListener
         }
 
         _isTouched = !_isTouched;
-        if (SingleScript<InputManager>.instance.currentActivated != null)
+        if (InputManager.instance.currentActivated != null)
         {
-            SingleScript<InputManager>.instance.currentActivated.IgnoreTouches(false);
+            InputManager.instance.currentActivated.IgnoreTouches(false);
         }
 
         StopAllCoroutines();
@@ -290,7 +290,7 @@ public class FireflyController : InputListener
         SoundManager.StopSound(this, "FFMove", true);
         SoundManager.StopSound(this, "EnTick", true);
 
-        SingleScript<GameGUI>.instance.fireflyButtonCollider.enabled = true;
+        GameGUI.instance.fireflyButtonCollider.enabled = true;
     }
 
     private void TouchStateHandler(iPhoneTouch t)
@@ -363,8 +363,8 @@ public class FireflyController : InputListener
 
     private void UpdateEnergyState()
     {
-        energyLabel.text = NonScriptableSingleton<FireflyManager>.instance.energy.ToString();
-        if (NonScriptableSingleton<FireflyManager>.instance.energy > 0)
+        energyLabel.text = FireflyManager.instance.energy.ToString();
+        if (FireflyManager.instance.energy > 0)
         {
             _touchTime += UnityEngine.Time.deltaTime;
             if ((int)_touchTime > _touchTimeInt)

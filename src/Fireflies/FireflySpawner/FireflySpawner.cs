@@ -59,14 +59,14 @@ public class FireflySpawner : InputListener
     {
         if (_fireflyController == null)
         {
-            if (NonScriptableSingleton<FireflyManager>.instance.energy > 0)
+            if (FireflyManager.instance.energy > 0)
             {
-                SingleScript<InputManager>.instance.ActivateListener(this);
+                InputManager.instance.ActivateListener(this);
                 ActivateFirefly();
             }
             else
             {
-                NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.FIREFLY, true);
+                PopupManager.instance.ShowPopup(PopupTypes.FIREFLY, true);
             }
         }
         else

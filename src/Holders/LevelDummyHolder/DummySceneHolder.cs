@@ -12,12 +12,12 @@ public class LevelDummyHolder : SingleScript<LevelDummyHolder>
 	private void Awake () {
         InitialiseInstance();
 
-        SingleScript<InputManager>.instance.TouchMoved_Event += TouchMoveHandler;
+        InputManager.instance.TouchMoved_Event += TouchMoveHandler;
 
-        back.material = SingleScript<ResourcesManager>.instance.background;
-        back2.material = SingleScript<ResourcesManager>.instance.background2;
+        back.material = ResourcesManager.instance.background;
+        back2.material = ResourcesManager.instance.background2;
 
-        SingleScript<GameGUI>.instance.SetFireflySpawner(FireflyButton);
+        GameGUI.instance.SetFireflySpawner(FireflyButton);
 	}
 
     public void GenerateNewBeamEvent()

@@ -21,7 +21,7 @@ public class Achievement
 				return;
 			}
 
-			SingleScript<AchManager>.instance.UpdateAchievement(name, _guid);
+			AchManager.instance.UpdateAchievement(name, _guid);
 		}
 	}
 	#endregion

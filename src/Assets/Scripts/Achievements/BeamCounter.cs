@@ -13,7 +13,7 @@ public class BeamCounter : NonScriptableSingleton<BeamCounter>
 	#region Methods
 	public BeamCounter()
 	{
-		_colorsDone = SingleScript<AchManager>.instance.IsAchievementDone(COLORS_ACH_NAME);
+		_colorsDone = AchManager.instance.IsAchievementDone(COLORS_ACH_NAME);
 	}
 	
 	public void Increase(BeamObject beam)
@@ -44,9 +44,9 @@ public class BeamCounter : NonScriptableSingleton<BeamCounter>
 	
 	public void ReportAch()
 	{
-		if(SingleScript<AchManager>.instance.CheckAchievement(COLORS_ACH_NAME, _colors.Keys.Count))
+		if(AchManager.instance.CheckAchievement(COLORS_ACH_NAME, _colors.Keys.Count))
 		{
-			SingleScript<AchManager>.instance.AchievementDone(COLORS_ACH_NAME);
+			AchManager.instance.AchievementDone(COLORS_ACH_NAME);
 			
 			_colorsDone = true;
 			

@@ -127,7 +127,7 @@ public class ControlProxy : InputListener
 			rotateTarget = transform;
 		}
 
-		SingleScript<InputManager>.instance.TouchEnded_Event += TouchEndedHandler;	
+		InputManager.instance.TouchEnded_Event += TouchEndedHandler;	
 		
 		_controlable = GetComponent<BeamReciever>();
 		
@@ -136,7 +136,7 @@ public class ControlProxy : InputListener
 			_controlable = GetComponent<Player>();
 		}
 		
-		_selectionIndicator = Instantiate(SingleScript<Player>.instance.selectorPrefab, transform.position, Quaternion.identity) as SelectionProxy;
+		_selectionIndicator = Instantiate(Player.instance.selectorPrefab, transform.position, Quaternion.identity) as SelectionProxy;
 		_selectionIndicator.transform.parent = transform;
 		
 		_selectionIndicator.SetUp(controlCaps, needSelector);
@@ -258,7 +258,7 @@ public class ControlProxy : InputListener
 			{
 				_isSelected = true;
 				
-				SingleScript<InputManager>.instance.ActivateListener(this);
+				InputManager.instance.ActivateListener(this);
 				_selectionIndicator.Select();		
 				
 				if(ActivateControl_Event != null)
@@ -381,7 +381,7 @@ public class ControlProxy : InputListener
 				if(_controlable is Player)
 				{
 					// for player vector of target is inverse
-					vOfTarget = SingleScript<Player>.instance.initialBeam.direction;
+					vOfTarget = Player.instance.initialBeam.direction;
 				}
 				else if(_controlable is PortalObject ||
 				        _controlable is HoarderObject ||
@@ -490,7 +490,7 @@ public class ControlProxy : InputListener
 
 	private void TouchEndedHandler(iPhoneTouch t)
 	{
-		if(_isTouched && !SingleScript<InputManager>.instance.hasMoved && _parentObjectActivated)
+		if(_isTouched && !InputManager.instance.hasMoved && _parentObjectActivated)
 		{
 			if(controlCaps == ControlType.TELEPORTATION)
 			{
@@ -517,7 +517,7 @@ public class ControlProxy : InputListener
 		Vector3 sourceVector;
 		if (_controlable is Player) {
 						// for player vector of target is inverse
-						sourceVector = SingleScript<Player>.instance.initialBeam.direction;
+						sourceVector = Player.instance.initialBeam.direction;
 				} else if (_controlable is PortalObject ||
 						_controlable is HoarderObject ||
 						_controlable is SpotlightObject ||
@@ -666,7 +666,7 @@ public class ControlProxy : InputListener
 
 				curSpeed += _rHaste * Time.deltaTime;
 
-				SingleScript<LevelDummyHolder>.instance.GenerateNewBeamEvent();
+				LevelDummyHolder.instance.GenerateNewBeamEvent();
 
 				if(Teleportation_Event != null)
 				{
@@ -724,7 +724,7 @@ public class ControlProxy : InputListener
 
 				curSpeed -= _rHaste * Time.deltaTime;
 		
-				SingleScript<LevelDummyHolder>.instance.GenerateNewBeamEvent();
+				LevelDummyHolder.instance.GenerateNewBeamEvent();
 				
 				if(Teleportation_Event != null)
 				{
@@ -750,7 +750,7 @@ public class ControlProxy : InputListener
 	{
 		while(telepotrModels[CurrentPoint].anim.isPlaying)
 		{
-			SingleScript<LevelDummyHolder>.instance.GenerateNewBeamEvent();
+			LevelDummyHolder.instance.GenerateNewBeamEvent();
 		
 			if(Teleportation_Event != null)
 			{
@@ -767,7 +767,7 @@ public class ControlProxy : InputListener
 		
 		_touchCollider.SetActive(true);
 
-		SingleScript<LevelDummyHolder>.instance.GenerateNewBeamEvent();
+		LevelDummyHolder.instance.GenerateNewBeamEvent();
 		
 		if(Teleportation_Event != null)
 		{

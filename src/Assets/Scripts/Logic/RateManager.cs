@@ -64,7 +64,7 @@ public class RateManager : NonScriptableSingleton<RateManager>
 			{
 				if (!_later || (_later && (_menuTransaction >= TRANSITION_INTERVAL)))
                 {
-					NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.RATE, true);					
+					PopupManager.instance.ShowPopup(PopupTypes.RATE, true);					
                     
                 }
 

@@ -14,7 +14,7 @@ public class TutorDirectionHelper : CustomBehaviour
 
     void OnEnable()
     {
-        if (SingleScript<Player>.instance.initialBeam)
+        if (Player.instance.initialBeam)
             Direct();
         else
             StartCoroutine(DirectRoutine());
@@ -22,7 +22,7 @@ public class TutorDirectionHelper : CustomBehaviour
 
     System.Collections.IEnumerator DirectRoutine()
     {
-        while (!SingleScript<Player>.instance.initialBeam)
+        while (!Player.instance.initialBeam)
             yield return null;
 
         yield return null;
@@ -42,23 +42,23 @@ public class TutorDirectionHelper : CustomBehaviour
 
         if (!isMirror && !isPrism)
         {
-            transform.position = new Vector3(SingleScript<Player>.instance.transform.position.x, transform.position.y, SingleScript<Player>.instance.transform.position.z);
+            transform.position = new Vector3(Player.instance.transform.position.x, transform.position.y, Player.instance.transform.position.z);
 
-            if (SingleScript<Player>.instance.initialBeam.direction == Vector3.zero)
-                beamDirection = SingleScript<LevelDummyHolder>.instance.InitialPlayerDirection.position - transform.position;
+            if (Player.instance.initialBeam.direction == Vector3.zero)
+                beamDirection = LevelDummyHolder.instance.InitialPlayerDirection.position - transform.position;
             else
-                beamDirection = SingleScript<Player>.instance.initialBeam.direction;
+                beamDirection = Player.instance.initialBeam.direction;
 
             beamDirection.y = 0f;
             Quaternion rotation = transform.rotation;
             rotation.SetLookRotation(beamDirection);
             transform.rotation = rotation;
 
-            targetDirection = target.position - SingleScript<Player>.instance.transform.position;
+            targetDirection = target.position - Player.instance.transform.position;
         }
         else if (!isPrism)
         {
-            BeamObject player = isDoubleMirror ? SingleScript<Player>.instance.initialBeam.reflection : SingleScript<Player>.instance.initialBeam;
+            BeamObject player = isDoubleMirror ? Player.instance.initialBeam.reflection : Player.instance.initialBeam;
 
             BeamObject hole = player.reflection;
             if (hole == null)

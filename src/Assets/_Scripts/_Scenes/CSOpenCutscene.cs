@@ -29,10 +29,10 @@ public class CSOpenCutscene : SingleScript<CSOpenCutscene>
 	{
 		fadeRenderer.gameObject.SetActive(false);
 
-		NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.MAIN_MENU, false);
+		PopupManager.instance.ShowPopup(PopupTypes.MAIN_MENU, false);
 		SoundManager.PlayMusic("Epic", false, true);
 
-		SingleScript<InputManager>.instance.SetEnable(true);
+		InputManager.instance.SetEnable(true);
 	}
 
 	#endregion
@@ -41,7 +41,7 @@ public class CSOpenCutscene : SingleScript<CSOpenCutscene>
 
 	public void StartCS()
 	{
-		SingleScript<InputManager>.instance.SetEnable(false);
+		InputManager.instance.SetEnable(false);
 
 		StartCoroutine(PlayCS());
 	}
@@ -69,7 +69,7 @@ public class CSOpenCutscene : SingleScript<CSOpenCutscene>
 			yield return null;
 		}
 
-		NonScriptableSingleton<PlayerProfile>.instance.SetCurrentLevel(0, 0);
+		PlayerProfile.instance.SetCurrentLevel(0, 0);
 		SceneLoader.LoadScene(SceneType.LEVEL);
 	}
 

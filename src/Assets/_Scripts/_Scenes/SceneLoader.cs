@@ -33,11 +33,11 @@ public class SceneLoader : MonoBehaviour
 		AnalyticsManager.SetUp();
 		NotificationManager.SetUp();
 		PurchaseManager.SetUp();
-		NonScriptableSingleton<PlayhavenWrapper>.instance.Load();
-		NonScriptableSingleton<SocialManager>.instance.Load();
-		SingleScript<ResourcesManager>.instance.Load();
-		SingleScript<AchManager>.instance.Load();
-		NonScriptableSingleton<ScoreManager>.instance.Load();
+		PlayhavenWrapper.instance.Load();
+		SocialManager.instance.Load();
+		ResourcesManager.instance.Load();
+		AchManager.instance.Load();
+		ScoreManager.instance.Load();
 
 		LoadScene(PlayerProfile.isFirstLaunch ? SceneType.OPENING : SceneType.MENU);
 	}

@@ -81,7 +81,7 @@ public abstract class LevelObject: CustomBehaviour, IControlable
             }
         }
 
-        SingleScript<GameManager>.instance.LevelComplete_Event += OnLevelCompleteCallback;
+        GameManager.instance.LevelComplete_Event += OnLevelCompleteCallback;
 
 
         if (isColorDependent && needShield)
@@ -262,7 +262,7 @@ public abstract class LevelObject: CustomBehaviour, IControlable
                 break;
         }
 
-        SingleScript<LevelDummyHolder>.instance.GenerateNewBeamEvent();
+        LevelDummyHolder.instance.GenerateNewBeamEvent();
 
         OnActivate();
         if (useBatching && ( _controlProxy == null || !_controlProxy.isControlActive))

@@ -50,7 +50,7 @@ public class MirrorObject : BeamReciever
             controlTutor.Play();
         }
 
-        SingleScript<AchManager>.instance.UpdateAchievement("Ach" + objectType);
+        AchManager.instance.UpdateAchievement("Ach" + objectType);
     }
 
     //

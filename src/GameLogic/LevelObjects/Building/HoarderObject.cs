@@ -58,7 +58,7 @@ public class HoarderObject : BeamReciever
                 _renderProxy.PushToBatcher();
         };
 
-        SingleScript<LevelDummyHolder>.instance.NewBeam_Event += Recast;
+        LevelDummyHolder.instance.NewBeam_Event += Recast;
 
         _chargeAnimLength = animModel.animation["charge"].length;
     }
@@ -265,7 +265,7 @@ public class HoarderObject : BeamReciever
 
             AddReflection();
 
-            SingleScript<AchManager>.instance.UpdateAchievement("Ach" + objectType);
+            AchManager.instance.UpdateAchievement("Ach" + objectType);
         }
     }
 

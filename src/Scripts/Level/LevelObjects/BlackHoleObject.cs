@@ -202,7 +202,7 @@ public class BlackHoleObject : BeamReciever {
     }
 
 	public override void OnActivateFirst() {
-        SingleScript<AchManager>.instance.UpdateAchievement("Ach" + objectType);
+        AchManager.instance.UpdateAchievement("Ach" + objectType);
 
 		foreach(BeamObject item in _recievedBeams) {
             item.renderNode.SwitchGags(false);

@@ -39,7 +39,7 @@ public class BudObject : BeamReciever {
 
     protected override void PostConstructObject() {
         StarsManager.StarCountChanged_Event += StarCountChangedHandler;
-        LevelDummyHolder holder = SingleScript<LevelDummyHolder>.instance;
+        LevelDummyHolder holder = LevelDummyHolder.instance;
         
 		holder.skipHelper.GetComponent<GolButton>().target = gameObject;
     }
@@ -123,7 +123,7 @@ public class BudObject : BeamReciever {
         if(objectState == LevelObjectState.ACTIVATED && !isFinishBlocked && _isTapped) {
             _isTapped = false;
 
-            SingleScript<GameManager>.instance.OnComplete();
+            GameManager.instance.OnComplete();
             StarsManager.DepricateSet();
 
             if(useBatching) {
@@ -133,20 +133,20 @@ public class BudObject : BeamReciever {
             animModel.playClip("final");
             SoundManager.StopSound(this, "BudBzz", false);
 
-            SingleScript<Player>.instance.PlayClip(2);
+            Player.instance.PlayClip(2);
 
             if(FireflyManager.firefly)
                 FireflyManager.firefly.Disable(false);
 
-            SingleScript<InputManager>.instance.SetEnable(false);
+            InputManager.instance.SetEnable(false);
             
-            SingleScript<GameGUI>.instance.gameObject.SetActive(false);
+            GameGUI.instance.gameObject.SetActive(false);
 
-            LevelDummyHolder holder = SingleScript<LevelDummyHolder>.instance;
+            LevelDummyHolder holder = LevelDummyHolder.instance;
             holder.skipHelper.SetActive(true);
 
             if(PlayerProfile.currentLevel.Value == 24) {
-                SingleScript<AchManager>.instance.AchievementDone("AchWorldCompleted" + PlayerProfile.currentLevel.Key);
+                AchManager.instance.AchievementDone("AchWorldCompleted" + PlayerProfile.currentLevel.Key);
             }
 
             WaveSplash();
@@ -175,7 +175,7 @@ public class BudObject : BeamReciever {
     }
 
     private void SkipEffects() {
-        if(!SingleScript<GameManager>.instance.isUnloading) {
+        if(!GameManager.instance.isUnloading) {
             ShowPopup();
 
             if(StarsManager.StarsCount == 0)
@@ -184,9 +184,9 @@ public class BudObject : BeamReciever {
     }
 
     private void ShowPopup() {
-        SingleScript<LevelDummyHolder>.instance.skipHelper.SetActive(false);
+        LevelDummyHolder.instance.skipHelper.SetActive(false);
 
-        _finalPopup = (WinPopup)NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.WIN, true);
+        _finalPopup = (WinPopup)PopupManager.instance.ShowPopup(PopupTypes.WIN, true);
     }
 
     public static readonly float[] FIN_STAR_ROT = { 180f, 300f, -300f };
@@ -275,7 +275,7 @@ public class BudObject : BeamReciever {
 
         // last bezier
         if(index == StarsManager.StarsCount - 1) {
-			if(_finalPopup == null && !SingleScript<GameManager>.instance.isUnloading) {
+			if(_finalPopup == null && !GameManager.instance.isUnloading) {
                 ShowPopup();
             }
 
@@ -301,7 +301,7 @@ public class BudObject : BeamReciever {
     }
 
     private IEnumerator SecondBack(float durTime) {
-        SingleScript<LevelDummyHolder>.instance.BackgroundPlane2.gameObject.SetActive(true);
+        LevelDummyHolder.instance.BackgroundPlane2.gameObject.SetActive(true);
 
         var curTime = 0.0f;
 
@@ -311,13 +311,13 @@ public class BudObject : BeamReciever {
             if(curTime < durTime) {
                 var factor = curTime / durTime;
 
-                SingleScript<LevelDummyHolder>.instance.back2.material.SetColor("_Color", new Color(1, 1, 1, factor));
+                LevelDummyHolder.instance.back2.material.SetColor("_Color", new Color(1, 1, 1, factor));
                 
                 yield return null;
             } else {
-                SingleScript<LevelDummyHolder>.instance.back2.material.SetColor("_Color", new Color(1, 1, 1, 1));
+                LevelDummyHolder.instance.back2.material.SetColor("_Color", new Color(1, 1, 1, 1));
 
-                if(StarsManager.StarsCount == 0 && _finalPopup == null && !SingleScript<GameManager>.instance.isUnloading) {
+                if(StarsManager.StarsCount == 0 && _finalPopup == null && !GameManager.instance.isUnloading) {
                     ShowPopup();
                     _finalPopup.Splash();
                 }

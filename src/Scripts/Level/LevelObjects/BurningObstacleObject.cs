@@ -65,7 +65,7 @@ public class BurningObstacleObject : BeamReciever {
 				} else {
                     _elems.Remove(beamHolder);
 					beamHolder.gameObject.SetActive(false);
-					SingleScript<LevelDummyHolder>.instance.GenerateNewBeamEvent();
+					LevelDummyHolder.instance.GenerateNewBeamEvent();
 					yield break;
 				}
 

@@ -80,7 +80,7 @@ public class ButtonObject : BeamReciever {
 
 	public override void OnActivateFirst() {
         if(actionType == ActionType.FIXABLE) {
-            SingleScript<AchManager>.instance.UpdateAchievement("Ach" + objectType);
+            AchManager.instance.UpdateAchievement("Ach" + objectType);
             for(int i = 0; i < targets.Length; i++) {
                 StartCoroutine(Act(i));
             }

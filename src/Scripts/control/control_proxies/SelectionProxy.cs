@@ -26,7 +26,7 @@ public class SelectionProxy :CustomBehaviour
             _halo = new RectangularRenderNode(transform.position);
             _halo.SetSize(0.0f);
         }
-        SingleScript<GameManager>.instance.LevelComplete_Event += LevelCompleteHandler;
+        GameManager.instance.LevelComplete_Event += LevelCompleteHandler;
     }
 
     public void Select()

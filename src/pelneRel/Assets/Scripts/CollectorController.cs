@@ -263,7 +263,7 @@ public class CollectorController: BeamReciever
                 glow.localScale = Vector3.one;
 
                 _isGrownUp = up;
-                SingleScript<LevelDummyHolder>.instance.GenerateNewBeamEvent();
+                LevelDummyHolder.instance.GenerateNewBeamEvent();
 
                 yield break;
             }

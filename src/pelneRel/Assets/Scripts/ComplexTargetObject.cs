@@ -214,7 +214,7 @@ public class ComplexTargetObject: ButtonTarget, IGestalt
             _haloProxies[i].UpdatePosition();
         }
 
-        SingleScript<LevelDummyHolder>.instance.GenerateNewBeamEvent();
+        LevelDummyHolder.instance.GenerateNewBeamEvent();
     }
 
 

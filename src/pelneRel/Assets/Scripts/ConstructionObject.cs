@@ -31,7 +31,7 @@ public class ConstructionObject: BeamReciever, IGestalt
         _controlProxy.ActivateControl_Event += SelectHandler;
         _controlProxy.DeactivateControl_Event += DeselectHandler;
 
-        SingleScript<InputManager>.instance.TouchMoved_Event += HalosUpdate;
+        InputManager.instance.TouchMoved_Event += HalosUpdate;
     }
 
 
@@ -75,7 +75,7 @@ public class ConstructionObject: BeamReciever, IGestalt
         }
 
 
-        SingleScript<AchManager>.instance.UpdateAchievement("Ach" + this.objectType);
+        AchManager.instance.UpdateAchievement("Ach" + this.objectType);
     }
 
     protected override void OnStartActivation()

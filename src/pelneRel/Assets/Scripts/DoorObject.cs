@@ -64,11 +64,11 @@ public class DoorObject: ButtonTarget
     {
         while (animModel.isPlaying == true)
         {
-            SingleScript<LevelDummyHolder>.instance.GenerateNewBeamEvent();
+            LevelDummyHolder.instance.GenerateNewBeamEvent();
             yield return null;
         }
 
-        SingleScript<LevelDummyHolder>.instance.GenerateNewBeamEvent();
+        LevelDummyHolder.instance.GenerateNewBeamEvent();
     }
     
 

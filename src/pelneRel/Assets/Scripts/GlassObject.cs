@@ -150,7 +150,7 @@ public class GlassObject: BeamReciever
 
         if (type != GlassType.COLORED_GLASS)
         {
-            SingleScript<AchManager>.instance.UpdateAchievement("Ach" + this.objectType);
+            AchManager.instance.UpdateAchievement("Ach" + this.objectType);
         }
     }
 
@@ -230,7 +230,7 @@ public class GlassObject: BeamReciever
                 break;
             case GlassType.LENS:
                 beam.SetRelations(BeamObject.CreateBeam(BeamIntensity.FAT, beam.Colour, this)); //creating fat reflection
-                SoundManager.PlaySound(SingleScript<Player>.instance, "FatRay", true);
+                SoundManager.PlaySound(Player.instance, "FatRay", true);
                 break;
             case GlassType.ICE_LENS:
                 _shield.ActivateShield(true);
@@ -267,7 +267,7 @@ public class GlassObject: BeamReciever
         beam.DestroyReflection();
         if (type == GlassType.LENS)
         {
-            SoundManager.StopSound(SingleScript<Player>.instance, "FatRay");
+            SoundManager.StopSound(Player.instance, "FatRay");
         }
     }
     #endregion
@@ -345,7 +345,7 @@ public class GlassObject: BeamReciever
                 glow.localScale = Vector3.one;
 
                 _isGrownUp = up;
-                SingleScript<LevelDummyHolder>.instance.GenerateNewBeamEvent();
+                LevelDummyHolder.instance.GenerateNewBeamEvent();
 
 
                 yield break;

@@ -232,7 +232,7 @@ public class AchManager : SingleScript<AchManager>
 			}
 
 			if (check)
-				SingleScript<AchManager>.instance.AchievementDone(name);
+				AchManager.instance.AchievementDone(name);
 		}
 	}
 

@@ -13,26 +13,26 @@ public class CompleteGamePopup : PopupBase
 		shareLabel.text = LocaleManager.GetText("Share");
 		SoundManager.PlaySound("PopUp");
 
-		SingleScript<AchManager>.instance.AchievementDone("AchGameCompleted");
+		AchManager.instance.AchievementDone("AchGameCompleted");
 	}
 
 	protected override void CloseGUI()
 	{
-		SingleScript<CSCompleteWorld>.instance.MoveToWorld(-1);
+		CSCompleteWorld.instance.MoveToWorld(-1);
 	}
 
 	public void OnOK()
 	{
-		NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+		PopupManager.instance.HidePopup(this);
 	}
 
 	public void OnFacebook()
 	{
-		NonScriptableSingleton<SocialManager>.instance.FacebookWorldPost(PlayerProfile.currentLevel.Key + 1);
+		SocialManager.instance.FacebookWorldPost(PlayerProfile.currentLevel.Key + 1);
 	}
 
 	public void OnTwitter()
 	{
-		NonScriptableSingleton<SocialManager>.instance.TwitterWorldPost(PlayerProfile.currentLevel.Key + 1);
+		SocialManager.instance.TwitterWorldPost(PlayerProfile.currentLevel.Key + 1);
 	}
 }

@@ -15,21 +15,21 @@ public class CompletePopup : PopupBase
 
 	protected override void CloseGUI()
 	{
-		SingleScript<CSCompleteWorld>.instance.MoveToWorld(-1);
+		CSCompleteWorld.instance.MoveToWorld(-1);
 	}
 
 	public void OnOK()
 	{
-		NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+		PopupManager.instance.HidePopup(this);
 	}
 
 	public void OnFacebook()
 	{
-		NonScriptableSingleton<SocialManager>.instance.FacebookWorldPost(PlayerProfile.currentLevel.Key + 1);
+		SocialManager.instance.FacebookWorldPost(PlayerProfile.currentLevel.Key + 1);
 	}
 
 	public void OnTwitter()
 	{
-		NonScriptableSingleton<SocialManager>.instance.TwitterWorldPost(PlayerProfile.currentLevel.Key + 1);
+		SocialManager.instance.TwitterWorldPost(PlayerProfile.currentLevel.Key + 1);
 	}
 }

@@ -11,15 +11,15 @@ public class CreditsPopup : PopupBase
 	{
 		if (Application.loadedLevelName != "CSOpening")
 		{
-			_mainCamera = SingleScript<CameraController>.instance.camera;
-			_labelCamera = SingleScript<CameraController>.instance.transform.Find("Camera").gameObject.camera;
+			_mainCamera = CameraController.instance.camera;
+			_labelCamera = CameraController.instance.transform.Find("Camera").gameObject.camera;
 
 			_mainCamera.enabled = false;
 			_labelCamera.enabled = false;
 		}
 		else
 		{
-			SingleScript<CSOpenCutscene>.instance.cam.camera.enabled = false;
+			CSOpenCutscene.instance.cam.camera.enabled = false;
 		}
 
 		AnalyticsManager.LogEventSimple("Go to credits");
@@ -35,14 +35,14 @@ public class CreditsPopup : PopupBase
 		}
 		else
 		{
-			SingleScript<CSOpenCutscene>.instance.cam.camera.enabled = true;
+			CSOpenCutscene.instance.cam.camera.enabled = true;
 		}
 
-		if(!SingleScript<InputManager>.isNull) SingleScript<InputManager>.instance.SetEnable(true);
+		if(!InputManager.isNull) InputManager.instance.SetEnable(true);
 	}
 
 	private void OnBack()
 	{
-		NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+		PopupManager.instance.HidePopup(this);
 	}
 }

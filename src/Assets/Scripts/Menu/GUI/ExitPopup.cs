@@ -11,12 +11,12 @@ public class ExitPopup : PopupBase
 
 	private void OnOK()
 	{
-		NonScriptableSingleton<PopupManager>.instance.HideCurrentPopup(true);
+		PopupManager.instance.HideCurrentPopup(true);
 		Application.Quit();
 	}
 
 	private void OnCancel()
 	{
-		NonScriptableSingleton<PopupManager>.instance.HideCurrentPopup(true);
+		PopupManager.instance.HideCurrentPopup(true);
 	}
 }

@@ -7,30 +7,30 @@ public class FailPopup : PopupBase
 	
 	public override void BuildGUI()
 	{
-		if (NonScriptableSingleton<PopupManager>.instance.isPopup == false)
+		if (PopupManager.instance.isPopup == false)
 		{
-			if(!SingleScript<MenuGUI>.isNull) 
+			if(!MenuGUI.isNull) 
 			{
-				SingleScript<MenuGUI>.instance.Hide();
+				MenuGUI.instance.Hide();
 			}
-			else if(!SingleScript<GameGUI>.isNull)
+			else if(!GameGUI.isNull)
 			{
-				SingleScript<GameGUI>.instance.gameObject.SetActive(false);
+				GameGUI.instance.gameObject.SetActive(false);
 			}
 		}
 	}
 
 	protected override void CloseGUI()
 	{
-		if (NonScriptableSingleton<PopupManager>.instance.isPopup == false)
+		if (PopupManager.instance.isPopup == false)
 		{
-			if(!SingleScript<MenuGUI>.isNull) 
+			if(!MenuGUI.isNull) 
 			{
-				SingleScript<MenuGUI>.instance.Show();
+				MenuGUI.instance.Show();
 			}
-			else if(!SingleScript<GameGUI>.isNull)
+			else if(!GameGUI.isNull)
 			{
-				SingleScript<GameGUI>.instance.gameObject.SetActive(true);
+				GameGUI.instance.gameObject.SetActive(true);
 			}
 		}
 	}
@@ -59,6 +59,6 @@ public class FailPopup : PopupBase
 
 	private void OnOK()
 	{
-		NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+		PopupManager.instance.HidePopup(this);
 	}
 }

@@ -40,7 +40,7 @@ public class FireflyPopup : PopupBase
 
     private void OnBack()
     {
-        NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+        PopupManager.instance.HidePopup(this);
     }
 
     private void OnProduct1()
@@ -73,7 +73,7 @@ public class FireflyPopup : PopupBase
         PurchaseManager.PurchaseCancelled_Event += PurchaseCansel_Handler;
         PurchaseManager.PurchaseFailed_Event += PurchaseNotDone_Handler;
 
-        _loadingPopup = NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.LOADING_WHEEL);
+        _loadingPopup = PopupManager.instance.ShowPopup(PopupTypes.LOADING_WHEEL);
     }
 
     private void UnsubscribePurchaseEvents()
@@ -84,7 +84,7 @@ public class FireflyPopup : PopupBase
 
         if (_loadingPopup != null)
         {
-            NonScriptableSingleton<PopupManager>.instance.HidePopup(_loadingPopup);
+            PopupManager.instance.HidePopup(_loadingPopup);
             _loadingPopup = null;
         }
     }
@@ -97,7 +97,7 @@ public class FireflyPopup : PopupBase
     private void PurchaseNotDone_Handler()
     {
         UnsubscribePurchaseEvents();
-        NonScriptableSingleton<PopupManager>.instance.ShowFailPopup(FailPopupTypes.SERV); 
+        PopupManager.instance.ShowFailPopup(FailPopupTypes.SERV); 
     }
 
     private void PurchaseDone_Handler(string obj)
@@ -130,6 +130,6 @@ public class FireflyPopup : PopupBase
             if (prices[i].text != string.Empty) loadingWheels[i].SetActive(false);
         }
 
-        NonScriptableSingleton<PopupManager>.instance.ShowFailPopup(FailPopupTypes.SERV); 
+        PopupManager.instance.ShowFailPopup(FailPopupTypes.SERV); 
     }
 }

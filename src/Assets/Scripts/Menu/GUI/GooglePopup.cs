@@ -18,13 +18,13 @@ public class GooglePopup : PopupBase
 
     private void OnBack()
     {
-        NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+        PopupManager.instance.HidePopup(this);
     }
 
     private void OnGPlus()
     {
         if (Application.internetReachability == NetworkReachability.NotReachable)
-            NonScriptableSingleton<PopupManager>.instance.ShowFailPopup(FailPopupTypes.INET);
+            PopupManager.instance.ShowFailPopup(FailPopupTypes.INET);
         else
         {
             _inProcess = true;
@@ -37,7 +37,7 @@ public class GooglePopup : PopupBase
     {
         Singleton<GooglePlayConnection>.instance.removeEventListener("player_connected", OnPlayerConnected);
         _inProcess = false;
-        NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+        PopupManager.instance.HidePopup(this);
 
     }
 }

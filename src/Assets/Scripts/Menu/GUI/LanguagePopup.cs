@@ -73,7 +73,7 @@ public class LanguagePopup : PopupBase
 	
 	private void OnBack()
 	{
-		NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+		PopupManager.instance.HidePopup(this);
 	}
 	
 	private void OnLanguage1()

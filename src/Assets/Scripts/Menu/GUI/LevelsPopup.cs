@@ -40,6 +40,6 @@ public class LevelsPopup : PopupBase
 
 	private void OnBack()
     {
-        NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+        PopupManager.instance.HidePopup(this);
     }
 }

@@ -15,10 +15,10 @@ public class MainMenuPopup : PopupBase
 	
 	public override void BuildGUI()
 	{
-		counterFF.text = NonScriptableSingleton<FireflyManager>.instance.energy.ToString();
+		counterFF.text = FireflyManager.instance.energy.ToString();
 		PurchaseProcessor.UpdateEnergy_Event += OnUpdateEnergy;
 	
-		NonScriptableSingleton<PlayhavenWrapper>.instance.OpenPlacement("main_menu");
+		PlayhavenWrapper.instance.OpenPlacement("main_menu");
 
         CheckBtn();
 		AnalyticsManager.LogEventSimple("Go to main menu");
@@ -38,31 +38,31 @@ public class MainMenuPopup : PopupBase
     {
         if (Application.loadedLevelName != "CSOpening")
         {
-            SingleScript<CameraController>.instance.ZoomToCurrent();
+            CameraController.instance.ZoomToCurrent();
 
-            AnalyticsManager.LogEventWithArgs("Go to level select menu", new Dictionary<string, string>() { { "TREE_NAME: ", (SingleScript<MainMenuManager>.instance.currentWorldNum + 1).ToString() } });
+            AnalyticsManager.LogEventWithArgs("Go to level select menu", new Dictionary<string, string>() { { "TREE_NAME: ", (MainMenuManager.instance.currentWorldNum + 1).ToString() } });
         }
         else
         {
-            if (!SingleScript<CSOpenCutscene>.instance.isFinished)
+            if (!CSOpenCutscene.instance.isFinished)
             {
-              SingleScript<CSOpenCutscene>.instance.StartCS();
+              CSOpenCutscene.instance.StartCS();
             }
         }
 
-        NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+        PopupManager.instance.HidePopup(this);
     }
 
-    public void OnSettings() { NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.SETTINGS); }
+    public void OnSettings() { PopupManager.instance.ShowPopup(PopupTypes.SETTINGS); }
 
-	private void OnFirefly() { NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.FIREFLY); }
+	private void OnFirefly() { PopupManager.instance.ShowPopup(PopupTypes.FIREFLY); }
     
-	private void OnUpdateEnergy() { counterFF.text = NonScriptableSingleton<FireflyManager>.instance.energy.ToString(); }
+	private void OnUpdateEnergy() { counterFF.text = FireflyManager.instance.energy.ToString(); }
 
     private void OnGameCenter()
     {
         AnalyticsManager.LogEventSimple("GameCenter visit"); 
-		NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.ACHIEVMENTS);
+		PopupManager.instance.ShowPopup(PopupTypes.ACHIEVMENTS);
     }
 
     private void OnElnodor()
@@ -70,8 +70,8 @@ public class MainMenuPopup : PopupBase
         AnalyticsManager.LogEventSimple("Go to Moregames");
 
         if (Application.internetReachability == NetworkReachability.NotReachable)
-            NonScriptableSingleton<PopupManager>.instance.ShowFailPopup(FailPopupTypes.INET);
-        else NonScriptableSingleton<PlayhavenWrapper>.instance.OpenPlacement("mg_widget");
+            PopupManager.instance.ShowFailPopup(FailPopupTypes.INET);
+        else PlayhavenWrapper.instance.OpenPlacement("mg_widget");
     }
 
     private void OnFacebook()
@@ -79,7 +79,7 @@ public class MainMenuPopup : PopupBase
         AnalyticsManager.LogFacebook("Open page");
 
         if (Application.internetReachability == NetworkReachability.NotReachable)
-            NonScriptableSingleton<PopupManager>.instance.ShowFailPopup(FailPopupTypes.FB);
+            PopupManager.instance.ShowFailPopup(FailPopupTypes.FB);
         else OpenFacebook();
     }
 
@@ -88,7 +88,7 @@ public class MainMenuPopup : PopupBase
         AnalyticsManager.LogTwitter("Open page");
 
         if (Application.internetReachability == NetworkReachability.NotReachable)
-            NonScriptableSingleton<PopupManager>.instance.ShowFailPopup(FailPopupTypes.TWITTER);
+            PopupManager.instance.ShowFailPopup(FailPopupTypes.TWITTER);
         else OpenTwitter();
     }
 
@@ -112,7 +112,7 @@ public class MainMenuPopup : PopupBase
 
     void CheckBtn()
     {
-        if (NonScriptableSingleton<PlayerProfile>.instance[0][6].levelState == LevelState.COMPLETED || FireflyManager.isFireflyAvailable)
+        if (PlayerProfile.instance[0][6].levelState == LevelState.COMPLETED || FireflyManager.isFireflyAvailable)
         {
             fireflyButton.SetActive(true);
         }

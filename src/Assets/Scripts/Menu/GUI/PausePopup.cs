@@ -8,39 +8,39 @@ public class PausePopup : PopupBase
 
 	public override void BuildGUI()
 	{
-		SingleScript<GameGUI>.instance.gameObject.SetActive(false);
+		GameGUI.instance.gameObject.SetActive(false);
 
-		SingleScript<GameManager>.instance.OnPause();
+		GameManager.instance.OnPause();
 
 		AnalyticsManager.LogEventSimple("Pause menu");
 	}
 
 	protected override void CloseGUI()
 	{
-		SingleScript<GameManager>.instance.OnResume();
+		GameManager.instance.OnResume();
 
 		if(!_isSceneOut)
 		{
-			SingleScript<GameGUI>.instance.gameObject.SetActive(true);
+			GameGUI.instance.gameObject.SetActive(true);
 		}
 	}
 	#endregion
 	
 	public void OnResume()
 	{
-		NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+		PopupManager.instance.HidePopup(this);
 	}
 
 	public void OnMenu()
 	{
 		_isSceneOut = true;
-        NonScriptableSingleton<RateManager>.instance.IncreaseTransitionCounter();
+        RateManager.instance.IncreaseTransitionCounter();
 
-		SingleScript<InputManager>.instance.SetEnable(false);
-		SingleScript<GameManager>.instance.OnFinish();
+		InputManager.instance.SetEnable(false);
+		GameManager.instance.OnFinish();
 		MainMenuManager.EnableMainMenuOnLoad(false);
-    	SingleScript<GameManager>.instance.UnloadWithFade(SceneType.MENU);
-		NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+    	GameManager.instance.UnloadWithFade(SceneType.MENU);
+		PopupManager.instance.HidePopup(this);
 		SoundManager.StopMusic("Embient", true);
 	}
 
@@ -48,9 +48,9 @@ public class PausePopup : PopupBase
 	{
 		_isSceneOut = true;
 		
-		SingleScript<InputManager>.instance.SetEnable(false);
+		InputManager.instance.SetEnable(false);
 
-		SingleScript<GameManager>.instance.UnloadWithFade(SceneType.LEVEL);
-		NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+		GameManager.instance.UnloadWithFade(SceneType.LEVEL);
+		PopupManager.instance.HidePopup(this);
 	}
 }

@@ -50,28 +50,28 @@ public class CSCompleteWorld : SingleScript<CSCompleteWorld>
 
 	IEnumerator ShowCompletion()
 	{
-		while (SingleScript<CameraController>.instance.loadingForbidden)
+		while (CameraController.instance.loadingForbidden)
 		{
 			yield return null;
 		}
 
-		MainMenuManager menu = SingleScript<MainMenuManager>.instance;
+		MainMenuManager menu = MainMenuManager.instance;
 		_completedWorld = menu.currentWorldNum;
 
 		if (worldCompleted == OpenWorld.MOVE_N_OPEN)
 		{
-			SingleScript<ResourcesManager>.instance.UpdateLigthmap();
-			SingleScript<ResourcesManager>.instance.SetCSLightmap(_completedWorld);
+			ResourcesManager.instance.UpdateLigthmap();
+			ResourcesManager.instance.SetCSLightmap(_completedWorld);
 		}
 
 		menu.currentWorld.mainSun.SetActive(true);
 
-		NonScriptableSingleton<PopupManager>.instance.ShowPopup(_completedWorld == menu.lastWorld.number ? PopupTypes.COMPLETE_GAME : PopupTypes.COMPLETE);
+		PopupManager.instance.ShowPopup(_completedWorld == menu.lastWorld.number ? PopupTypes.COMPLETE_GAME : PopupTypes.COMPLETE);
 	}
 
 	IEnumerator Move(int world)
 	{
-		CameraController cam = SingleScript<CameraController>.instance;
+		CameraController cam = CameraController.instance;
 		cam.MoveToWorld(world);
 
 		while (cam.isViewChanging)
@@ -81,17 +81,17 @@ public class CSCompleteWorld : SingleScript<CSCompleteWorld>
 
 		if (worldCompleted == OpenWorld.MOVE_N_OPEN)
 		{
-			SingleScript<ResourcesManager>.instance.UpdateLigthmap();
+			ResourcesManager.instance.UpdateLigthmap();
 		}
 		worldCompleted = OpenWorld.NONE;
 
-		foreach (MainMenuWorldItem item in SingleScript<MainMenuManager>.instance)
+		foreach (MainMenuWorldItem item in MainMenuManager.instance)
 		{
 			item.mainSun.SetActive(PlayerProfile.IsWorldFull(item.number));
 		}
 
-		SingleScript<MenuGUI>.instance.Show();
-		SingleScript<InputManager>.instance.SetEnable(true);
+		MenuGUI.instance.Show();
+		InputManager.instance.SetEnable(true);
 	}
 
 	#endregion

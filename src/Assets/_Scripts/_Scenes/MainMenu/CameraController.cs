@@ -41,20 +41,20 @@ public class CameraController : SingleScript<CameraController>
 
 	public void SetUp(bool zoomed)
 	{
-		MainMenuWorldItem world = SingleScript<MainMenuManager>.instance.currentWorld;
+		MainMenuWorldItem world = MainMenuManager.instance.currentWorld;
 		SetView(world, world.openedLevel, zoomed);
 	}
 
 	public void SetUp(int world, int level)
 	{
-		SetView(SingleScript<MainMenuManager>.instance[world], level, true);
+		SetView(MainMenuManager.instance[world], level, true);
 	}
 
 	public void ZoomToCurrent()
 	{
 		if (!_isViewChanging)
 		{
-			MainMenuWorldItem world = SingleScript<MainMenuManager>.instance.currentWorld;
+			MainMenuWorldItem world = MainMenuManager.instance.currentWorld;
 			StartCoroutine(MoveTo(world, GetFocus(world, world.openedLevel), true));
 		}
 	}
@@ -63,24 +63,24 @@ public class CameraController : SingleScript<CameraController>
 	{
 		if (!_isViewChanging && !_isWorldView)
 		{
-			MainMenuWorldItem world = SingleScript<MainMenuManager>.instance.currentWorld;
+			MainMenuWorldItem world = MainMenuManager.instance.currentWorld;
 			StartCoroutine(MoveTo(world, world.remoteness, false));
 		}
 	}
 
 	public void MoveToNext()
 	{
-		MoveToWorld(SingleScript<MainMenuManager>.instance.currentWorldNum + 1);
+		MoveToWorld(MainMenuManager.instance.currentWorldNum + 1);
 	}
 
 	public void MoveToPrev()
 	{
-		MoveToWorld(SingleScript<MainMenuManager>.instance.currentWorldNum - 1);
+		MoveToWorld(MainMenuManager.instance.currentWorldNum - 1);
 	}
 
 	public void MoveToWorld(int index)
 	{
-		MainMenuManager menu = SingleScript<MainMenuManager>.instance;
+		MainMenuManager menu = MainMenuManager.instance;
 
 		if (!_isViewChanging && _isWorldView && index >= 0 && index <= menu.lastWorld.number)
 		{
@@ -91,7 +91,7 @@ public class CameraController : SingleScript<CameraController>
 
 	public void UnloadWithFade(SceneType scene)
 	{
-		SingleScript<InputManager>.instance.SetEnable(false);
+		InputManager.instance.SetEnable(false);
 
 		StartCoroutine(FadeDown(scene));
 	}
@@ -137,7 +137,7 @@ public class CameraController : SingleScript<CameraController>
 	IEnumerator MoveTo(MainMenuWorldItem world, Vector3 target, bool zoomed)
 	{
 		_isViewChanging = true;
-		SingleScript<MenuGUI>.instance.Hide();
+		MenuGUI.instance.Hide();
 		world.SwitchLevelsOff();
 
 		Vector3 start = transform.position;
@@ -164,7 +164,7 @@ public class CameraController : SingleScript<CameraController>
 
 		if (CSCompleteWorld.worldCompleted == OpenWorld.NONE)
 		{
-			SingleScript<MenuGUI>.instance.Show();
+			MenuGUI.instance.Show();
 		}
 	}
 
@@ -184,11 +184,11 @@ public class CameraController : SingleScript<CameraController>
 
 		if (CSCompleteWorld.worldCompleted == OpenWorld.NONE)
 		{
-			SingleScript<InputManager>.instance.SetEnable(true);
+			InputManager.instance.SetEnable(true);
 
 			if (SceneLoader.prevSceneType == SceneType.LEVEL)
 			{
-				NonScriptableSingleton<RateManager>.instance.CheckRatePopup();
+				RateManager.instance.CheckRatePopup();
 			}
 		}
 	}

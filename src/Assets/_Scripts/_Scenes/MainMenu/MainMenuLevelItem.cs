@@ -30,7 +30,7 @@ public class MainMenuLevelItem : InputListener
 
 	void Awake()
 	{
-		SingleScript<InputManager>.instance.TouchEnded_Event += TouchEndedHandler;
+		InputManager.instance.TouchEnded_Event += TouchEndedHandler;
 	}
 
 	#endregion
@@ -114,8 +114,8 @@ public class MainMenuLevelItem : InputListener
 	private void TouchEndedHandler(iPhoneTouch t)
 	{
 		if (_isTouched &&
-		    !SingleScript<CameraController>.instance.loadingForbidden &&
-		    !SingleScript<InputManager>.instance.hasMoved)
+		    !CameraController.instance.loadingForbidden &&
+		    !InputManager.instance.hasMoved)
 		{
 			OnLevelItemPressed();
 		}
@@ -124,9 +124,9 @@ public class MainMenuLevelItem : InputListener
 
 	private void ShooseLevelstuff()
 	{
-		SingleScript<MenuGUI>.instance.Hide();
-		SingleScript<InputManager>.instance.SetEnable(false);
-		SingleScript<CameraController>.instance.UnloadWithFade(SceneType.LEVEL);
+		MenuGUI.instance.Hide();
+		InputManager.instance.SetEnable(false);
+		CameraController.instance.UnloadWithFade(SceneType.LEVEL);
 		SoundManager.PlaySound(this, "LevelSel");
 		SoundManager.StopMusic("Epic", true);
 	}
@@ -137,13 +137,13 @@ public class MainMenuLevelItem : InputListener
 		{
 			if (_levelState != LevelState.CLOSED)
 			{
-				NonScriptableSingleton<PlayerProfile>.instance.SetCurrentLevel(_worldId, _levelId);
+				PlayerProfile.instance.SetCurrentLevel(_worldId, _levelId);
 				ShooseLevelstuff();
 			}
 		}
 		else
 		{
-			NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.UNLOCK);
+			PopupManager.instance.ShowPopup(PopupTypes.UNLOCK);
 		}
 	}
 

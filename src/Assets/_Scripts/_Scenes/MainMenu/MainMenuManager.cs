@@ -38,16 +38,16 @@ public class MainMenuManager : SingleScript<MainMenuManager>
 		{
 			if (CSCompleteWorld.worldCompleted == OpenWorld.NONE)
 			{
-				SingleScript<MenuGUI>.instance.Show();
+				MenuGUI.instance.Show();
 				var args = new Dictionary<string, string>();
-				args.Add("TREE_NAME: ", (SingleScript<MainMenuManager>.instance.currentWorldNum + 1).ToString());
+				args.Add("TREE_NAME: ", (MainMenuManager.instance.currentWorldNum + 1).ToString());
 				AnalyticsManager.LogEventWithArgs("Go to level select menu", args);
-                NonScriptableSingleton<PlayhavenWrapper>.instance.OpenPlacement("level_select_" + (PlayerProfile.currentLevel.Key + 1));
+                PlayhavenWrapper.instance.OpenPlacement("level_select_" + (PlayerProfile.currentLevel.Key + 1));
 			}
 		}
 		else
 		{
-			NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.MAIN_MENU, false);
+			PopupManager.instance.ShowPopup(PopupTypes.MAIN_MENU, false);
 
 		}
 		SoundManager.PlayMusic("Epic", false, true);
@@ -82,13 +82,13 @@ public class MainMenuManager : SingleScript<MainMenuManager>
 		{
 			if (SceneLoader.prevSceneType == SceneType.NONE)
 			{
-				NonScriptableSingleton<PlayerProfile>.instance.SetCurrentLevel(PlayerProfile.lastAvailWorld, 0);
+				PlayerProfile.instance.SetCurrentLevel(PlayerProfile.lastAvailWorld, 0);
 			}
 			else
 			{
 				if (!PlayerProfile.isCurrentWorldCompleted)
 				{
-					NonScriptableSingleton<PlayerProfile>.instance.SetCurrentLevel(PlayerProfile.currentLevel.Key,
+					PlayerProfile.instance.SetCurrentLevel(PlayerProfile.currentLevel.Key,
 					                                                               PlayerProfile.completedLevelsForCurrentWorld.
 					                                                               Length);
 					shouldZoom = true;
@@ -107,12 +107,12 @@ public class MainMenuManager : SingleScript<MainMenuManager>
 		
 		if (shouldZoom)
 		{
-			SingleScript<CameraController>.instance.SetUp(PlayerProfile.currentLevel.Key,
+			CameraController.instance.SetUp(PlayerProfile.currentLevel.Key,
 			                                              PlayerProfile.currentLevel.Value);
 		}
 		else
 		{
-			SingleScript<CameraController>.instance.SetUp(false);
+			CameraController.instance.SetUp(false);
 		}
 	}
 
@@ -152,8 +152,8 @@ public class MainMenuManager : SingleScript<MainMenuManager>
 
 		Instantiate(Resources.Load(path + "sky"), new Vector3(-1130f, 121f, -3547f), Quaternion.Euler(new Vector3(270, 0, 0)));
 		GameObject o = Instantiate(Resources.Load(path + "stars"), new Vector3(-375f, 1586f, -18484f), Quaternion.identity) as GameObject; 
-		SingleScript<CameraController>.instance.skyStarsRenderer = o.renderer as MeshRenderer;
-		SingleScript<CameraController>.instance.comets = o.transform.GetChild(0).gameObject;
+		CameraController.instance.skyStarsRenderer = o.renderer as MeshRenderer;
+		CameraController.instance.comets = o.transform.GetChild(0).gameObject;
 	}
 
 	void SetProgress()
@@ -165,7 +165,7 @@ public class MainMenuManager : SingleScript<MainMenuManager>
 			_worldItems[i].SetNext((i < _worldItems.Length - 1) ? _worldItems[i + 1] : null);
 			_worldItems[i].SetPrev(i > 0 ? _worldItems[i - 1] : null);
 
-			LevelStates[] levels = NonScriptableSingleton<PlayerProfile>.instance[i];
+			LevelStates[] levels = PlayerProfile.instance[i];
 			for (int j = 0, jj = levels.Length; j < jj; j++)
 			{
 				LevelState state = levels[j].levelState;

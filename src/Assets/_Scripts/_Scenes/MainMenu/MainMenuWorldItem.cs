@@ -103,8 +103,8 @@ public class MainMenuWorldItem : CustomBehaviour
 			_levelItems[i] = levelItem.GetComponent<MainMenuLevelItem>();
 			_levelItems[i].name = gaggy;
 			_levelItems[i].transform.parent = _levelItemsRoots[i];
-			if (NonScriptableSingleton<PlayerProfile>.instance[number][i].levelState != LevelState.CLOSED &&
-			    !NonScriptableSingleton<PlayerProfile>.instance[number][i].flyHarvested)
+			if (PlayerProfile.instance[number][i].levelState != LevelState.CLOSED &&
+			    !PlayerProfile.instance[number][i].flyHarvested)
 			{
 				var t = (Instantiate(Resources.Load("Prefabs/Fly"), pos, Quaternion.identity) as GameObject).transform;
 				t.parent = _levelItems[i].transform;
@@ -157,7 +157,7 @@ public class MainMenuWorldItem : CustomBehaviour
 	{
 		for (int i = 0; i < MAX_LEVEL_COUNT; i++)
 		{
-			if (NonScriptableSingleton<PlayerProfile>.instance[number][i].levelState != LevelState.CLOSED)
+			if (PlayerProfile.instance[number][i].levelState != LevelState.CLOSED)
 			{
 				_levelItems[i].collider.enabled = true;
 				_levelItems[i].levelInfo.SetActive(true);

@@ -22,9 +22,9 @@ public class GameGUI : SingleScript<GameGUI>
 
 	void OnPause()
 	{
-		if (SingleScript<InputManager>.instance.isEnabled)
+		if (InputManager.instance.isEnabled)
 		{
-			NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.PAUSE, true);
+			PopupManager.instance.ShowPopup(PopupTypes.PAUSE, true);
 		}
 	}
 
@@ -43,7 +43,7 @@ public class GameGUI : SingleScript<GameGUI>
 		button.invokeOnDown = "OnTouch";
 		button.invokeOnUp = "OnTouchUp";
 
-		fireflyButton.SetActive(FireflyManager.isFireflyAvailable || NonScriptableSingleton<FireflyManager>.instance.energy > 0);
+		fireflyButton.SetActive(FireflyManager.isFireflyAvailable || FireflyManager.instance.energy > 0);
 	}
 
 	public void HideFirefly(bool hide)

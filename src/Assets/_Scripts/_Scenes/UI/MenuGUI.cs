@@ -30,26 +30,26 @@ public class MenuGUI : SingleScript<MenuGUI>
 
 	void OnBack()
 	{
-		if (SingleScript<CameraController>.instance.isWorldView)
+		if (CameraController.instance.isWorldView)
 		{
 		    Hide();
-			NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.MAIN_MENU);
+			PopupManager.instance.ShowPopup(PopupTypes.MAIN_MENU);
 		
 		}
 		else
 		{
-			SingleScript<CameraController>.instance.OutZoom();
+			CameraController.instance.OutZoom();
 		}
 	}
 
 	void OnNext()
 	{
-		SingleScript<CameraController>.instance.MoveToNext();
+		CameraController.instance.MoveToNext();
 	}
 
 	void OnPrev()
 	{
-		SingleScript<CameraController>.instance.MoveToPrev();
+		CameraController.instance.MoveToPrev();
 	}
 	#endregion
 
@@ -70,13 +70,13 @@ public class MenuGUI : SingleScript<MenuGUI>
 		_isShowing = true;
 		backButton.SetActive(true);
 
-		if (SingleScript<MainMenuManager>.instance.currentWorldNum < SingleScript<MainMenuManager>.instance.lastWorld.number &&
-		    SingleScript<CameraController>.instance.isWorldView)
+		if (MainMenuManager.instance.currentWorldNum < MainMenuManager.instance.lastWorld.number &&
+		    CameraController.instance.isWorldView)
 		{
 			nextButton.SetActive(true);
 		}
 
-		if (SingleScript<MainMenuManager>.instance.currentWorldNum > 0 && SingleScript<CameraController>.instance.isWorldView)
+		if (MainMenuManager.instance.currentWorldNum > 0 && CameraController.instance.isWorldView)
 		{
 			prevButton.SetActive(true);
 		}

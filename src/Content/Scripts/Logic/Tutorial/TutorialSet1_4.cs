@@ -38,7 +38,7 @@ public class TutorialSet1_4 : TutorialSetBase
 
         bud.UnblockFinish();        
 
-		SingleScript<AchManager>.instance.AchievementDone("AchTutorCompleted");
+		AchManager.instance.AchievementDone("AchTutorCompleted");
     }
 
     void BlockBud()

@@ -14,7 +14,7 @@ public class TutorialSet1_7 : TutorialSetBase
         else
         {
             Destroy(gameObject);
-            SingleScript<InputManager>.instance.SetEnable(true);
+            InputManager.instance.SetEnable(true);
         }
     }
 
@@ -31,7 +31,7 @@ public class TutorialSet1_7 : TutorialSetBase
         }
         else if (step.name == "Step7-4")
         {
-            SingleScript<GameGUI>.instance.fireflyButton.SetActive(true);
+            GameGUI.instance.fireflyButton.SetActive(true);
             _spawner.MoveToZone_Event += MoveToZoneCallback;
             _controller.FireflyDisable_Event += FireflyDisableCallback;
         }
@@ -42,19 +42,19 @@ public class TutorialSet1_7 : TutorialSetBase
         _spawner.FireflyEnable_Event -= FireflyCallback;
         _controller = controller;
         
-        SingleScript<InputManager>.instance.SetEnable(false, _controller);
-        SingleScript<GameGUI>.instance.fireflyButton.SetActive(false);
+        InputManager.instance.SetEnable(false, _controller);
+        GameGUI.instance.fireflyButton.SetActive(false);
         _spawner.zoneCollider.enabled = false;
 
         _currentStep.Hide();
         ActivateStep(_currentStep.nextStep, _controller.gameObject);
 
-        SingleScript<InputManager>.instance.TouchEnded_Event += OnTouchEndStep2;
+        InputManager.instance.TouchEnded_Event += OnTouchEndStep2;
     }
     
     private void OnTouchEndStep2(iPhoneTouch t)
     {
-        SingleScript<InputManager>.instance.TouchEnded_Event -= OnTouchEndStep2;
+        InputManager.instance.TouchEnded_Event -= OnTouchEndStep2;
     }
 
     void Activate7_4()
@@ -83,7 +83,7 @@ public class TutorialSet1_7 : TutorialSetBase
         _spawner.MoveToZone_Event -= MoveToZoneCallback;
         _controller.FireflyDisable_Event -= FireflyDisableCallback;
 
-        SingleScript<InputManager>.instance.SetEnable(true);
+        InputManager.instance.SetEnable(true);
 
     }
 }

@@ -38,7 +38,7 @@ public class TutorialSetBase : SingleScript<TutorialSetBase>
                 Activate();
                 break;
             case TutorialStartCondition.AFTER_PLAYER:
-                SingleScript<Player>.instance.beamEnableEvent += Activate;
+                Player.instance.beamEnableEvent += Activate;
                 break;
             case TutorialStartCondition.AFTER_ACTIVATION:
                 activationHelper.GetComponent<LevelObject>().ActivationCompleteEvent += Activate;
@@ -65,7 +65,7 @@ public class TutorialSetBase : SingleScript<TutorialSetBase>
         if (activationHelper != null)
             activationHelper.GetComponent<LevelObject>().ActivationCompleteEvent -= Activate;
 
-        SingleScript<Player>.instance.beamEnableEvent -= Activate;
+        Player.instance.beamEnableEvent -= Activate;
     }
 
     public void Activate(int stage)

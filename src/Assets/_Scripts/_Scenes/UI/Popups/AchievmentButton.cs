@@ -32,9 +32,9 @@ public class AchievmentButton : GolButton
 
     void OnSelect()
     {
-        if (!SingleScript<InputManager>.instance.guiMoved)
+        if (!InputManager.instance.guiMoved)
         {
-            NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.ACHIEVMENT, _args);
+            PopupManager.instance.ShowPopup(PopupTypes.ACHIEVMENT, _args);
         }
     }
     #endregion

@@ -48,7 +48,7 @@ public class AchievmentPopup : PopupBase
 			}
 			
 			achievmentIcon.transform.Find("achievement_icon_?").gameObject.SetActive(true);
-			progressText.text = SingleScript<AchManager>.instance.IsAchievementCum(_achievmentId) ? 
+			progressText.text = AchManager.instance.IsAchievementCum(_achievmentId) ? 
 				LocaleManager.GetText("Progress") + ": " + args["Progress"] + '/' + args["Required"] : 
 				string.Empty;
             
@@ -63,23 +63,23 @@ public class AchievmentPopup : PopupBase
 
 	void OnLevels()
 	{
-	    NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.LEVELS);
+	    PopupManager.instance.ShowPopup(PopupTypes.LEVELS);
 	}
 
 	void OnBack()
 	{
-		NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+		PopupManager.instance.HidePopup(this);
 	}
 
 	void OnFacebook()
 	{
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			NonScriptableSingleton<PopupManager>.instance.ShowFailPopup(FailPopupTypes.INET);
+			PopupManager.instance.ShowFailPopup(FailPopupTypes.INET);
 		}
 		else
 		{
-			NonScriptableSingleton<SocialManager>.instance.FacebookAchievmentPost(_achievmentId);
+			SocialManager.instance.FacebookAchievmentPost(_achievmentId);
 		}
 	}
 
@@ -87,11 +87,11 @@ public class AchievmentPopup : PopupBase
 	{
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			NonScriptableSingleton<PopupManager>.instance.ShowFailPopup(FailPopupTypes.INET);
+			PopupManager.instance.ShowFailPopup(FailPopupTypes.INET);
 		}
 		else
 		{
-			NonScriptableSingleton<SocialManager>.instance.TwitterAchievmentPost(_achievmentId);
+			SocialManager.instance.TwitterAchievmentPost(_achievmentId);
 		}
 
 	}

@@ -54,9 +54,9 @@ public class AchievmentsPopup : PopupBase
 
     private void Configure()
     {
-        AchievementDescription[] achievmnets = SingleScript<AchManager>.instance.allAchievments;
+        AchievementDescription[] achievmnets = AchManager.instance.allAchievments;
         titleText.text = LocaleManager.GetText("Achievements.title") + ": " +
-                         SingleScript<AchManager>.instance.doneAchievements.Length + "/" + achievmnets.Length;
+                         AchManager.instance.doneAchievements.Length + "/" + achievmnets.Length;
 
         const int c = 5;
         const float scale = 70f;
@@ -94,12 +94,12 @@ public class AchievmentsPopup : PopupBase
     {
             if (Application.internetReachability == NetworkReachability.NotReachable)
             {
-                    NonScriptableSingleton<PopupManager>.instance.ShowFailPopup(FailPopupTypes.INET);
+                    PopupManager.instance.ShowFailPopup(FailPopupTypes.INET);
                     return;
             }
             if (GooglePlayConnection.state != GPConnectionState.STATE_CONNECTED)
             {
-                    NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.G_PLUS);
+                    PopupManager.instance.ShowPopup(PopupTypes.G_PLUS);
                     return;
             }
             if (GooglePlayConnection.state == GPConnectionState.STATE_CONNECTED)
@@ -112,12 +112,12 @@ public class AchievmentsPopup : PopupBase
     {
             if (Application.internetReachability == NetworkReachability.NotReachable)
             {
-                    NonScriptableSingleton<PopupManager>.instance.ShowFailPopup(FailPopupTypes.INET);
+                    PopupManager.instance.ShowFailPopup(FailPopupTypes.INET);
                     return;
             }
             if (GooglePlayConnection.state != GPConnectionState.STATE_CONNECTED)
             {
-                    NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.G_PLUS);
+                    PopupManager.instance.ShowPopup(PopupTypes.G_PLUS);
                     return;
 
             }
@@ -128,7 +128,7 @@ public class AchievmentsPopup : PopupBase
     }
     private void OnBack()
     {
-        NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+        PopupManager.instance.HidePopup(this);
     }
     #endregion
 }

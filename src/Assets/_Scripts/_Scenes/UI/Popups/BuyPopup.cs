@@ -21,9 +21,9 @@ public class BuyPopup : PopupBase
 	#region PopupBase
 	public override void BuildGUI()
 	{
-		if (!SingleScript<MenuGUI>.isNull)
+		if (!MenuGUI.isNull)
 		{
-			SingleScript<MenuGUI>.instance.Hide();
+			MenuGUI.instance.Hide();
 		}
 		RefreshTexta();
 	}
@@ -37,9 +37,9 @@ public class BuyPopup : PopupBase
 
 	protected override void CloseGUI()
 	{
-		if (!SingleScript<MenuGUI>.isNull)
+		if (!MenuGUI.isNull)
 		{
-			SingleScript<MenuGUI>.instance.Show();
+			MenuGUI.instance.Show();
 		}
 	}
 	#endregion
@@ -53,7 +53,7 @@ public class BuyPopup : PopupBase
 
 	private void OnClose()
 	{
-		NonScriptableSingleton<PopupManager>.instance.HidePopup(this);
+		PopupManager.instance.HidePopup(this);
 	}
 
 	void PurchaseDone_Handler(string obj)
@@ -63,7 +63,7 @@ public class BuyPopup : PopupBase
 	void PurchaseNotDone_Handler()
 	{
 		UnsubscribePurchaseEvents();
-		NonScriptableSingleton<PopupManager>.instance.ShowFailPopup(FailPopupTypes.SERV);
+		PopupManager.instance.ShowFailPopup(FailPopupTypes.SERV);
 	}
 
 	void PurchaseCansel_Handler()
@@ -76,7 +76,7 @@ public class BuyPopup : PopupBase
 		PurchaseManager.PurchchaseDone_Event += PurchaseDone_Handler;
 		PurchaseManager.PurchaseCancelled_Event += PurchaseCansel_Handler;
 		PurchaseManager.PurchaseFailed_Event += PurchaseNotDone_Handler;
-		_loadingPopup = NonScriptableSingleton<PopupManager>.instance.ShowPopup(PopupTypes.LOADING_WHEEL);
+		_loadingPopup = PopupManager.instance.ShowPopup(PopupTypes.LOADING_WHEEL);
 	}
 
 	void UnsubscribePurchaseEvents()
@@ -86,7 +86,7 @@ public class BuyPopup : PopupBase
 		PurchaseManager.PurchaseFailed_Event -= PurchaseNotDone_Handler;
 		if (_loadingPopup != null)
 		{
-			NonScriptableSingleton<PopupManager>.instance.HidePopup(_loadingPopup);
+			PopupManager.instance.HidePopup(_loadingPopup);
 			_loadingPopup = null;
 		}
 
