@@ -96,8 +96,7 @@ public class GameManager : SingleScript<GameManager>
 	{
 		InitialiseInstance();
 
-		int tempWorldIndex = PlayerProfile.currentLevel.Value;
-		levelTitle.text = LocaleManager.GetText("LevelName") + ' ' + ++tempWorldIndex;
+		levelTitle.text = LocaleManager.GetText("LevelName") + ' ' + (PlayerProfile.currentLevel.Value + 1);
 	
 		starsTxt = LocaleManager.GetText("Stars");
 		timeTxt = LocaleManager.GetText("Time");
