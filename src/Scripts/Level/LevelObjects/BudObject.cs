@@ -39,9 +39,8 @@ public class BudObject : BeamReciever {
 
     protected override void PostConstructObject() {
         StarsManager.StarCountChanged_Event += StarCountChangedHandler;
-        LevelDummyHolder holder = LevelDummyHolder.instance;
         
-		holder.skipHelper.GetComponent<GolButton>().target = gameObject;
+		LevelDummyHolder.instance.skipHelper.GetComponent<GolButton>().target = gameObject;
     }
 
     protected override void LateConstructObject() {
@@ -142,8 +141,7 @@ public class BudObject : BeamReciever {
             
             GameGUI.instance.gameObject.SetActive(false);
 
-            LevelDummyHolder holder = LevelDummyHolder.instance;
-            holder.skipHelper.SetActive(true);
+            LevelDummyHolder.instance.skipHelper.SetActive(true);
 
             if(PlayerProfile.currentLevel.Value == 24) {
                 AchManager.instance.AchievementDone("AchWorldCompleted" + PlayerProfile.currentLevel.Key);
