@@ -49,7 +49,7 @@ public class BudObject : BeamReciever {
             { new Color32(167, 255, 0, 183), new Color32(62, 132, 0, 183), new Color32(0, 76, 255, 183), Color.cyan, Color.magenta }
         };
         for(int i = 0; i < waveParts.Length; i++) {
-            waveParts[i].startColor = cols[i, (int)PlayerProfile.currentLevel.Key];
+            waveParts[i].startColor = cols[i, PlayerProfile.currentLevel.Key];
         }
     }
 
