@@ -29,7 +29,7 @@ public class BudObject : BeamReciever {
     private bool _isRotating;
     private bool _isHastig;
     private bool _isStoping;
-    private bool _isTapped = true;
+    private bool _canTap = true;
 
     public override LevelObjectTypes objectType {
         get {
@@ -119,8 +119,8 @@ public class BudObject : BeamReciever {
         if(TapEvent != null)
             TapEvent();
 
-        if(objectState == LevelObjectState.ACTIVATED && !isFinishBlocked && _isTapped) {
-            _isTapped = false;
+        if(objectState == LevelObjectState.ACTIVATED && !isFinishBlocked && _canTap) {
+            _canTap = false;
 
             GameManager.instance.OnComplete();
             StarsManager.DepricateSet();
