@@ -34,7 +34,7 @@ public class BlackHoleObject : BeamReciever {
 
     protected override void PostConstructObject() {
         _blackHoleCenterPosition = transform.position;
-        _blackHoleCenterPosition.y = 30.0f;
+        _blackHoleCenterPosition.y = BeamObject.HEIGHT_POSITION;
         beamCollider.radius = EVENT_HORIZ_RADIUS;
     }
 
@@ -223,7 +223,7 @@ public class BlackHoleObject : BeamReciever {
 	}
 
 	private void TouchMovedHandler(iPhoneTouch t) {
-		_blackHoleCenterPosition.y = 30.0f;
+		_blackHoleCenterPosition.y = BeamObject.HEIGHT_POSITION;
 	}
 
 	private void SlowDown(BeamObject beam) {
