@@ -10,7 +10,7 @@ public class BurningObstacleObject : BeamReciever {
     public GameObject fakeObject;
 
 	private Achievement _ach;
-    private Dictionary<BeamRecieverHolder, float> _elems = new Dictionary<BeamRecieverHolder, float>();
+    private Dictionary<BeamRecieverHolder, float> _burnTimes = new Dictionary<BeamRecieverHolder, float>();
 
 	public override LevelObjectTypes objectType {
 		get {
@@ -28,8 +28,8 @@ public class BurningObstacleObject : BeamReciever {
 	public override void StartBeam(BeamObject beam) {
 		if(beam.Intensity == BeamIntensity.FAT) {
 			if(beam.hasTargetChanged) {
-                if(!_elems.ContainsKey(beam.currentRecieverHolder)) {
-                    _elems.Add(beam.currentRecieverHolder, 0);
+                if(!_burnTimes.ContainsKey(beam.currentRecieverHolder)) {
+                    _burnTimes.Add(beam.currentRecieverHolder, 0);
 				}
 				StartCoroutine(Burst(beam.currentRecieverHolder));
 				SoundManager.PlaySound(this, "Burn", true);
@@ -59,11 +59,11 @@ public class BurningObstacleObject : BeamReciever {
 
 	private IEnumerator Burst(BeamRecieverHolder beamHolder) {
 		while(true) {
-			if(_elems.ContainsKey(beamHolder)) {
-				if(_elems[beamHolder] < BURST_TIME) {
-                    _elems[beamHolder] += Time.deltaTime;
+			if(_burnTimes.ContainsKey(beamHolder)) {
+				if(_burnTimes[beamHolder] < BURST_TIME) {
+                    _burnTimes[beamHolder] += Time.deltaTime;
 				} else {
-                    _elems.Remove(beamHolder);
+                    _burnTimes.Remove(beamHolder);
 					beamHolder.gameObject.SetActive(false);
 					LevelDummyHolder.instance.GenerateNewBeamEvent();
 					yield break;
