@@ -337,15 +337,15 @@ public class BeamObject : CustomBehaviour
 		{
 			_currentHitInfo = hit;
 
-			BeamRecieverHolder tempReciever = hit.collider.gameObject.GetComponent<BeamRecieverHolder>();
+			BeamRecieverHolder hitHolder = hit.collider.gameObject.GetComponent<BeamRecieverHolder>();
 			_endPoint = hit.point;
 
-			_hasTargetChanged = tempReciever != _currentRecieverHolder;
+			_hasTargetChanged = hitHolder != _currentRecieverHolder;
 
 			if (_hasTargetChanged)
 			{
 				BeamRecieverHolder target = _currentRecieverHolder;
-				_currentRecieverHolder = tempReciever;
+				_currentRecieverHolder = hitHolder;
 
 				if (target)
 					target.reciever.OnLostBeam(this);
