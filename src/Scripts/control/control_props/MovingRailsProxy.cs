@@ -247,21 +247,21 @@ public class MovingRailsProxy : CustomBehaviour
     {
         _wayPointsProxies = _control.waypoints;
 
-        int num = _wayPointsProxies.Length;
-        WaypointProxy[] arrL = new WaypointProxy[num];
-        for (int i = 0; i < num; i++)
+        int waypointCount = _wayPointsProxies.Length;
+        WaypointProxy[] arrL = new WaypointProxy[waypointCount];
+        for (int i = 0; i < waypointCount; i++)
         {
             arrL[i] = _wayPointsProxies[i];
         }
-        WaypointProxy[] arrR = new WaypointProxy[num];
-        for (int i = 0; i < num; i++)
+        WaypointProxy[] arrR = new WaypointProxy[waypointCount];
+        for (int i = 0; i < waypointCount; i++)
         {
-            arrR[i] = _wayPointsProxies[num - 1 - i];
+            arrR[i] = _wayPointsProxies[waypointCount - 1 - i];
         }
 
         Vector3 origin = MathExt.ProjectPointToLine(arrL[_control.LeftWPIndex].transform.position, arrL[_control.RightWPIndex].transform.position, transform.position);
         _leftRail.SetWayPoints(arrL, origin, _control.LeftWPIndex);
-        _rightRail.SetWayPoints(arrR, origin, (num - 1) - _control.RightWPIndex);
+        _rightRail.SetWayPoints(arrR, origin, (waypointCount - 1) - _control.RightWPIndex);
 
         if (_baseModel != null)
         {
