@@ -153,8 +153,8 @@ public class MovingRailStack
                     if (i == catchIndex && !propellersIsSetUp)
                     {
                         Vector3 dir = (position - origin).normalized;
-                        float val = Vector3.Dot(segmentDirection, dir);
-                        if (val > 0f || curLength + SEG_OBJECT_LENGHT > segLength)
+                        float dot = Vector3.Dot(segmentDirection, dir);
+                        if (dot > 0f || curLength + SEG_OBJECT_LENGHT > segLength)
                         {
                             _startIndex = startupIndex - 1;
                             _charge = _startIndex;
@@ -313,8 +313,8 @@ public class MovingRailsProxy : CustomBehaviour
         {
             Transform segment = railForDel.Peek();
             Vector3 centerDirection = (transform.position - segment.position).normalized;
-            float val = Vector3.Dot(centerDirection, segment.forward);
-            if (val > 0f)
+            float dot = Vector3.Dot(centerDirection, segment.forward);
+            if (dot > 0f)
             {
                 Transform popSegment = railForDel.Pop();
                 railForFill.PushAndAlign(popSegment);
