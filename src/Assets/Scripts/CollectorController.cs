@@ -153,21 +153,21 @@ public class CollectorController: BeamReciever
         ActivationCompleteEventWrapper();
         BeamRayBornActivate();
 
-        BeamIntensity bintesnitivity; // result reflection intensity
+        BeamIntensity intensity; // result reflection intensity
 
         if (_inputBeam1.Intensity == BeamIntensity.FAT
             && _inputBeam2.Intensity == BeamIntensity.FAT)
         {
-            bintesnitivity = BeamIntensity.FAT;
+            intensity = BeamIntensity.FAT;
         }
         else
         {
-            bintesnitivity = BeamIntensity.NORMAL;
+            intensity = BeamIntensity.NORMAL;
         }
 
         if (beamType == BeamType.NORMAL)
         {
-            _finalBeam = BeamObject.CreateBeam(bintesnitivity, beamColor, this); //creating reflection
+            _finalBeam = BeamObject.CreateBeam(intensity, beamColor, this); //creating reflection
         }
         else
         {
