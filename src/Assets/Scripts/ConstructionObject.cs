@@ -66,9 +66,9 @@ public class ConstructionObject: BeamReciever, IGestalt
         {
             var recievers = _levelObjects[i].GetComponentsInChildren<BeamRecieverHolder>();
 
-            foreach (var BeamRecieverHolder in recievers)
+            foreach (var holder in recievers)
             {
-                BeamRecieverHolder.reciever = _levelObjects[i] as BeamReciever;
+                holder.reciever = _levelObjects[i] as BeamReciever;
             }
 
             _levelObjects[i].StartActivation(true);
@@ -91,7 +91,7 @@ public class ConstructionObject: BeamReciever, IGestalt
         StopSound();
     }
 
-    private void HalosUpdate(iPhoneTouch tyc)
+    private void HalosUpdate(iPhoneTouch touch)
     {
         if (_controlProxy.isControlActive)
         {
