@@ -73,7 +73,7 @@ public class Player : SingleScript<Player>, IControlable
 
         _control = GetComponent<ControlProxy>();
 
-        var hpmPrms = new HaloProxyParams()
+        var haloParams = new HaloProxyParams()
         {
             activationTime = 0.5f,
             activeSize = 150.0f,
@@ -81,7 +81,7 @@ public class Player : SingleScript<Player>, IControlable
         };
 
         _haloProxy = gameObject.AddComponent<HaloProxy>();
-        _haloProxy.Setup(hpmPrms);
+        _haloProxy.Setup(haloParams);
         _haloProxy.SetSize(150f);
 
         CreateBeam();
