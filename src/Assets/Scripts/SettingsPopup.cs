@@ -29,9 +29,9 @@ public class SettingsPopup : PopupBase {
      
         var buttonPos = new Vector3(0, transform.position.y-10, 0);
         const string assetName = "Android/q_button";
-        var qq = Instantiate(Resources.Load(assetName), buttonPos, Quaternion.Euler(270, 180, 0)) as GameObject;
-        qq.transform.parent = transform.GetChild(0);
-        qq.GetComponent<GolButton>().target = gameObject;
+        var qualityButton = Instantiate(Resources.Load(assetName), buttonPos, Quaternion.Euler(270, 180, 0)) as GameObject;
+        qualityButton.transform.parent = transform.GetChild(0);
+        qualityButton.GetComponent<GolButton>().target = gameObject;
 
 
         _soundEnable = SoundManager.CanPlaySounds;
