@@ -162,29 +162,29 @@ public class SplineRenderNode : RenderNode
 
 			var nextPole = Vector3.Cross(prevVecNorm, rowDir).y < 0f ? 1f : -1f;
 			var nextOtherPole = Vector3.Cross(nextVecNorm, rowDir).y < 0f ? 1f : -1f;
-			float stretch, stretchBstartsTo, stretchEfinishesTo;
+			float stretchBstartsTo, stretchEfinishesTo, segmentStretch;
 			if (_tileFactor < 0f)
 			{// automatic streching mode
-				stretch = verBstartsTo.magnitude/_splineWidth * _uvBaseVerticalLimits.y / periodicity;
-				stretchBstartsTo = verEfinishTo.magnitude/_splineWidth * _uvBaseVerticalLimits.y / periodicity;
-				stretchEfinishesTo = lengths[vert_i]/_splineWidth * _uvBaseVerticalLimits.y / periodicity;
+				stretchBstartsTo = verBstartsTo.magnitude/_splineWidth * _uvBaseVerticalLimits.y / periodicity;
+				stretchEfinishesTo = verEfinishTo.magnitude/_splineWidth * _uvBaseVerticalLimits.y / periodicity;
+				segmentStretch = lengths[vert_i]/_splineWidth * _uvBaseVerticalLimits.y / periodicity;
 			}
 			else
 			{
-				stretch = verBstartsTo.magnitude / _splineWidth * _uvBaseVerticalLimits.y / _tileFactor;
-				stretchBstartsTo = verEfinishTo.magnitude / _splineWidth * _uvBaseVerticalLimits.y / _tileFactor;
-				stretchEfinishesTo = lengths[vert_i] / _splineWidth * _uvBaseVerticalLimits.y / _tileFactor;
+				stretchBstartsTo = verBstartsTo.magnitude / _splineWidth * _uvBaseVerticalLimits.y / _tileFactor;
+				stretchEfinishesTo = verEfinishTo.magnitude / _splineWidth * _uvBaseVerticalLimits.y / _tileFactor;
+				segmentStretch = lengths[vert_i] / _splineWidth * _uvBaseVerticalLimits.y / _tileFactor;
 			}
 
-			_uvs[vertI] = _uvOffset + new Vector2(uvCurrentStart + stretchEfinishesTo - nextOtherPole * stretchBstartsTo,
+			_uvs[vertI] = _uvOffset + new Vector2(uvCurrentStart + segmentStretch - nextOtherPole * stretchEfinishesTo,
 				_uvBaseVerticalLimits.x);
-			_uvs[vertI + 1] = _uvOffset + new Vector2(uvCurrentStart - nextPole * stretch, _uvBaseVerticalLimits.x);
+			_uvs[vertI + 1] = _uvOffset + new Vector2(uvCurrentStart - nextPole * stretchBstartsTo, _uvBaseVerticalLimits.x);
 			_uvs[vertI + 2] = _uvOffset + new Vector2(uvCurrentStart, _uvBaseVerticalLimits.y * 0.5f);
-			_uvs[vertI + 3] = _uvOffset + new Vector2(uvCurrentStart + stretchEfinishesTo, _uvBaseVerticalLimits.y*0.5f);
-			_uvs[vertI + 4] = _uvOffset + new Vector2(uvCurrentStart + nextPole * stretch, _uvBaseVerticalLimits.y);
-			_uvs[vertI + 5] = _uvOffset + new Vector2(uvCurrentStart +	stretchEfinishesTo+ nextOtherPole * stretchBstartsTo, _uvBaseVerticalLimits.y);
+			_uvs[vertI + 3] = _uvOffset + new Vector2(uvCurrentStart + segmentStretch, _uvBaseVerticalLimits.y*0.5f);
+			_uvs[vertI + 4] = _uvOffset + new Vector2(uvCurrentStart + nextPole * stretchBstartsTo, _uvBaseVerticalLimits.y);
+			_uvs[vertI + 5] = _uvOffset + new Vector2(uvCurrentStart +	segmentStretch+ nextOtherPole * stretchEfinishesTo, _uvBaseVerticalLimits.y);
 
-			uvCurrentStart += stretchEfinishesTo;
+			uvCurrentStart += segmentStretch;
 
 			_indexes[trinagleI] = vertI + 3;
 			_indexes[trinagleI + 1] = vertI;
