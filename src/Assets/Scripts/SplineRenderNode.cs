@@ -160,8 +160,8 @@ public class SplineRenderNode : RenderNode
 			for (var ii = 0; ii < _singleElemVertCount; ii++)
 				_vertexes[vertI + ii].y = newHeight;
 
-			var nextPole = Vector3.Cross(prevVecNorm, rowDir).y < 0f ? 1f : -1f;
-			var nextOtherPole = Vector3.Cross(nextVecNorm, rowDir).y < 0f ? 1f : -1f;
+			var prevPole = Vector3.Cross(prevVecNorm, rowDir).y < 0f ? 1f : -1f;
+			var nextPole = Vector3.Cross(nextVecNorm, rowDir).y < 0f ? 1f : -1f;
 			float stretchBstartsTo, stretchEfinishesTo, segmentStretch;
 			if (_tileFactor < 0f)
 			{// automatic streching mode
@@ -176,13 +176,13 @@ public class SplineRenderNode : RenderNode
 				segmentStretch = lengths[vert_i] / _splineWidth * _uvBaseVerticalLimits.y / _tileFactor;
 			}
 
-			_uvs[vertI] = _uvOffset + new Vector2(uvCurrentStart + segmentStretch - nextOtherPole * stretchEfinishesTo,
+			_uvs[vertI] = _uvOffset + new Vector2(uvCurrentStart + segmentStretch - nextPole * stretchEfinishesTo,
 				_uvBaseVerticalLimits.x);
-			_uvs[vertI + 1] = _uvOffset + new Vector2(uvCurrentStart - nextPole * stretchBstartsTo, _uvBaseVerticalLimits.x);
+			_uvs[vertI + 1] = _uvOffset + new Vector2(uvCurrentStart - prevPole * stretchBstartsTo, _uvBaseVerticalLimits.x);
 			_uvs[vertI + 2] = _uvOffset + new Vector2(uvCurrentStart, _uvBaseVerticalLimits.y * 0.5f);
 			_uvs[vertI + 3] = _uvOffset + new Vector2(uvCurrentStart + segmentStretch, _uvBaseVerticalLimits.y*0.5f);
-			_uvs[vertI + 4] = _uvOffset + new Vector2(uvCurrentStart + nextPole * stretchBstartsTo, _uvBaseVerticalLimits.y);
-			_uvs[vertI + 5] = _uvOffset + new Vector2(uvCurrentStart +	segmentStretch+ nextOtherPole * stretchEfinishesTo, _uvBaseVerticalLimits.y);
+			_uvs[vertI + 4] = _uvOffset + new Vector2(uvCurrentStart + prevPole * stretchBstartsTo, _uvBaseVerticalLimits.y);
+			_uvs[vertI + 5] = _uvOffset + new Vector2(uvCurrentStart +	segmentStretch+ nextPole * stretchEfinishesTo, _uvBaseVerticalLimits.y);
 
 			uvCurrentStart += segmentStretch;
 
