@@ -65,21 +65,21 @@ public class WinPopup : PopupBase {
     }
 
     private void CheckStuff () {
-        int key = PlayerProfile.currentLevel.Key;
-        if (PlayerProfile.GetAllLevelsForWorld(key).All(level => level.gotStars == 3)) {
-            AchManager.instance.AchievementDone("AchAllStartWorld"+key);
+        int world = PlayerProfile.currentLevel.Key;
+        if (PlayerProfile.GetAllLevelsForWorld(world).All(level => level.gotStars == 3)) {
+            AchManager.instance.AchievementDone("AchAllStartWorld"+world);
         }
         BeamCounter.instance.ReportAch();
-        ScoreManager.instance.UpdateScore(key);
+        ScoreManager.instance.UpdateScore(world);
 
         if (AchManager.instance.IsAchievementDone("AchMegaScore") == false && PlayerProfile.CompletedWorlds == 5) {
             bool[] haveScore = new bool[5];
-            int[] levelsForWorld = new int[25];
+            int[] levelScores = new int[25];
             for(int i = 0; i < 5; i++) {
                 for(int j = 0; j < 25; j++) {
-                    levelsForWorld[j] = PlayerProfile.GetScoreForLevel(i, j);
+                    levelScores[j] = PlayerProfile.GetScoreForLevel(i, j);
                 }
-                haveScore[i] = levelsForWorld.All(s => s >= 500);
+                haveScore[i] = levelScores.All(s => s >= 500);
             }
             if(haveScore.All(y => y)) {
                 AchManager.instance.AchievementDone("AchMegaScore");
