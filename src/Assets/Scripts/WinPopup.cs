@@ -50,7 +50,7 @@ public class WinPopup : PopupBase {
         particles[index].Play();
         SoundManager.PlaySound("StarSplash", false);
         firstRowLeft.text = GameManager.instance.starsTxt;
-        firstRowRight.text = ((index + 1) * 100).ToString();
+        firstRowRight.text = ((index + 1) * ScoreManager.SCORE_FOR_STAR).ToString();
         if (index == StarsManager.StarsCount - 1) {
             StartCoroutine(ScrollScoreForStars());     
         }
@@ -72,11 +72,11 @@ public class WinPopup : PopupBase {
         BeamCounter.instance.ReportAch();
         ScoreManager.instance.UpdateScore(world);
 
-        if (AchManager.instance.IsAchievementDone("AchMegaScore") == false && PlayerProfile.CompletedWorlds == 5) {
-            bool[] haveScore = new bool[5];
-            int[] levelScores = new int[25];
-            for(int i = 0; i < 5; i++) {
-                for(int j = 0; j < 25; j++) {
+        if (AchManager.instance.IsAchievementDone("AchMegaScore") == false && PlayerProfile.CompletedWorlds == PlayerProfile.WORLDS_AMOUNT) {
+            bool[] haveScore = new bool[PlayerProfile.WORLDS_AMOUNT];
+            int[] levelScores = new int[PlayerProfile.LEVEL_PER_WORLD_AMOUNT];
+            for(int i = 0; i < PlayerProfile.WORLDS_AMOUNT; i++) {
+                for(int j = 0; j < PlayerProfile.LEVEL_PER_WORLD_AMOUNT; j++) {
                     levelScores[j] = PlayerProfile.GetScoreForLevel(i, j);
                 }
                 haveScore[i] = levelScores.All(s => s >= 500);
@@ -176,8 +176,8 @@ public class WinPopup : PopupBase {
     IEnumerator ScrollScoreForTime(int scoreForStar) {            
         float time = GameManager.instance.playTime;
         float score = ScoreManager.GetScoreForTime(time, PlayerProfile.currentLevel);
-        if (score > 300)
-            score = 300;
+        if (score > ScoreManager.TIME_SCORE_LIMIT)
+            score = ScoreManager.TIME_SCORE_LIMIT;
         float starScore = scoreForStar;
         float curScore = 0;
         yield return new WaitForSeconds(TIME_DELAY_BTVN_ROWS);
