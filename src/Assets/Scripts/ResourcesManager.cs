@@ -65,7 +65,7 @@ public class ResourcesManager : SingleScript<ResourcesManager>
 
 	public void LoadTreeTex()
 	{
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < PlayerProfile.WORLDS_AMOUNT; i++)
 		{
 			worldMaterials[i].SetTexture("_MainTex", Resources.Load("Textures/Trees/" + i) as Texture);
 		}
@@ -73,7 +73,7 @@ public class ResourcesManager : SingleScript<ResourcesManager>
 
 	public void UnloadTreeTex()
 	{
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < PlayerProfile.WORLDS_AMOUNT; i++)
 		{
 			worldMaterials[i].SetTexture("_MainTex", null);
 		}
@@ -81,15 +81,15 @@ public class ResourcesManager : SingleScript<ResourcesManager>
 
 	public void UpdateLigthmap()
 	{
-		string[] lightmaps = new string[5];
+		string[] lightmaps = new string[PlayerProfile.WORLDS_AMOUNT];
 
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < PlayerProfile.WORLDS_AMOUNT; i++)
 		{
 			if (PlayerProfile.IsWorldAvailable(i))
 			{
 				int levelsCompleted = PlayerProfile.GetCompletedLevelsForWorld(i).Length;
 
-				if (levelsCompleted < 25)
+				if (levelsCompleted < PlayerProfile.LEVEL_PER_WORLD_AMOUNT)
 				{
 					if (levelsCompleted > 0)
 					{
@@ -135,7 +135,7 @@ public class ResourcesManager : SingleScript<ResourcesManager>
 			}
 		}
 
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < PlayerProfile.WORLDS_AMOUNT; i++)
 		{
 			worldMaterials[i].SetTexture("_LightMap", Resources.Load(lightmaps[i]) as Texture);
 		}
@@ -143,7 +143,7 @@ public class ResourcesManager : SingleScript<ResourcesManager>
 
 	public void UnloadLightmap()
 	{
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < PlayerProfile.WORLDS_AMOUNT; i++)
 		{
 			worldMaterials[i].SetTexture("_LightMap", null);
 		}
