@@ -181,7 +181,7 @@ public class CollectorController: BeamReciever
 
     void UpdateReflection()
     {
-        _finalBeam.SetOrigin(new Vector3(outputSurface.position.x, 30, outputSurface.position.z));  //connecting to prism
+        _finalBeam.SetOrigin(new Vector3(outputSurface.position.x, BeamObject.HEIGHT_POSITION, outputSurface.position.z));  //connecting to prism
         Vector3 direction = outputSurface.position - transform.position;        //refracting signal
         direction.y = 0;
         _finalBeam.SetDirection(direction);

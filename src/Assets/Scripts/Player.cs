@@ -162,7 +162,7 @@ public class Player : SingleScript<Player>, IControlable
         _initialBeam.gameObject.SetActive(false);
 
         var position = transform.position;
-        position.y = 30f;
+        position.y = BeamObject.HEIGHT_POSITION;
         _initialBeam.transform.position = position;
 
         _initialBeam.SetOrigin(Vector3.zero);
