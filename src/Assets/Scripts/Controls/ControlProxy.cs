@@ -288,10 +288,10 @@ public class ControlProxy : InputListener
 	
 	private void MoveObject(Vector2 tycPos, Vector2 prevTycPos)
 	{
-		Vector3 v3DeltaTouch = Camera.main.ScreenToWorldPoint(new Vector3(tycPos.x, tycPos.y, _offsetFromCamera) );
+		Vector3 v3Touch = Camera.main.ScreenToWorldPoint(new Vector3(tycPos.x, tycPos.y, _offsetFromCamera) );
 		Vector3 v3PrevTouch = Camera.main.ScreenToWorldPoint(new Vector3(prevTycPos.x, prevTycPos.y, _offsetFromCamera) );
 		
-		Vector3 delta = Vector3.Project(v3DeltaTouch - v3PrevTouch, _axis) * _fuckingSensitivitySlowpoker;
+		Vector3 delta = Vector3.Project(v3Touch - v3PrevTouch, _axis) * _fuckingSensitivitySlowpoker;
 
 		Vector3 currentPos = transform.position;
 		
