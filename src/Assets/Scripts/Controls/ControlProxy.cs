@@ -534,7 +534,7 @@ public class ControlProxy : InputListener
 
 
 		Vector2 fakeTouch = selectionPos + new Vector2(rotated.x, rotated.z) * 50;
-		Vector3 fakePrevious = selectionPos + new Vector2(rotated.x, rotated.z) * 10; 
+		Vector2 fakePrevious = selectionPos + new Vector2(rotated.x, rotated.z) * 10; 
 
 		if (controlCaps == ControlType.MOVING) {
 			MoveObject(fakeTouch, fakePrevious);
