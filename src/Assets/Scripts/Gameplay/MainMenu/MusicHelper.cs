@@ -32,7 +32,7 @@ public class MusicHelper : CustomBehaviour
 		_audio = audio;
 		_audio.ignoreListenerVolume = true;
 		_audio.playOnAwake = false;
-		_audio.volume = 0.2f;
+		_audio.volume = SoundManager.MUSIC_VOLUME;
 	}
 
 	private void OnDestroy()

@@ -41,7 +41,7 @@ public class SoundHelper : CustomBehaviour
 		_audio = audio;
 		_audio.ignoreListenerVolume = true;
 		_audio.playOnAwake = false;
-		_audio.volume = 1f;
+		_audio.volume = SoundManager.SOUND_VOLUME;
 	}
 
 	public void PlaySound(object sender, string key, AudioClip sound, bool loopPlay = false)
