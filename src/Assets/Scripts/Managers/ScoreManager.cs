@@ -72,7 +72,7 @@ public class ScoreManager : NonScriptableSingleton<ScoreManager>
 
     public void Load()
     {
-        _scores = new Scores[5];
+        _scores = new Scores[PlayerProfile.WORLDS_AMOUNT];
         var data = (TextAsset) Resources.Load("Data/" + GlobalConfig.TIMES_DB_PATH);
         _levelTimeDB = FileEditor.LoadFromXml<List<float[]>>(data);
 
@@ -92,7 +92,7 @@ public class ScoreManager : NonScriptableSingleton<ScoreManager>
 
     public void UpdateScore()
     {
-        for (var i = 0; i < 5; i++)
+        for (var i = 0; i < PlayerProfile.WORLDS_AMOUNT; i++)
             UpdateScore(i);
     }
 

@@ -13,11 +13,11 @@ public class LevelsPopup : PopupBase
 		
 		StringBuilder stringBuilder = new StringBuilder();
 
-		LevelStates[][] levelStates = new LevelStates[5][];
+		LevelStates[][] levelStates = new LevelStates[PlayerProfile.WORLDS_AMOUNT][];
 
 		int lineCount = 0;
 
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < PlayerProfile.WORLDS_AMOUNT; i++)
 		{
 			levelStates[i] = PlayerProfile.GetCompletedLevelsForWorld(i);
 			if (levelStates[i].Length == 0) break;
