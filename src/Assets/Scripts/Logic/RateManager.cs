@@ -9,9 +9,9 @@ public class RateManager : NonScriptableSingleton<RateManager>
 	private bool _later;
 	private bool _isDisabled;           
 	
-	private int _menuTransaction = 0;
+	private int _transitionCount = 0;
 
-    private readonly int LEVEL_CHE = 10;
+    private readonly int LEVELS_BEFORE_RATE = 10;
     private readonly int TRANSITION_INTERVAL = 5;
 
 	public RateManager()
@@ -20,7 +20,7 @@ public class RateManager : NonScriptableSingleton<RateManager>
 		if (!_isDisabled)
 		{
 			_later = SaveManager.IsAlreadyLaterPressed();
-			_menuTransaction = SaveManager.GetTransitionCount();
+			_transitionCount = SaveManager.GetTransitionCount();
 		}
 	}
 
@@ -28,8 +28,8 @@ public class RateManager : NonScriptableSingleton<RateManager>
     {       
         if (_later)
         {
-            _menuTransaction++;
-            SaveManager.SaveTransitionCount(_menuTransaction);
+            _transitionCount++;
+            SaveManager.SaveTransitionCount(_transitionCount);
         }
     }
 
@@ -49,8 +49,8 @@ public class RateManager : NonScriptableSingleton<RateManager>
 	public void Later()
 	{        
         _later = true;
-		_menuTransaction = 0;
-		SaveManager.SaveTransitionCount(_menuTransaction);
+		_transitionCount = 0;
+		SaveManager.SaveTransitionCount(_transitionCount);
 		
 		SaveManager.SaveAlreadyLaterPressed();
 	}
@@ -60,9 +60,9 @@ public class RateManager : NonScriptableSingleton<RateManager>
 		if (!_isDisabled)
 		{
 			var levels = PlayerProfile.GetCompletedLevelsForWorld(0);
-			if (levels.Length >= LEVEL_CHE)
+			if (levels.Length >= LEVELS_BEFORE_RATE)
 			{
-				if (!_later || (_later && (_menuTransaction >= TRANSITION_INTERVAL)))
+				if (!_later || (_later && (_transitionCount >= TRANSITION_INTERVAL)))
                 {
 					PopupManager.instance.ShowPopup(PopupTypes.RATE, true);					
                     
