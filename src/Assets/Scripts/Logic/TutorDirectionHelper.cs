@@ -58,23 +58,23 @@ public class TutorDirectionHelper : CustomBehaviour
         }
         else if (!isPrism)
         {
-            BeamObject player = isDoubleMirror ? Player.instance.initialBeam.reflection : Player.instance.initialBeam;
+            BeamObject incomingBeam = isDoubleMirror ? Player.instance.initialBeam.reflection : Player.instance.initialBeam;
 
-            BeamObject hole = player.reflection;
-            if (hole == null)
+            BeamObject reflectedBeam = incomingBeam.reflection;
+            if (reflectedBeam == null)
             {
                 tutorStep.Hide();
                 return;
             }
 
-            transform.position = new Vector3(player.currentHitInfo.point.x, transform.position.y, player.currentHitInfo.point.z);
-            beamDirection = hole.direction;
+            transform.position = new Vector3(incomingBeam.currentHitInfo.point.x, transform.position.y, incomingBeam.currentHitInfo.point.z);
+            beamDirection = reflectedBeam.direction;
             beamDirection.y = 0f;
             Quaternion rotation = transform.rotation;
             rotation.SetLookRotation(beamDirection);
             transform.rotation = rotation;
 
-            targetDirection = target.position - hole.origin;
+            targetDirection = target.position - reflectedBeam.origin;
         }
         else
         {
