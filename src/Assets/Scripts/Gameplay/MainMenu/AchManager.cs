@@ -122,9 +122,9 @@ public class AchManager : SingleScript<AchManager>
         blockShowing = true;
     }
 
-	private void LoadAchievmentsDB(TextAsset locSources)
+	private void LoadAchievmentsDB(TextAsset dbAsset)
 	{
-		List<AchievementProxy> achProxys = FileEditor.LoadFromXml<List<AchievementProxy>>(locSources);
+		List<AchievementProxy> achProxys = FileEditor.LoadFromXml<List<AchievementProxy>>(dbAsset);
 
 		_achievmentsDB = new Dictionary<string, AchievementDescription>(achProxys.Count);
 
@@ -221,17 +221,17 @@ public class AchManager : SingleScript<AchManager>
 
 		if (!IsAchievementDone(name))
 		{
-			bool check = true;
+			bool allOthersDone = true;
 			foreach (var ach in _achievmentsDB.Values)
 			{
 				if (ach.name != name && !ach.isDone)
 				{
-					check = false;
+					allOthersDone = false;
 					break;
 				}
 			}
 
-			if (check)
+			if (allOthersDone)
 				AchManager.instance.AchievementDone(name);
 		}
 	}
