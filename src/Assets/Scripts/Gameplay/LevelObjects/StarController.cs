@@ -26,7 +26,7 @@ public class StarController : LevelObject
 	}
 
 
-    private void OnTriggerStay(Collider some)
+    private void OnTriggerStay(Collider other)
     {
         _thisFrameActive = true;
     }
