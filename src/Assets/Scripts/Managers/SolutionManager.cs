@@ -28,19 +28,19 @@ public class SolutionManager : SingleScript<SolutionManager>
 		if (!_isCreated)
 		{
 			BeamContainer[] beams = SolutionEditor.LoadBeamScheme(world, level);
-			foreach (var b in beams)
+			foreach (var beam in beams)
 			{
-				splineNode = new SplineRenderNode(b.shapes, _beamMaterial, BEAM_WIDTH, BEAM_HEIGHT, 1f);
+				splineNode = new SplineRenderNode(beam.shapes, _beamMaterial, BEAM_WIDTH, BEAM_HEIGHT, 1f);
 				splineNode.gameObject.layer = LayerMask.NameToLayer(_solutionLayer);
 			}
 
 			FuncObjectContainer[] objs = SolutionEditor.LoadObjScheme(world, level);
-			foreach (var c in objs)
+			foreach (var obj in objs)
 			{
-				rectNode = new RectangularRenderNode(c.position, Resources.Load("Materials/Solution/" + c.objectType) as Material, PLANE_HEIGHT);
+				rectNode = new RectangularRenderNode(obj.position, Resources.Load("Materials/Solution/" + obj.objectType) as Material, PLANE_HEIGHT);
 				rectNode.gameObject.transform.Translate(0f, -5f, 0f);
-				rectNode.SetSize(c.objectType.Contains("CONSTRUCTION") ? PLANE_SIZE_CONSTR : PLANE_SIZE);
-				rectNode.SetDirection(c.forvard);
+				rectNode.SetSize(obj.objectType.Contains("CONSTRUCTION") ? PLANE_SIZE_CONSTR : PLANE_SIZE);
+				rectNode.SetDirection(obj.forvard);
 				rectNode.gameObject.layer = LayerMask.NameToLayer(_solutionLayer);
 			}
 			_isCreated = true;
