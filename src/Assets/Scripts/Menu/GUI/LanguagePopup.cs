@@ -65,9 +65,9 @@ public class LanguagePopup : PopupBase
 				_buttons[i].Deactivate();
 		}
 
-        var newVal = LocaleManager.CurLang != null && languageButtonsDictionary.ContainsKey(LocaleManager.CurLang) ? languageButtonsDictionary[LocaleManager.CurLang] : 0;
+        var selectedIndex = LocaleManager.CurLang != null && languageButtonsDictionary.ContainsKey(LocaleManager.CurLang) ? languageButtonsDictionary[LocaleManager.CurLang] : 0;
 
-        _buttons[newVal].Activate();
+        _buttons[selectedIndex].Activate();
 		
 	}
 	
