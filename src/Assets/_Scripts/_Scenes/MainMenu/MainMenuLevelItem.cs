@@ -62,12 +62,12 @@ public class MainMenuLevelItem : InputListener
 			if (count != _stars)
 			{
 				_stars = count;
-				Transform granny = transform.parent;
+				Transform levelRoot = transform.parent;
 				
 				for (int i = 0; i < MAX_STAR_COUNT; i++)
 				{
-					string name = granny.name + "_S" + (i + 1).ToString("00");
-					Transform root = granny.FindChild(name);
+					string name = levelRoot.name + "_S" + (i + 1).ToString("00");
+					Transform root = levelRoot.FindChild(name);
 					
 					if (root != null)
 					{

@@ -151,9 +151,9 @@ public class MainMenuManager : SingleScript<MainMenuManager>
 		}
 
 		Instantiate(Resources.Load(path + "sky"), new Vector3(-1130f, 121f, -3547f), Quaternion.Euler(new Vector3(270, 0, 0)));
-		GameObject o = Instantiate(Resources.Load(path + "stars"), new Vector3(-375f, 1586f, -18484f), Quaternion.identity) as GameObject; 
-		CameraController.instance.skyStarsRenderer = o.renderer as MeshRenderer;
-		CameraController.instance.comets = o.transform.GetChild(0).gameObject;
+		GameObject stars = Instantiate(Resources.Load(path + "stars"), new Vector3(-375f, 1586f, -18484f), Quaternion.identity) as GameObject; 
+		CameraController.instance.skyStarsRenderer = stars.renderer as MeshRenderer;
+		CameraController.instance.comets = stars.transform.GetChild(0).gameObject;
 	}
 
 	void SetProgress()

@@ -85,8 +85,8 @@ public class MainMenuWorldItem : CustomBehaviour
 
 	void ParseWorld()
 	{
-		Transform world = modelTransfom.FindChild("Levels");
-		foreach (Transform child in world)
+		Transform levels = modelTransfom.FindChild("Levels");
+		foreach (Transform child in levels)
 		{
 			_levelItemsRoots.Add(child);
 		}
@@ -97,11 +97,11 @@ public class MainMenuWorldItem : CustomBehaviour
 		string path = MainMenuManager.GetPath();
 		for (int i = 0; i < MAX_LEVEL_COUNT; i++)
 		{
-			string gaggy = "LevelItem_" + (i + 1);
+			string levelItemName = "LevelItem_" + (i + 1);
 			Vector3 pos = _levelItemsRoots[i].position;
 			GameObject levelItem = Instantiate(Resources.Load(path + "level"), pos, Quaternion.identity) as GameObject;
 			_levelItems[i] = levelItem.GetComponent<MainMenuLevelItem>();
-			_levelItems[i].name = gaggy;
+			_levelItems[i].name = levelItemName;
 			_levelItems[i].transform.parent = _levelItemsRoots[i];
 			if (PlayerProfile.instance[number][i].levelState != LevelState.CLOSED &&
 			    !PlayerProfile.instance[number][i].flyHarvested)
