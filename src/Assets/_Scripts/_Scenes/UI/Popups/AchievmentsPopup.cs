@@ -58,7 +58,7 @@ public class AchievmentsPopup : PopupBase
         titleText.text = LocaleManager.GetText("Achievements.title") + ": " +
                          AchManager.instance.doneAchievements.Length + "/" + achievmnets.Length;
 
-        const int c = 5;
+        const int columns = 5;
         const float scale = 70f;
 
         for (int i = 0; i < achievmnets.Length; i++)
@@ -67,8 +67,8 @@ public class AchievmentsPopup : PopupBase
             btn.GetComponent<AchievmentButton>().Configure(achievmnets[i]);
             
 			btn.transform.parent = parent;
-            btn.transform.localPosition = new Vector3(scale * ((float)(i % c) - ((float)c - 1) * 0.5f), 0f,
-                                                                     ((float) (i%c) - (float)i)/(float)c*scale + 100f);
+            btn.transform.localPosition = new Vector3(scale * ((float)(i % columns) - ((float)columns - 1) * 0.5f), 0f,
+                                                                     ((float) (i%columns) - (float)i)/(float)columns*scale + 100f);
 			btn.transform.localEulerAngles = new Vector3(270, 180, 0);
 
             // display last achievement near scroll gag
@@ -81,10 +81,10 @@ public class AchievmentsPopup : PopupBase
 
     private void CreateButton(string path, Vector3 pos)
     {
-        GameObject back = Instantiate(Resources.Load(path), pos, Quaternion.Euler(new Vector3(270,180,0))) as GameObject;
-        back.transform.parent = transform.GetChild(0);
+        GameObject button = Instantiate(Resources.Load(path), pos, Quaternion.Euler(new Vector3(270,180,0))) as GameObject;
+        button.transform.parent = transform.GetChild(0);
             
-        back.GetComponent<GolButton>().target = this.gameObject;
+        button.GetComponent<GolButton>().target = this.gameObject;
     }
     #endregion
 
