@@ -67,7 +67,7 @@ public class AchievmentsPopup : PopupBase
             btn.GetComponent<AchievmentButton>().Configure(achievmnets[i]);
             
 			btn.transform.parent = parent;
-            btn.transform.localPosition = new Vector3(scale * ((float)(i % columns) - ((float)columns - 1) * 0.5f), 0f,
+            btn.transform.localPosition = new Vector3(scale * ((i % columns) - (columns - 1) * 0.5f), 0f,
                                                                      ((float) (i%columns) - (float)i)/(float)columns*scale + 100f);
 			btn.transform.localEulerAngles = new Vector3(270, 180, 0);
 
