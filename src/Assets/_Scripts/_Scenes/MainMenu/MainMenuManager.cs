@@ -21,7 +21,7 @@ public class MainMenuManager : SingleScript<MainMenuManager>
 
 	private int _curWorldNum = 0;
 
-	private MainMenuWorldItem[] _worldItems = new MainMenuWorldItem[5];
+	private MainMenuWorldItem[] _worldItems = new MainMenuWorldItem[PlayerProfile.WORLDS_AMOUNT];
 
 	#endregion
 	
