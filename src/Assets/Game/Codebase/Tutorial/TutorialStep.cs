@@ -112,44 +112,44 @@ public class TutorialStep : MonoBehaviour
 		switch (e.eventType)
 		{
 			case TutorialEventType.ACTIVATION_COMPLETE:
-				Action a1 = () => reciever(this, e);
-				(e.component as LevelObject).ActivationCompleteEvent += a1;
-				_levelObjectRecievers.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a1);
+				Action activationCompleteHandler = () => reciever(this, e);
+				(e.component as LevelObject).ActivationCompleteEvent += activationCompleteHandler;
+				_levelObjectRecievers.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], activationCompleteHandler);
 				break;
 			case TutorialEventType.ACTIVATION_START:
-				Action a2 = () => reciever(this, e);
-				(e.component as LevelObject).ActivationStartEvent += a2;
-				_levelObjectRecievers.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a2);
+				Action activationStartHandler = () => reciever(this, e);
+				(e.component as LevelObject).ActivationStartEvent += activationStartHandler;
+				_levelObjectRecievers.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], activationStartHandler);
 				break;
 			case TutorialEventType.DEACTIVATION_START:
-				Action a4 = () => reciever(this, e);
-				(e.component as LevelObject).DeactivationStartEvent += a4;
-				_levelObjectRecievers.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a4);
+				Action deactivationStartHandler = () => reciever(this, e);
+				(e.component as LevelObject).DeactivationStartEvent += deactivationStartHandler;
+				_levelObjectRecievers.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], deactivationStartHandler);
 				break;
 			case TutorialEventType.ACTIVATE_CONTROLS:
-				Action<ControlType> a5 = (t) => reciever(this, e);
-				(e.component as ControlProxy).ActivateControl_Event += a5;
-				_controlProxyRecievers.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a5);
+				Action<ControlType> activateControlsHandler = (t) => reciever(this, e);
+				(e.component as ControlProxy).ActivateControl_Event += activateControlsHandler;
+				_controlProxyRecievers.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], activateControlsHandler);
 				break;
 			case TutorialEventType.DEACTIVATE_CONTROLS:
-				Action<ControlType> a6 = (t) => reciever(this, e);
-				(e.component as ControlProxy).DeactivateControl_Event += a6;
-				_controlProxyRecievers.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a6);
+				Action<ControlType> deactivateControlsHandler = (t) => reciever(this, e);
+				(e.component as ControlProxy).DeactivateControl_Event += deactivateControlsHandler;
+				_controlProxyRecievers.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], deactivateControlsHandler);
 				break;
 			case TutorialEventType.TOUCH_BEGAN:
-				Action<iPhoneTouch> a7 = (t) => reciever(this, e);
-				(e.component as InputListener).TouchBeganThis_Event += a7;
-				_inputListenerReciever.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a7);
+				Action<iPhoneTouch> touchBeganHandler = (t) => reciever(this, e);
+				(e.component as InputListener).TouchBeganThis_Event += touchBeganHandler;
+				_inputListenerReciever.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], touchBeganHandler);
 				break;
 			case TutorialEventType.TOUCH_MOVED:
-				Action<iPhoneTouch> a8 = (t) => reciever(this, e);
-				(e.component as InputListener).TouchMoved_Event += a8;
-				_inputListenerReciever.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a8);
+				Action<iPhoneTouch> touchMovedHandler = (t) => reciever(this, e);
+				(e.component as InputListener).TouchMoved_Event += touchMovedHandler;
+				_inputListenerReciever.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], touchMovedHandler);
 				break;
 			case TutorialEventType.TOUCH_ENDED:
-				Action<iPhoneTouch> a9 = (t) => reciever(this, e);
-				(e.component as InputListener).TouchEnded_Event += a9;
-				_inputListenerReciever.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], a9);
+				Action<iPhoneTouch> touchEndedHandler = (t) => reciever(this, e);
+				(e.component as InputListener).TouchEnded_Event += touchEndedHandler;
+				_inputListenerReciever.Add(e.eventTarget.name + TutorialSetBase.instance[e.eventType], touchEndedHandler);
 				break;
 			default:
 				Debug.LogError("Unknown TutorialEventType - " + e.eventType);
