@@ -140,9 +140,9 @@ public abstract class LevelObject: CustomBehaviour, IControlable
         {
             for (int i = 0; i < rootPlaces.Length; i++)
             {
-                GameObject bj = Instantiate(Resources.Load("Prefabs/Root"), rootPlaces[i].position, Quaternion.LookRotation(rootPlaces[i].forward)) as GameObject;
-                bj.GetComponent<RootController>().SetUp(useBatching);
-                bj.transform.parent = transform;
+                GameObject root = Instantiate(Resources.Load("Prefabs/Root"), rootPlaces[i].position, Quaternion.LookRotation(rootPlaces[i].forward)) as GameObject;
+                root.GetComponent<RootController>().SetUp(useBatching);
+                root.transform.parent = transform;
             }
         }
     }
