@@ -101,9 +101,9 @@ public class IceStumpObject : BeamReciever
 
             if (_slowPokes.ContainsKey(b))
             {
-                ControlProxy val = _slowPokes[b];
+                ControlProxy proxy = _slowPokes[b];
                 _slowPokes.Remove(b);
-                if (!_slowPokes.ContainsValue(val)) val.SpeedUp();                
+                if (!_slowPokes.ContainsValue(proxy)) proxy.SpeedUp();                
                 return;
             }
         }
