@@ -331,10 +331,10 @@ public class FireflyController : InputListener
     private System.Collections.IEnumerator MoveTo(UnityEngine.Vector3 targetPos, bool needDisable = true)
     {
         _isMoving = true;
-        UnityEngine.Vector3 casha = transform.position;
+        UnityEngine.Vector3 startPosition = transform.position;
         float fullPath = (targetPos - transform.position).magnitude;
 
-        while ((transform.position - casha).magnitude < fullPath)
+        while ((transform.position - startPosition).magnitude < fullPath)
         {
             UpdatePosition(
                 UnityEngine.Vector3.MoveTowards(
