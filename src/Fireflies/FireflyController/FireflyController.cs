@@ -60,7 +60,7 @@ public class FireflyController : InputListener
 
     protected override void Init()
     {
-        _camera = UnityEngine.Camera.main as UnityEngine.Camera;
+        _camera = UnityEngine.Camera.main;
         _justCreated = true;
 
         InputManager.instance.TouchEnded_Event += TouchEndedHandler;
