@@ -17,8 +17,7 @@ public class JumperController : BeamReciever
     {
         get
         {
-            var result = anim.IsPlaying("idle1") || anim.IsPlaying("idle2") || anim.IsPlaying("idle0");
-            return result;
+            return anim.IsPlaying("idle1") || anim.IsPlaying("idle2") || anim.IsPlaying("idle0");
         }
     }
 
