@@ -108,9 +108,9 @@ public class EnergyObject : BeamReciever
             var managerInstance = AchManager.instance;
             managerInstance.AchievementDone("AchAllEnergyWorld" + worldKey);
 
-            bool[] worldDone = new bool[5];
+            bool[] worldDone = new bool[PlayerProfile.WORLDS_AMOUNT];
 
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < PlayerProfile.WORLDS_AMOUNT; i++)
             {
                 worldDone[i] = managerInstance.IsAchievementDone("AchAllEnergyWorld" + i);
             }
