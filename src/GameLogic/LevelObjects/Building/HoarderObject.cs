@@ -285,7 +285,7 @@ public class HoarderObject : BeamReciever
 
     void UpdateReflection()
     {
-        _outputBeam.SetOrigin(new Vector3(outputPimple.position.x, 30.0f, outputPimple.position.z));
+        _outputBeam.SetOrigin(new Vector3(outputPimple.position.x, BeamObject.HEIGHT_POSITION, outputPimple.position.z));
         Vector3 forward = outputPimple.position - transform.position;
         forward.y = 0.0f;
         _outputBeam.SetDirection(forward); 
