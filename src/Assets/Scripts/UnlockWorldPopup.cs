@@ -18,19 +18,19 @@ public class UnlockWorldPopup : PopupBase {
         buttonText.text = LocaleManager.GetText("AllLevelsUnlockMoney").Replace("*", curPrice);
 
         int worldNum = MainMenuManager.instance.currentWorldNum;
-        int worldStars = 70 * worldNum;
+        int worldStars = PlayerProfile.REQUIRED_STARS_PER_WORLD_AMOUNT * worldNum;
 
         string[] text = LocaleManager.GetText("Unlock" + (worldNum + 1)).Split('\n');
-        int locateNum = 0;
+        int starLineIndex = 0;
 
         for (int i = 0; i < text.Length; i++) {
             if (text[i].Contains("*")) {
-                locateNum = i;
+                starLineIndex = i;
                 text[i] = text[i].Replace('*',' ');
-                int shiftKey = text[i].IndexOf(",");
+                int commaIndex = text[i].IndexOf(",");
 
-                if(shiftKey >= 0) {
-                    titleText[i].text = text[i].Substring(0, shiftKey) + worldStars + "       ,";
+                if(commaIndex >= 0) {
+                    titleText[i].text = text[i].Substring(0, commaIndex) + worldStars + "       ,";
                     if(LocaleManager.CurLang == "ru") {
                     star1.localPosition = new Vector3(titleText[i].renderer.bounds.size.x * 0.5f - titleText[i].renderer.bounds.size.x * (SHIFT_FACTOR * 0.5f), 0, 0);
                     } else {
@@ -47,7 +47,7 @@ public class UnlockWorldPopup : PopupBase {
         }
 
         starsText.text = PlayerProfile.starsAmount + "/" + worldStars;
-        star2.localPosition = new Vector3(starsText.renderer.bounds.size.x * 0.5f + titleText[locateNum].renderer.bounds.size.x * SHIFT_FACTOR, 0, 0);
+        star2.localPosition = new Vector3(starsText.renderer.bounds.size.x * 0.5f + titleText[starLineIndex].renderer.bounds.size.x * SHIFT_FACTOR, 0, 0);
 
         MenuGUI.instance.Hide();  
         AnalyticsManager.LogEventSimple("Unlock_worlds pressed");
